@@ -1,0 +1,224 @@
+using System.Windows.Controls;
+
+namespace ValneMex
+{
+    /// <summary>
+    /// Static builders for the settings panels; each returns a vertical StackPanel holding a label,
+    /// text box and browse button row, an apply button, and sometimes a slider row.
+    /// </summary>
+    public static class LayoutClass
+    {
+        /// <summary>
+        /// Adds ToevoegenStekPanel itself to StekPanel, then each of its children as well. Every
+        /// child must be a StackPanel or the foreach cast throws. Adding a child that already has a
+        /// parent throws in WPF, so this only works when the children are not yet attached
+        /// elsewhere.
+        /// </summary>
+        public static void StekToevoegen(StackPanel StekPanel, StackPanel ToevoegenStekPanel)
+        {
+            StekPanel.Children.Add(ToevoegenStekPanel);
+
+            foreach (StackPanel LayoutStekPanel in ToevoegenStekPanel.Children)
+            {
+                StekPanel.Children.Add(LayoutStekPanel);
+            }
+        }
+
+        /// <summary>
+        /// Builds the row for picking a browser executable path.
+        /// </summary>
+        public static StackPanel BrowserKnopStekLayout()
+        {
+            var BorderSet = BrederSetClass.GetenBrederSetClass();
+
+            StackPanel StekPanel = new StackPanel {
+                Margin = FormatMarge.Rand(5, 10, 0, 10),
+                Orientation = Orientation.Vertical,
+            };
+
+            // The label width of 55 matches the map row so the two text boxes line up.
+            TekstBlok BrowserPadTekstBlok = new TekstBlok { BorderSetClass = BorderSet, Tekst = "Browser:", Width = 55 };
+            // The Name is what the click handler looks up with FindName, so it must stay in step
+            // with the string used there.
+            TextBox BrowserPadTextBox = new TextBox() { Name = "BrowserPadTextBox", Text = string.Empty, ToolTip = "Browserlocatie", Width = 250 };
+
+            ToepassenKnop ToepassenKnop = new ToepassenKnop { BorderSetClass = BorderSet, Margin = FormatMarge.Rond(0) };
+
+            Button BrowserPadSelecterenKnop = new Button() { Content = "Bladeren", Margin = FormatMarge.Links(20) };
+
+            // The sender's Parent is cast to StackPanel, so the button must sit directly inside a
+            // StackPanel; inside the DockPanel built below that cast throws.
+            BrowserPadSelecterenKnop.Click += (Afzender, e) =>
+            {
+                System.Windows.Forms.OpenFileDialog OpenFileDialog = new System.Windows.Forms.OpenFileDialog
+                {
+                    DefaultExt = ".txt",
+                    FileName = "chrome",
+                    Filter = "Alle bestanden |*.*",
+                    InitialDirectory = @"C:\Program Files\Google\Chrome\Application",
+                    RestoreDirectory = true,
+                    CheckFileExists = true
+                };
+
+                // This is a WinForms dialog, shown modally from WPF without an owner window.
+                System.Windows.Forms.DialogResult Resultaat = OpenFileDialog.ShowDialog();
+
+                if (Resultaat == System.Windows.Forms.DialogResult.OK)
+                {
+                    StackPanel Parent = (StackPanel)((Button)Afzender).Parent;
+                    TextBox TextBox = (TextBox)Parent.FindName("BrowserPadTextBox");
+                    // The path is built from InitialDirectory plus FileName. FileName is already a
+                    // full path after OK, so the result only holds when the dialog did not change
+                    // directory.
+                    TextBox.Text = OpenFileDialog.InitialDirectory + @"\" + OpenFileDialog.FileName;
+                }
+            };
+
+
+            // Label, text box and browse button share one left-aligned DockPanel, so the last
+            // child fills any remaining width.
+            StekPanel.Children.Add(new DockPanel
+            {
+                Margin = FormatMarge.Rand(10, 10, 5, 10),
+                HorizontalAlignment = System.Windows.HorizontalAlignment.Left,
+                Children =
+                {
+                    BrowserPadTekstBlok,
+                    BrowserPadTextBox,
+                    BrowserPadSelecterenKnop
+                }
+            });
+
+            StekPanel.Children.Add(ToepassenKnop);
+
+            return StekPanel;
+        }
+
+        /// <summary>
+        /// Builds the row for picking a folder; the structure mirrors the browser row.
+        /// </summary>
+        public static StackPanel MapKnopStekLayout()
+        {
+            var BorderSet = BrederSetClass.GetenBrederSetClass();
+
+            StackPanel StekPanel = new StackPanel
+            {
+                Margin = FormatMarge.Rand(5, 10, 0, 10),
+                Orientation = Orientation.Vertical,
+            };
+
+            TekstBlok VensterMapTekstBlok = new TekstBlok { BorderSetClass = BorderSet, Tekst = "Map:", Width = 55 };
+            // The Name must match the FindName lookup in the click handler.
+            TextBox VensterMapTextBox = new TextBox() { Name = "VensterMapTextBox", Text = string.Empty, ToolTip = "Map", Width = 250 };
+
+            ToepassenKnop VensterMapToepassenKnop = new ToepassenKnop { BorderSetClass = BorderSet, Margin = FormatMarge.Rond(0) };
+
+            Button VensterMapSelecterenKnop = new Button() { Content = "Bladeren", Margin = FormatMarge.Links(20) };
+
+            // The same Parent cast as the browser row applies here.
+            VensterMapSelecterenKnop.Click += (Afzender, e) =>
+            {
+                System.Windows.Forms.FolderBrowserDialog FolderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog
+                {
+                    Description = "Klik op de map.",
+                    ShowNewFolderButton = false
+                };
+
+                System.Windows.Forms.DialogResult Resultaat = FolderBrowserDialog.ShowDialog();
+
+                if (Resultaat == System.Windows.Forms.DialogResult.OK)
+                {
+                    StackPanel Parent = (StackPanel)((Button)Afzender).Parent;
+                    TextBox TextBox = (TextBox)Parent.FindName("VensterMapTextBox");
+                    // SelectedPath is a full path, so no joining is needed.
+                    TextBox.Text = FolderBrowserDialog.SelectedPath;
+                }
+            };
+
+
+            StekPanel.Children.Add(new DockPanel
+            {
+                Margin = FormatMarge.Rand(10, 10, 5, 10),
+                HorizontalAlignment = System.Windows.HorizontalAlignment.Left,
+                Children =
+                {
+                    VensterMapTekstBlok,
+                    VensterMapTextBox,
+                    VensterMapSelecterenKnop
+                }
+            });
+
+            StekPanel.Children.Add(VensterMapToepassenKnop);
+
+            return StekPanel;
+        }
+
+        /// <summary>
+        /// Builds the error folder row and adds a slider panel from Functies under the apply
+        /// button.
+        /// </summary>
+        public static StackPanel SimulatieNaamMetKnopStekLayout()
+        {
+            var BorderSet = BrederSetClass.GetenBrederSetClass();
+
+            StackPanel StekPanel = new StackPanel
+            {
+                Margin = FormatMarge.Rand(5, 10, 0, 10),
+                Orientation = Orientation.Vertical,
+            };
+
+            // The label is wider, 75, and the text box narrower, 150, than the other rows.
+            TekstBlok SimulatieNaamTekstBlok = new TekstBlok { BorderSetClass = BorderSet, Tekst = "Foutenmap:", Width = 75 };
+            TextBox SimulatieNaamTextBox = new TextBox() { Name = "SimulatieNaamTextBox", Text = string.Empty, ToolTip = "Foutenmap", Width = 150 };
+
+            Border SimulatieNaamSchuifbalkBorder = new FormatBorder { BorderSetClass = BorderSet };
+            // The text box is handed to the slider builder; the returned panel becomes the text
+            // box's DataContext on the next line, so bindings on the box resolve against that
+            // panel.
+            StackPanel SimulatieNaamSchuifbalkStekPanel = Functies.KnopSchuifbalkStekLayout("Naam simulatie:", "----", ColorHelper.GenereerWillekeurigeKleur(), SimulatieNaamSchuifbalkBorder, SimulatieNaamTextBox);
+            SimulatieNaamTextBox.DataContext = SimulatieNaamSchuifbalkStekPanel;
+
+            ToepassenKnop SimulatieNaamToepassenKnop = new ToepassenKnop { BorderSetClass = BorderSet, Margin = FormatMarge.Rond(0) };
+
+            Button SimulatieNaamSelecterenKnop = new Button() { Content = "Bladeren", Margin = FormatMarge.Links(20) };
+
+            SimulatieNaamSelecterenKnop.Click += (Afzender, e) =>
+            {
+                System.Windows.Forms.FolderBrowserDialog FolderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog
+                {
+                    Description = "Klik op de map.",
+                    RootFolder = System.Environment.SpecialFolder.ProgramFiles,
+                    ShowNewFolderButton = false
+                };
+
+                System.Windows.Forms.DialogResult Resultaat = FolderBrowserDialog.ShowDialog();
+
+                if (Resultaat == System.Windows.Forms.DialogResult.OK)
+                {
+                    StackPanel Parent = (StackPanel)((Button)Afzender).Parent;
+                    TextBox TextBox = (TextBox)Parent.FindName("SimulatieNaamTextBox");
+                    TextBox.Text = FolderBrowserDialog.SelectedPath;
+                }
+            };
+
+            StekPanel.Children.Add(new DockPanel
+            {
+                Margin = FormatMarge.Rand(10, 10, 5, 10),
+                HorizontalAlignment = System.Windows.HorizontalAlignment.Left,
+                Children =
+                {
+                    SimulatieNaamTekstBlok,
+                    SimulatieNaamTextBox,
+                    SimulatieNaamSelecterenKnop
+                }
+            });
+
+            StekPanel.Children.Add(SimulatieNaamToepassenKnop);
+
+            // The slider panel is added last, so it appears below the apply button.
+            StekPanel.Children.Add(SimulatieNaamSchuifbalkStekPanel);
+
+            return StekPanel;
+        }
+    }
+}
