@@ -1,5 +1,4 @@
 using DotSpatial.Projections;
-using DotSpatial.Projections.Transforms;
 using System;
 
 namespace ValneMex
@@ -211,5 +210,11 @@ namespace ValneMex
 
             return (X, Y, H);
         }
+    }
+
+    // The bounds UMTS_BD_TO_UMTS_EL wraps into, each exactly one wrap step (80, 120) wide.
+    public static class ECEFInstellingen
+    {
+        public const double LOWEST_X = 0, HIGHEST_X = 80, LOWEST_Y = 0, HIGHEST_Y = 120;
     }
 }

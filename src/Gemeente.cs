@@ -90,6 +90,23 @@ namespace ValneMex
         public double Lengtegraad { get; set; }
 
         /// <summary>
+        /// Grid columns by which histogram events (HistogramGebeurtenis.AbsX) are matched to this
+        /// municipality when its radar cells are drawn.
+        /// </summary>
+        public int RDX { get; set; }
+        public int RDXOpt2 { get; set; }
+        public int RDXOpt3 { get; set; }
+        public int RDXOpt4 { get; set; }
+
+        /// <summary>
+        /// Minimum, maximum and sum of the drawn cell values, one slot per ZoekFilter choice (0 to
+        /// 8).
+        /// </summary>
+        public double[] ZoekFilterMinimaal { get; set; }
+        public double[] ZoekFilterMaximaal { get; set; }
+        public double[] ZoekFilterGemiddelde { get; set; }
+
+        /// <summary>
         /// Starts as a default Location instance rather than null. Breedtegraad and Lengtegraad are
         /// separate and are not synced with it here.
         /// </summary>
@@ -104,13 +121,16 @@ namespace ValneMex
 
         /// <summary>
         /// The Max fields start at zero and a dash, so a municipality without results shows those
-        /// instead of blanks.
+        /// instead of blanks. The ZoekFilter arrays start with nine zeroed slots.
         /// </summary>
         public Gemeente()
         {
             MaxOppervlak = 0;
             MaxHerhalingstijd = 0;
             MaxHerhalingstijdSub = "-";
+            ZoekFilterMinimaal = new double[9];
+            ZoekFilterMaximaal = new double[9];
+            ZoekFilterGemiddelde = new double[9];
         }
     }
 }

@@ -9,7 +9,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Microsoft.Maps.MapControl.WPF;
-using ValneMex.Calculaties;
 
 namespace ValneMex
 {
@@ -148,7 +147,7 @@ namespace ValneMex
                                               // or the opacity of either legend changes.
                                               var EigenschapBinding = new MultiBinding
                                                                       {
-                                                                          Converter = new LandOpacityConverter(),
+                                                                          Converter = new OpacityConverter(),
                                                                           Mode = BindingMode.OneWay
                                                                       };
                                               EigenschapBinding.Bindings.Add(new Binding

@@ -21,8 +21,6 @@ using System.Windows.Media.Animation;
 using Newtonsoft.Json;
 using System.Windows.Forms;
 using System.Windows.Shapes;
-using DotSpatial.Projections.Transforms;
-using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
 using NGif;
 
 namespace ValneMex

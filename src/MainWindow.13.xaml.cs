@@ -21,7 +21,6 @@ using Newtonsoft.Json.Linq;
 using RestSharp;
 using System.ComponentModel;
 using Microsoft.Maps.MapControl.WPF;
-using Xceed.Wpf.Toolkit;
 using System.Threading.Tasks;
 using System.Diagnostics;
 using Color = System.Drawing.Color;

@@ -1,7 +1,6 @@
 using Itenso.TimePeriod;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Maps.MapControl.WPF;
-using Microsoft.Maps.MapControl.WPF.Design;
 using Microsoft.Office.Interop.Excel;
 using RestSharp;
 using System;

@@ -12,8 +12,6 @@ using Location = Microsoft.Maps.MapControl.WPF.Location;
 using System.Security.Cryptography;
 using System.Management;
 using System.Net.Http;
-using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
-using ValneMex.OERADARV4Reference;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 using Newtonsoft.Json;
 using System.IO;

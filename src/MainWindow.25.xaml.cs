@@ -1,7 +1,5 @@
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
-using ValneMex.Controls;
-using ValneMex.Windows;
 using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;

@@ -121,13 +121,13 @@ namespace ValneMex
                         foreach (HistogramGebeurtenis Gebeurtenis in Histogram.HistogramOverzicht.Where(Parameter => Parameter.DatumActieKlasse != "ZonderKlasse"))
                         {
                             //Voeg één toe aan het aantal per kleur
-                            if (ViewModel.RadarInstellingen.HerhalingstijdLegenda.Kleuren.Where(Parameter => Parameter.MinimaleWaarde <= Gebeurtenis.TotJaren).LastOrDefault() != null)
+                            if (ViewModel.RadarInstellingen.HerhalingstijdLegenda.Kleuren.Where(Parameter => Parameter.Grenswaarde <= Gebeurtenis.Herhalingstijd).LastOrDefault() != null)
                             {
-                                // An event is counted under the last colour whose MinimaleWaarde
-                                // is at or below its TotJaren, so the colours are expected in
-                                // ascending MinimaleWaarde order. Events below the lowest
+                                // An event is counted under the last colour whose Grenswaarde
+                                // is at or below its Herhalingstijd, so the colours are expected in
+                                // ascending Grenswaarde order. Events below the lowest
                                 // threshold are not counted.
-                                KleurenArray[ViewModel.HerhalingstijdLegendas.FirstOrDefault().Kleuren.IndexOf(ViewModel.RadarInstellingen.HerhalingstijdLegenda.Kleuren.Where(Parameter => Parameter.MinimaleWaarde <= Gebeurtenis.TotJaren).LastOrDefault())]++;
+                                KleurenArray[ViewModel.HerhalingstijdLegendas.FirstOrDefault().Kleuren.IndexOf(ViewModel.RadarInstellingen.HerhalingstijdLegenda.Kleuren.Where(Parameter => Parameter.Grenswaarde <= Gebeurtenis.Herhalingstijd).LastOrDefault())]++;
                             }
                         }
 

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
-using System.Management.Instrumentation;
 using System.Media;
 using System.Net;
 using System.Net.Http;
@@ -34,7 +33,7 @@ namespace ValneMex
         private void FactorenBerekenen(Gemeente Gemeente)
         {
             // Door de gebeurtenissen lopen in de overzichtstabel //
-            foreach (var OverzichtGebeurtenis in ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(Parameter => Parameter.GebeurtenisIndex.Equals(Gemeente.GemeenteGebeurtenissen.Gebeurtenissen[0].Index)))
+            foreach (var OverzichtGebeurtenis in ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(Parameter => Parameter.Gemeente.Equals(Gemeente.Omschrijving)))
             {
                 var BebouwdOfKern = Gemeente.Bebouwd;
                 // A core row divides by the number of radar cells in that core instead of the
@@ -47,23 +46,23 @@ namespace ValneMex
                 var Twitter = 0;
                 if (string.IsNullOrWhiteSpace(OverzichtGebeurtenis.Kern))
                 {
-                    // The overlap test is half-open: a report that ends exactly when the event
-                    // begins, or begins exactly when it ends, is not counted.
-                    Twitter = Convert.ToInt32(ViewModel.Meldingen.Where(Parameter => Parameter.DatumBegin < OverzichtGebeurtenis.DatumEind &&
-                        OverzichtGebeurtenis.DatumBegin < Parameter.DatumEind).Count());
+                    // The test is open at both ends: a report exactly at the event's begin or end
+                    // is not counted.
+                    Twitter = Convert.ToInt32(ViewModel.Meldingen.Where(Parameter => Parameter.Datum < OverzichtGebeurtenis.DatumEind &&
+                        OverzichtGebeurtenis.DatumBegin < Parameter.Datum).Count());
                 }
                 else
                 {
                     // For a core row the reports are counted over the first overview row with the
-                    // same start and event index. This may be the municipality total rather than
+                    // same start in this municipality. This may be the municipality total rather than
                     // the core itself, so a core shows the same report count as that row.
                     var OverzichtGebeurtenisGemeente = ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(Parameter => Parameter.DatumBegin.Equals(OverzichtGebeurtenis.DatumBegin) &&
-                        Parameter.GebeurtenisIndex.Equals(Gemeente.GemeenteGebeurtenissen.Gebeurtenissen[0].Index)).FirstOrDefault();
+                        Parameter.Gemeente.Equals(Gemeente.Omschrijving)).FirstOrDefault();
 
                     if (OverzichtGebeurtenisGemeente != null)
                     {
-                        Twitter = Convert.ToInt32(ViewModel.Meldingen.Where(Parameter => Parameter.DatumBegin < OverzichtGebeurtenisGemeente.DatumEind &&
-                            OverzichtGebeurtenisGemeente.DatumBegin < Parameter.DatumEind).Count());
+                        Twitter = Convert.ToInt32(ViewModel.Meldingen.Where(Parameter => Parameter.Datum < OverzichtGebeurtenisGemeente.DatumEind &&
+                            OverzichtGebeurtenisGemeente.DatumBegin < Parameter.Datum).Count());
                     }
                 }
 

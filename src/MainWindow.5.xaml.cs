@@ -10,11 +10,9 @@ using DotSpatial.Projections;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Maps.MapControl.WPF;
-using Microsoft.Maps.MapControl.WPF.Core;
 using NGif;
 using Newtonsoft.Json;
 using RestSharp;
-using Xceed.Wpf.Toolkit.PropertyGrid;
 
 namespace ValneMex {
     public partial class MainWindow : MetroWindow {

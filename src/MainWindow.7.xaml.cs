@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Windows.Data;
-using Xceed.Wpf.Toolkit;
 using RestSharp;
 using MahApps.Metro.Controls.Dialogs;
 using System.Runtime.InteropServices;

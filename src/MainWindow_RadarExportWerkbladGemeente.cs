@@ -1,11 +1,6 @@
 using Microsoft.Maps.MapControl.WPF;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using ValneMex.Database.Models;
-using ValneMex.ImageProcessor;
-using ValneMex.Models;
-using ValneMex.Processor;
-using ValneMex.Tools;
 using RestSharp;
 using System;
 using System.Collections.ObjectModel;

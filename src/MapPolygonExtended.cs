@@ -4,7 +4,7 @@ using Microsoft.Maps.MapControl.WPF;
 
 namespace ValneMex
 {
-    public class MapPolygonExtended : MapPolygon
+    public partial class MapPolygonExtended : MapPolygon
     {
         /// <summary>
         /// Registered under the name "Vulling", so XAML and bindings must use that name.

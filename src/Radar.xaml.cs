@@ -911,7 +911,7 @@ namespace ValneMex
         }
     }
 
-    public class MapPolygonExtended : MapPolygon
+    public partial class MapPolygonExtended : MapPolygon
     {
         public MapPolygonExtended()
         {

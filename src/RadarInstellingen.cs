@@ -124,6 +124,16 @@ namespace ValneMex
         private bool _gebeurtenissenOverzichtRichting = true;
         private int _landSortering = 0;
         private bool _landRichting = true;
+        /// <summary>
+        /// Cell outlines are SchaalX / 2400 wide and SchaalY / 2400 high. These defaults make that
+        /// the 2400 / 256 = 9 of a drawn radar cell; at 0 the outline width would be negative,
+        /// which WPF rejects.
+        /// </summary>
+        private double _schaalX = 2400 * (2400 / 256);
+        private double _schaalY = 2400 * (2400 / 256);
+        private bool _zonderLijnen;
+        private bool _radarCellen;
+        private int _achtergrondTint;
         private ObservableCollection<HistogramGemeenteGebeurtenis> _histogramGebeurtenisOverzicht = new ObservableCollection<HistogramGemeenteGebeurtenis>();
 
         public ObservableCollection<Histogram> Histogrammen
@@ -730,6 +740,59 @@ namespace ValneMex
             }
         }
 
+        public double SchaalX
+        {
+            get { return _schaalX; }
+            set
+            {
+                _schaalX = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("SchaalX"));
+            }
+        }
+
+        public double SchaalY
+        {
+            get { return _schaalY; }
+            set
+            {
+                _schaalY = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("SchaalY"));
+            }
+        }
+
+        public bool ZonderLijnen
+        {
+            get { return _zonderLijnen; }
+            set
+            {
+                _zonderLijnen = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ZonderLijnen"));
+            }
+        }
+
+        public bool RadarCellen
+        {
+            get { return _radarCellen; }
+            set
+            {
+                _radarCellen = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("RadarCellen"));
+            }
+        }
+
+        /// <summary>
+        /// 2 gives cells without rainfall data a black tile instead of a white one.
+        /// </summary>
+        public int AchtergrondTint
+        {
+            get { return _achtergrondTint; }
+            set
+            {
+                _achtergrondTint = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("AchtergrondTint"));
+            }
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
@@ -838,50 +901,6 @@ namespace ValneMex
             {
                 _histogramGemeenten = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("HistogramGemeenten"));
-            }
-        }
-    }
-    /// <summary>
-    /// One event row. Aantal always starts with 24 zeroed slots, indexed 0 to 23; assigning another
-    /// array replaces that length. Changes to Index, Datum, Neerslag, Herhalingstijd and Aantal are
-    /// not announced.
-    /// </summary>
-    public class HistogramGebeurtenis : INotifyPropertyChanged
-    {
-        public HistogramGebeurtenis()
-        {
-            Aantal = new int[24];
-        }
-
-        public int Index { get; set; }
-        public System.DateTime Datum { get; set; }
-        public double Neerslag { get; set; }
-        public int Herhalingstijd { get; set; }
-        public int[] Aantal { get; set; }
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private bool _zichtbaar = false;
-        public bool Zichtbaar
-        {
-            get { return _zichtbaar; }
-            set
-            {
-                _zichtbaar = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Zichtbaar"));
-            }
-        }
-
-        /// <summary>
-        /// Starts with a fresh RadarVak, so Vak is not null unless null is assigned.
-        /// </summary>
-        private RadarVak _vak = new RadarVak();
-        public RadarVak Vak
-        {
-            get { return _vak; }
-            set
-            {
-                _vak = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Zichtbaar"));
             }
         }
     }

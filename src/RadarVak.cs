@@ -68,5 +68,32 @@ namespace ValneMex
         public List<double> N1440 { get; set; }
 
         public List<double> N2880 { get; set; }
+
+        public double Neerslag { get; set; }
+
+        /// <summary>
+        /// The value shown for the current time step and filter, and the same value as a plain
+        /// amount over the span (not per hour), which the histogram bands are compared against.
+        /// </summary>
+        public double RealWaarde { get; set; }
+
+        public double RealBron { get; set; }
+
+        /// <summary>
+        /// The cell's own colour. Blus is the alpha channel; 0 means the cell has no colour of its
+        /// own and is drawn light grey.
+        /// </summary>
+        public int Rood { get; set; }
+
+        public int Groen { get; set; }
+
+        public int Blauw { get; set; }
+
+        public int Blus { get; set; }
+
+        /// <summary>
+        /// Code of the weather station for this cell; empty when there is none.
+        /// </summary>
+        public string Weerstation { get; set; }
     }
 }
