@@ -1,5 +1,6 @@
 using Microsoft.Maps.MapControl.WPF;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 
@@ -79,6 +80,12 @@ namespace ValneMex
         }
 
         public RadarVak Vak { get; set; }
+
+        /// <summary>
+        /// Rainfall per data point of the rain gauge, as read from the sheet. Starts empty rather
+        /// than null.
+        /// </summary>
+        public Dictionary<DateDatapunt, string> DatapuntNeerslag { get; set; } = new Dictionary<DateDatapunt, string>();
 
         private Microsoft.Maps.MapControl.WPF.Location _location = new Microsoft.Maps.MapControl.WPF.Location();
 

@@ -12,7 +12,6 @@ using RestSharp;
 using Newtonsoft.Json;
 using System.Net.Http;
 using System.Collections.Generic;
-using Gif.Components;
 using System.Windows.Threading;
 using System.Globalization;
 using System.Windows.Shapes;

@@ -79,7 +79,7 @@ namespace ValneMex
                         Mode = BindingMode.TwoWay,
                         UpdateSourceTrigger =
                             UpdateSourceTrigger.PropertyChanged,
-                        Converter = new BoolVisibilityConverter()
+                        Converter = new BooleanToVisibilityConverter()
                     };
                 vakgebied.SetBinding(UIElement.VisibilityProperty,
                     binding);

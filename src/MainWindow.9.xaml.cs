@@ -107,7 +107,7 @@ namespace ValneMex
 	            DateTime EindDatum = this.ViewModel.RadarInstellingen.DatumBegin.AddMinutes((j+1) * 5);
 	            TimeRange RadarRange = new TimeRange(StartDatum, EindDatum);
 	            double RadarNeerslag = 0;
-	            foreach (RegenmeterWaarde Waarde in this.ViewModel.RadarInstellingen.RegenmeterWaardenBron.Where(Parameter=>Parameter.DatumRange.OverlapsWith(RadarRange)))
+	            foreach (RegenmeterWaarde Waarde in this.ViewModel.RadarInstellingen.RegenmeterWaardenBron.Where(new RadarPeriodeFilter { RadarRange = RadarRange }.OverlaptMetRadar))
 	            {
 	                // Each gauge reading is shared out in proportion to how much of its span falls
 	                // in this radar interval. For example, a 10-minute span that overlaps this

@@ -9,10 +9,293 @@ using System.Windows.Controls.Primitives;
 using System.ComponentModel;
 using System.Net.NetworkInformation;
 using Point = System.Windows.Point;
+using System;
+using System.Collections.ObjectModel;
+using System.Globalization;
+using System.IO;
+using System.Threading.Tasks;
+using System.Windows.Media;
+using DotSpatial.Projections;
+using MahApps.Metro.Controls.Dialogs;
+using Microsoft.Maps.MapControl.WPF;
+using Excel = Microsoft.Office.Interop.Excel;
 
 namespace ValneMex {
 	public partial class MainWindow : MetroWindow {
 		public ViewModel ViewModel;
+		public ProgressDialogController VoortgangsDialoog;
+		private Excel.Application ExcelApplicatie;
+		private Excel.Workbook Werkboek;
+		private Excel.Worksheet Sheet;
+		private BedekkingFactor BedekkingFactorWindow;
+		private Logboek Logboek;
+		private System.Timers.Timer Stopwatch = new System.Timers.Timer ();
+		private int AsIndex;
+		private bool RadarOverride;
+		private bool RadarActief;
+		private bool LoadedOverride;
+		private bool NeerslagLegendaGewijzigd;
+		private bool FrequentieLegendaGewijzigd;
+		private bool BedekkingLegendaGewijzigd;
+		private bool ArgumentStart;
+		private bool Offline;
+		private bool Online;
+		private bool Open;
+		private string NetatmoError;
+		private string NeerslagReeksPad;
+		private string LogPad = Path.Combine (Path.GetTempPath (), "ValneMex.log");
+		/// <summary>
+		/// Centre the maps return to when no municipality is chosen (the RD origin, Amersfoort).
+		/// </summary>
+		private Location Nederland = new Location (52.15616055555555, 5.38763888888889);
+
+		/// <summary>
+		/// Tab indexes of RadarInstellingen.Filter and views of RadarInstellingen.DataFilter as
+		/// FactorenCheck compares them: tab 0 is the overview, view 0 the rainfall and view 2
+		/// the factors.
+		/// </summary>
+		private static class Filter {
+			internal const int UitvallersFOut = 0;
+		}
+		private static class DataFilter {
+			internal const int RuweData = 0;
+			internal const int NaOvernameMetIngeschatte = 2;
+		}
+		/// <summary>
+		/// Export choices of GemeentenSelecteren: ExportType indexes RenderType and ExportIndeling
+		/// indexes RenderAnalyse, in the order of their lists.
+		/// </summary>
+		private static class Render {
+			internal enum RenderType { Analyse, Tijdvakken }
+			internal enum RenderAnalyse { AlleRasters, GemeentenKernen, Kernen }
+		}
+
+		/// <summary>
+		/// One counted cell and its municipality, drawn by TekenVakgebied.
+		/// </summary>
+		private sealed partial class ed {
+			internal RadarVak Vak;
+			internal VakGemeente bve;
+		}
+		private sealed class VakGemeente {
+			internal Gemeente Gemeente;
+			internal MainWindow bux;
+		}
+
+		/// <summary>
+		/// Builds the window on a new ViewModel and fills the settings from the stored user
+		/// settings; the data itself is read once the window has loaded.
+		/// </summary>
+		public MainWindow () {
+			Window = this;
+			ViewModel = new ViewModel ();
+			DataContext = ViewModel;
+			InitializeComponent ();
+
+			Properties.Settings Instellingen = Properties.Settings.Default;
+			ViewModel.Instellingen.ProjectenDirectory = Instellingen.ProjectenDirectory;
+			ViewModel.Instellingen.LokaleDirectory = Instellingen.LokaleDirectory;
+			ViewModel.Instellingen.NetatmoID = Instellingen.NetatmoID;
+			ViewModel.Instellingen.NetatmoSecret = Instellingen.NetatmoSecret;
+			ViewModel.Instellingen.NetatmoToken = Instellingen.NetatmoToken;
+			ViewModel.Instellingen.NetatmoRefresh = Instellingen.NetatmoRefresh;
+			ViewModel.Instellingen.NetatmoStations = Instellingen.NetatmoStations;
+			// The stored token is taken over with the expiry and date it was saved with, as
+			// NetatmoAuthenticatie stored them.
+			if (!string.IsNullOrWhiteSpace (Instellingen.NetatmoToken) && !string.IsNullOrWhiteSpace (Instellingen.NetatmoRefresh)) {
+				ViewModel.NetatmoAuth = new NetatmoAuth () { access_token = Instellingen.NetatmoToken, refresh_token = Instellingen.NetatmoRefresh, expires_in = Instellingen.NetatmoExpires, Datum = Instellingen.NetatmoDatum };
+			}
+			ViewModel.Instellingen.NetatmoOpen = !string.IsNullOrWhiteSpace (Instellingen.NetatmoID) && !string.IsNullOrWhiteSpace (Instellingen.NetatmoSecret) && !string.IsNullOrWhiteSpace (Instellingen.NetatmoToken) && !string.IsNullOrWhiteSpace (Instellingen.NetatmoRefresh);
+			ViewModel.RadarInstellingen.Doorzichtigheid = Instellingen.KaartDoorzichtigheid;
+			ViewModel.RadarInstellingen.RadarAs = Instellingen.RadarAs;
+			ViewModel.RadarInstellingen.Eenheid = Instellingen.Eenheid;
+			AsIndex = ViewModel.Assen.IndexOf (ViewModel.RadarInstellingen.AsSelectie);
+
+			Loaded += VensterGeladen;
+		}
+
+		/// <summary>
+		/// Reads the fixed data, then shows the terms until this version's terms were accepted;
+		/// VoorwaardenAccepteren goes on with VersieControle from there.
+		/// </summary>
+		private void VensterGeladen (object sender, RoutedEventArgs e) {
+			GemeentenLaden ();
+			MeldingenLaden ();
+			if (ViewModel.Instellingen.VersieNummer.Equals (Properties.Settings.Default.Voorwaarden)) {
+				VersieControle ();
+			}
+			else {
+				Menu.SelectedItem = Voorwaarden;
+			}
+		}
+
+		/// <summary>
+		/// Runs once the terms of this version are accepted: opens the project directory, online
+		/// when a network is available, and then handles a file given on the command line.
+		/// </summary>
+		private void VersieControle () {
+			OpenValnemex (NetworkInterface.GetIsNetworkAvailable ());
+
+			// A .valnemex file is opened on the radar tab, where ArgumentTest starts the search;
+			// any other file is read as a rain-gauge series once the radar cells are in.
+			string Argumenten = (System.Windows.Application.Current as App).Arguments;
+			if (!string.IsNullOrWhiteSpace (Argumenten)) {
+				ArgumentStart = true;
+				if (Argumenten.Contains (".valnemex")) {
+					BestandOpenen (Argumenten);
+				}
+				else {
+					NeerslagReeksPad = Argumenten;
+				}
+				Menu.SelectedItem = Radarmetingen;
+			}
+		}
+
+		/// <summary>
+		/// (Re)reads everything that lives in the projects directory: datasets and their periods,
+		/// legends, count filters, saved showers, events and searches, and the Netatmo blacklist.
+		/// </summary>
+		private void OpenValnemex (bool Online) {
+			this.Online = Online;
+			LoadedOverride = false;
+			foreach (Dataset Dataset in ViewModel.Datasets) {
+				Dataset.GrondEchos.Clear ();
+			}
+			ViewModel.Buien.Clear ();
+			ViewModel.RadarGebeurtenissen.Clear ();
+			ViewModel.NetatmoZoekopdrachten.Clear ();
+
+			DatasetsLaden ();
+			LegendasLaden ();
+			HistogramFiltersLaden ();
+			DatasetSelecteren (Properties.Settings.Default.Dataset);
+			BuienInlezen ();
+			RadarGebeurtenissenInlezen ();
+			NetatmoZoekopdrachtenInlezen ();
+			BuienTekenen ();
+			RadarGebeurtenissenTekenen ();
+			NetatmoZoekopdrachtenTekenen ();
+			NetatmoBlacklistLaden ();
+
+			Open = true;
+			LoadedOverride = true;
+		}
+
+		/// <summary>
+		/// Reads the municipalities from datasets\gemeenten.txt, one radar cell a line:
+		/// gemeente-CBS;gemeente;kern-CBS;kern;X;Y;bebouwd (1 or 0). The corners are computed as in
+		/// RadarVakkenLaden; Breedtegraad and Lengtegraad of a municipality are sums over its cells.
+		/// </summary>
+		private void GemeentenLaden () {
+			string Bestand = Path.Combine (AppDomain.CurrentDomain.BaseDirectory, "datasets", "gemeenten.txt");
+			if (File.Exists (Bestand)) {
+				ProjectionInfo Wgs84 = KnownCoordinateSystems.Geographic.World.WGS1984;
+				ProjectionInfo Rd = ProjectionInfo.FromProj4String ("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+				foreach (string Regel in File.ReadAllLines (Bestand)) {
+					string[] Data = Regel.Split (';');
+					int.TryParse (Data[4], out int X);
+					int.TryParse (Data[5], out int Y);
+
+					Gemeente Gemeente = ViewModel.Gemeenten.Where (Parameter => Parameter.CBS.Equals (Data[0])).FirstOrDefault ();
+					if (Gemeente == null) {
+						Gemeente = new Gemeente () { CBS = Data[0], Code = Data[0], Omschrijving = Data[1] };
+						ViewModel.Gemeenten.Add (Gemeente);
+					}
+					if (!string.IsNullOrWhiteSpace (Data[3]) && !Gemeente.Kernen.Any (Parameter => Parameter.CBS.Equals (Data[2]))) {
+						Gemeente.Kernen.Add (new Kern () { CBS = Data[2], Omschrijving = Data[3] });
+					}
+
+					double[] Midden = new double[] { Y + 0.5, X * -1 - 3650.5 };
+					double[] NW = new double[] { Y, X * -1 - 3651d };
+					double[] SW = new double[] { Y + 1d, X * -1 - 3651d };
+					double[] SE = new double[] { Y + 1d, X * -1 - 3650d };
+					double[] NE = new double[] { Y, X * -1 - 3650d };
+					foreach (double[] Punt in new[] { Midden, NW, SW, SE, NE }) {
+						Reproject.ReprojectPoints (Punt, new double[1], Rd, Wgs84, 0, 1);
+					}
+
+					bool Bebouwd = Data[6].Equals ("1");
+					Gemeente.RadarVakken.Add (new RadarVak () {
+						X = X,
+						Y = Y,
+						XY = X + "_" + Y,
+						Lengtegraad = Midden[0],
+						Breedtegraad = Midden[1],
+						NW = NW,
+						SW = SW,
+						SE = SE,
+						NE = NE,
+						Bebouwd = Bebouwd,
+						BebouwdString = Bebouwd ? "bebouwd" : "onbebouwd",
+						GemeenteCBS = Gemeente.CBS,
+						Gemeente = Gemeente.Omschrijving,
+						KernCBS = Data[2],
+						Kern = Data[3]
+					});
+					Gemeente.Breedtegraad += Midden[1];
+					Gemeente.Lengtegraad += Midden[0];
+					if (Bebouwd) {
+						Gemeente.Bebouwd++;
+					}
+					else {
+						Gemeente.Onbebouwd++;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads every legend type in the format LegendaOpslaan writes: the defaults from the
+		/// application folder, the user's own from the projects directory. The stored indexes
+		/// pick the active legends.
+		/// </summary>
+		private void LegendasLaden () {
+			LegendasLaden (ViewModel.NeerslagLegendas, "neerslag");
+			LegendasLaden (ViewModel.FrequentieLegendas, "frequentie");
+			LegendasLaden (ViewModel.BedekkingLegendas, "bedekking");
+			LegendasLaden (ViewModel.HerhalingstijdLegendas, "herhalingstijd");
+			ViewModel.RadarInstellingen.NeerslagLegenda = ViewModel.NeerslagLegendas.ElementAtOrDefault (Properties.Settings.Default.NeerslagLegenda) ?? ViewModel.NeerslagLegendas.FirstOrDefault ();
+			ViewModel.RadarInstellingen.FrequentieLegenda = ViewModel.FrequentieLegendas.ElementAtOrDefault (Properties.Settings.Default.FrequentieLegenda) ?? ViewModel.FrequentieLegendas.FirstOrDefault ();
+			ViewModel.RadarInstellingen.BedekkingLegenda = ViewModel.BedekkingLegendas.ElementAtOrDefault (Properties.Settings.Default.BedekkingLegenda) ?? ViewModel.BedekkingLegendas.FirstOrDefault ();
+			ViewModel.RadarInstellingen.HerhalingstijdLegenda = ViewModel.HerhalingstijdLegendas.FirstOrDefault ();
+		}
+
+		private void LegendasLaden (ObservableCollection<Legenda> Legendas, string Type) {
+			Legendas.Clear ();
+			foreach (string Map in new[] { Path.Combine (AppDomain.CurrentDomain.BaseDirectory, "legendas", Type), Path.Combine (ViewModel.Instellingen.ProjectenDirectory, "legendas", Type) }) {
+				if (Directory.Exists (Map)) {
+					foreach (string Bestand in Directory.GetFiles (Map, "*.txt")) {
+						string[] Regels = File.ReadAllLines (Bestand);
+						double.TryParse (Regels[0], NumberStyles.Any, CultureInfo.InvariantCulture, out double Opacity);
+						Legenda Legenda = new Legenda () { Naam = Path.GetFileNameWithoutExtension (Bestand), Default = Map.StartsWith (AppDomain.CurrentDomain.BaseDirectory), Opacity = Opacity };
+						foreach (string Regel in Regels.Skip (1)) {
+							string[] Data = Regel.Split (';');
+							int.TryParse (Data[0], out int Grenswaarde);
+							Legenda.Kleuren.Add (new RadarKleur () { Grenswaarde = Grenswaarde, Kleur = (Color)ColorConverter.ConvertFromString (Data[1]) });
+						}
+						Legendas.Add (Legenda);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads a rain-gauge series given on the command line, the way RegenmeterImporteren reads
+		/// a chosen file.
+		/// </summary>
+		private async void NeerslagReeksInlezen (string Pad) {
+			ViewModel.RadarInstellingen.RegenmeterWaardenBron.Clear ();
+			ViewModel.RadarInstellingen.RegenmeterWaarden.Clear ();
+			VoortgangsDialoog = await ShowProgressMessage ("IMPORTEREN", "Bezig met het importeren vanuit Excel.");
+			BackgroundWorker Regenmeterworker = new BackgroundWorker () { WorkerReportsProgress = false };
+			Regenmeterworker.DoWork += ImporteerRegenmeter;
+			Regenmeterworker.RunWorkerCompleted += ImporteerRegenmeterCompleet;
+			Regenmeterworker.RunWorkerAsync (Pad);
+		}
+
+		public Task<MessageDialogResult> ShowMessage (string title, string message) {
+			return ShowMessage (title, message, MessageDialogStyle.Affirmative);
+		}
 		#region [Async]
 		/// <summary>
 		/// DoWork handler, so it runs off the UI thread; each eligible municipality is loaded one

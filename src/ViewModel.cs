@@ -64,6 +64,7 @@ namespace ValneMex
             // two days ago.
             NetatmoInstellingen = new NetatmoInstellingen();
             RadarInstellingen = new RadarInstellingen();
+            ExtraInstellingen = new ExtraInstellingen();
             NetatmoBlacklist = new ObservableCollection<NetatmoStationBlacklist>();
 
             NeerslagLegendas = new ObservableCollection<Legenda>();
@@ -85,6 +86,7 @@ namespace ValneMex
         public Instellingen Instellingen { get; set; }
         public NetatmoInstellingen NetatmoInstellingen { get; set; }
         public RadarInstellingen RadarInstellingen { get; set; }
+        public ExtraInstellingen ExtraInstellingen { get; set; }
         public ObservableCollection<NetatmoStationBlacklist> NetatmoBlacklist { get; set; }
 
         public ObservableCollection<Legenda> NeerslagLegendas { get; set; }

@@ -164,7 +164,7 @@ namespace Microsoft.Maps.MapControl.WPF
 
         protected override void OnRender(DrawingContext drawingContext)
         {
-            drawingContext.DrawRectangle(Background, null, new Rect(RenderSize));
+            drawingContext.DrawRectangle(Background ?? Brushes.Transparent, null, new Rect(RenderSize));
         }
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
