@@ -362,7 +362,7 @@ namespace ValneMex
                     foreach (string BestandPad in RegenmeterBestand.FileNames)
                     {
                         bool Doorgaan = true;
-                        Excel.Bestand Bestand = new Excel.Bestand(ViewModel.Gemeenten, ViewModel.Instellingen.ProjectenDirectory);
+                        ExcelBestand Bestand = new ExcelBestand(ViewModel.Gemeenten, ViewModel.Instellingen.ProjectenDirectory);
                         RegenmeterRij = 0;
                         // When Doorgaan comes back false, the row holding "stationMetadataId" was
                         // not found and the user is asked for it.
@@ -457,7 +457,7 @@ namespace ValneMex
                             XmlAttribute XmlLengtegraad = Xml.CreateAttribute("lengtegraad");
                             XmlLengtegraad.Value = Bui.Vak.Lengtegraad.ToString(CultureInfo.InvariantCulture);
                             XmlElementElement.Attributes.Append(XmlLengtegraad);
-                            Excel.Bestand ExcelBestand = new Excel.Bestand(ViewModel.Gemeenten, ViewModel.Instellingen.ProjectenDirectory);
+                            ExcelBestand ExcelBestand = new ExcelBestand(ViewModel.Gemeenten, ViewModel.Instellingen.ProjectenDirectory);
                             List<DateDatapunt> LijstDatapunten = ExcelBestand.VVDB_DatumsOphalen(Sheet);
                             foreach (DateDatapunt Datapunt in LijstDatapunten)
                             {
@@ -493,7 +493,7 @@ namespace ValneMex
                             int Loops = 0;
                             double ExtraTijd = 0;
                             bool First = true;
-                            foreach (Datapunt Datapunt in Excel.Bestand.VVDB_DatapuntenOphalen(Sheet, RegenmeterRij, Bui.DatumBegin.ToString("yyyyMMddHHmm"), Bui.DatumEind.ToString("yyyyMMddHHmm"), ViewModel.Instellingen.ProjectenDirectory, ViewModel.Gemeenten))
+                            foreach (Datapunt Datapunt in ExcelBestand.VVDB_DatapuntenOphalen(Sheet, RegenmeterRij, Bui.DatumBegin.ToString("yyyyMMddHHmm"), Bui.DatumEind.ToString("yyyyMMddHHmm"), ViewModel.Instellingen.ProjectenDirectory, ViewModel.Gemeenten))
                             {
                                 // 0,0 ---
                                 if ((MapBoundingRectangle.Center.Latitude < Convert.ToDouble(Datapunt.Lenbreedtegraad[1],NumberFormatInfo.InvariantInfo) && MapBoundingRectangle.Center.Latitude + MapBoundingRectangle.Height / 2.0 >= Convert.ToDouble(Datapunt.Lenbreedtegraad[1], NumberFormatInfo.InvariantInfo)) ||

@@ -163,12 +163,12 @@ namespace ValneMex
                         int geexporteerd = 0;
                         // An event passes when it belongs to this municipality and either both
                         // built-up and non-built-up are selected, or its built-up flag matches the
-                        // single selected kind. Events are ordered by start date, then RID, so
+                        // single selected kind. Events are ordered by start date, then Index, so
                         // rows come out chronologically with a stable order for equal start times.
-                        foreach (HistogramGemeenteGebeurtenis gebeurtenis in ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(item => ((item.GemeenteCBS.Equals(gemeente.CBS) && (ViewModel.RadarInstellingen.Bebouwd && ViewModel.RadarInstellingen.Onbebouwd || (ViewModel.RadarInstellingen.Bebouwd && item.Bebouwd) ||
-                        (ViewModel.RadarInstellingen.Onbebouwd && !item.Bebouwd)))))
+                        foreach (HistogramGemeenteGebeurtenis gebeurtenis in ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(item => ((item.GemeenteCBS.Equals(gemeente.CBS) && (ViewModel.RadarInstellingen.Bebouwd && ViewModel.RadarInstellingen.Onbebouwd || (ViewModel.RadarInstellingen.Bebouwd && item.Bebouwd > 0) ||
+                        (ViewModel.RadarInstellingen.Onbebouwd && item.Bebouwd == 0)))))
                             .OrderBy(item => item.DatumBegin)
-                            .ThenBy(item => item.RID))
+                            .ThenBy(item => item.Index))
                         {
                             // sheetNo is 0 unless the GemeentenKernen export has an event with a
                             // core; in the single-sheet modes every event goes to sheet index 1.
@@ -186,8 +186,8 @@ namespace ValneMex
                             // read; the filter is re-evaluated for every event, so the fraction
                             // restarts at zero for each municipality.
                             VoortgangsDialoog.SetProgress(gelezen / (double)ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(
-                            item => ((item.GemeenteCBS.Equals(gemeente.CBS) && (ViewModel.RadarInstellingen.Bebouwd && ViewModel.RadarInstellingen.Onbebouwd || (ViewModel.RadarInstellingen.Bebouwd && item.Bebouwd) ||
-                        (ViewModel.RadarInstellingen.Onbebouwd && !item.Bebouwd))))).Count());
+                            item => ((item.GemeenteCBS.Equals(gemeente.CBS) && (ViewModel.RadarInstellingen.Bebouwd && ViewModel.RadarInstellingen.Onbebouwd || (ViewModel.RadarInstellingen.Bebouwd && item.Bebouwd > 0) ||
+                        (ViewModel.RadarInstellingen.Onbebouwd && item.Bebouwd == 0))))).Count());
                             // The "#" column counts only events without a core, so rows for cores
                             // repeat the number of the most recent whole-municipality event before
                             // them (0 if there was none yet).

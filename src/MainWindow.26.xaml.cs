@@ -37,7 +37,7 @@ namespace ValneMex
                 // canvas with 4 histograms gives (400 - 15) / 4 = 96.25 per bar.
                 double RechthoekBreedte = (CanvasBreedte - (5 * (ViewModel.RadarInstellingen.Histogrammen.Count - 1))) / ViewModel.RadarInstellingen.Histogrammen.Count;
 
-                Gemeente MijnGemeente = ViewModel.Gemeenten.Where(Parameter => Parameter.Code == OverzichtGebeurtenis.Gemeente.Code).FirstOrDefault();
+                Gemeente MijnGemeente = ViewModel.Gemeenten.Where(Parameter => Parameter.Omschrijving == OverzichtGebeurtenis.Gemeente).FirstOrDefault();
 
                 if (OverzichtGebeurtenis != null)
                 {

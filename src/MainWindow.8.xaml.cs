@@ -233,13 +233,305 @@ namespace ValneMex
                 RadarLaag.Children.Add(Achtergrond);
             });
 
-            // Each cell of an active municipality is drawn by its own ed, on the UI thread.
+            // Histogram events for the active municipalities are collected once per municipality.
+            // A municipality can be matched on any of its four RDX options.
+            ObservableCollection<HistogramGebeurtenis> GebeurtenissenGemeenten = new ObservableCollection<HistogramGebeurtenis>();
+
             foreach (Gemeente Gemeente in ViewModel.Gemeenten.Where(Parameter => Parameter.Actief))
             {
                 VakGemeente VakGemeente = new VakGemeente { Gemeente = Gemeente, bux = this };
+                foreach (Histogram Histogram in ViewModel.RadarInstellingen.Histogrammen)
+                {
+                    foreach (HistogramGebeurtenis Eigenschap in Histogram.HistogramOverzicht.Where(Parameter => Parameter.AbsX.Equals(Gemeente.RDX)  || Parameter.AbsX.Equals(Gemeente.RDXOpt2) || Parameter.AbsX.Equals(Gemeente.RDXOpt3) || Parameter.AbsX.Equals(Gemeente.RDXOpt4)))
+                    {
+                        GebeurtenissenGemeenten.Add(Eigenschap);
+                    }
+                }
+
                 foreach (RadarVak Vak in Gemeente.RadarVakken)
                 {
+                    // The cell's own polygon, coloured live from its histogram events.
                     Dispatcher.Invoke(new Action(new ed { Vak = Vak, bve = VakGemeente }.TekenVakgebied));
+                    Dispatcher.Invoke(() =>
+                    {
+                        // Stored X is shifted back by 3650 to get the column used for map
+                        // placement.
+                        Int32 RDXVak = (Int32)Vak.X + 3650;
+                        Int32 RDYVak = (Int32)Vak.Y;
+
+                        Brush VakVeld;
+                        Brush TekstVeld;
+
+                        // An alpha of 0 means the cell has no colour of its own, and it is drawn
+                        // light grey instead of invisible.
+                        if (Vak.Blus == 0)
+                        {
+                            VakVeld = Brushes.LightGray;
+                        }
+                        else
+                        {
+                            VakVeld = new SolidColorBrush(Color.FromArgb((Byte)Vak.Blus, (Byte)Vak.Rood, (Byte)Vak.Groen, (Byte)Vak.Blauw));
+                        }
+
+                        TekstVeld = Brushes.Black;
+                        Double VakWaarde = 0;
+                        Double BronWaarde = 0;
+
+                        // Same span-in-minutes table as in RadarDrag. The index order must match
+                        // the switch.
+                        List<double> NeerslagFactor = new List<double>();
+                        NeerslagFactor.Add(5);
+                        NeerslagFactor.Add(10);
+                        NeerslagFactor.Add(15);
+                        NeerslagFactor.Add(30);
+                        NeerslagFactor.Add(60);
+                        NeerslagFactor.Add(180);
+                        NeerslagFactor.Add(360);
+                        NeerslagFactor.Add(720);
+                        NeerslagFactor.Add(1440);
+
+                        // Cells without a series keep VakWaarde 0. They are drawn as a placeholder
+                        // tile further down.
+                        if (Vak.Neerslagen != null)
+                        {
+                            switch (ViewModel.RadarInstellingen.ZoekFilter)
+                            {
+                                case 0:
+                                    VakWaarde = Vak.Neerslagen[ViewModel.RadarInstellingen.Tijdstip];
+                                    break;
+                                case 1:
+                                    VakWaarde = Vak.N10[ViewModel.RadarInstellingen.Tijdstip];
+                                    break;
+                                case 2:
+                                    VakWaarde = Vak.N15[ViewModel.RadarInstellingen.Tijdstip];
+                                    break;
+                                case 3:
+                                    VakWaarde = Vak.N30[ViewModel.RadarInstellingen.Tijdstip];
+                                    break;
+                                case 4:
+                                    VakWaarde = Vak.N60[ViewModel.RadarInstellingen.Tijdstip];
+                                    break;
+                                case 5:
+                                    VakWaarde = Vak.N180[ViewModel.RadarInstellingen.Tijdstip];
+                                    break;
+                                case 6:
+                                    VakWaarde = Vak.N360[ViewModel.RadarInstellingen.Tijdstip];
+                                    break;
+                                case 7:
+                                    VakWaarde = Vak.N720[ViewModel.RadarInstellingen.Tijdstip];
+                                    break;
+                                case 8:
+                                    VakWaarde = Vak.N1440[ViewModel.RadarInstellingen.Tijdstip];
+                                    break;
+                                default:
+                                    break;
+                            }
+
+                            VakWaarde = VakWaarde / 10000;
+
+                            if (ViewModel.RadarInstellingen.Eenheid.Equals(1))
+                            {
+                                VakWaarde = VakWaarde * (60 / NeerslagFactor[ViewModel.RadarInstellingen.ZoekFilter]);
+                            }
+                        }
+
+                        // BronWaarde undoes the hourly conversion so that histogram ranges are
+                        // always compared against the plain amount over the span. For example, 5
+                        // mm/h at the 30-minute filter becomes 5 * 30 / 60 = 2.5 mm.
+                        BronWaarde = VakWaarde;
+
+                        if (ViewModel.RadarInstellingen.Eenheid.Equals(1))
+                        {
+                            BronWaarde = BronWaarde * NeerslagFactor[ViewModel.RadarInstellingen.ZoekFilter] / 60;
+                        }
+
+                        Vak.RealWaarde = VakWaarde;
+                        Vak.RealBron = BronWaarde;
+
+                        // The first histogram band whose inclusive Min–Max range holds RealBron
+                        // overrides the cell colour. The break stops at that band within each
+                        // event, but a later matching event can still override it again.
+                        foreach (HistogramGebeurtenis Eigenschap in GebeurtenissenGemeenten.Where(Parameter => Parameter.AbsX.Equals(Gemeente.RDX) || Parameter.AbsX.Equals(Gemeente.RDXOpt2) || Parameter.AbsX.Equals(Gemeente.RDXOpt3) || Parameter.AbsX.Equals(Gemeente.RDXOpt4)))
+                        {
+                            foreach (HistogramInstellingen Waarde in Eigenschap.HistogramWaarden.Where(Parameter => Vak.RealBron <= Parameter.MaxWaarde && Vak.RealBron >= Parameter.MinWaarde))
+                            {
+                                if (Waarde.Blus == 0)
+                                {
+                                    VakVeld = Brushes.LightGray;
+                                }
+                                else
+                                {
+                                    VakVeld = new SolidColorBrush(Color.FromArgb((Byte)Waarde.Blus, (Byte)Waarde.Rood, (Byte)Waarde.Groen, (Byte)Waarde.Blauw));
+                                }
+
+                                TekstVeld = Brushes.Black;
+                                break;
+                            }
+                        }
+
+                        // Per-filter minimum and maximum are widened from Vak.Neerslag, not from
+                        // VakWaarde. The sum below, by contrast, uses the converted VakWaarde.
+                        if (Vak.Neerslag < Gemeente.ZoekFilterMinimaal[ViewModel.RadarInstellingen.ZoekFilter])
+                        {
+                            Gemeente.ZoekFilterMinimaal[ViewModel.RadarInstellingen.ZoekFilter] = Vak.Neerslag;
+                        }
+
+                        if (Vak.Neerslag > Gemeente.ZoekFilterMaximaal[ViewModel.RadarInstellingen.ZoekFilter])
+                        {
+                            Gemeente.ZoekFilterMaximaal[ViewModel.RadarInstellingen.ZoekFilter] = Vak.Neerslag;
+                        }
+
+                        // Only the sum is built here. Averaging over the cell count has to happen
+                        // elsewhere.
+                        if (Vak.Neerslagen != null)
+                        {
+                            Gemeente.ZoekFilterGemiddelde[ViewModel.RadarInstellingen.ZoekFilter] += VakWaarde;
+                        }
+
+                        try
+                        {
+                            // Each cell gets its own Canvas so that MapLayer.SetPosition can
+                            // anchor it at a map location.
+                            Canvas VakkenSelectie = new Canvas();
+
+                            Rectangle Vlak = new Rectangle
+                            {
+                                HorizontalAlignment = HorizontalAlignment.Left,
+                                VerticalAlignment = VerticalAlignment.Top,
+                                Width = 2400 / 256,
+                                Height = 2400 / 256,
+                                Fill = VakVeld
+                            };
+                            // Grid indices are mapped linearly onto degrees. The row is flipped
+                            // with 2400 - 1 - RDYVak so row 0 lands at the top. The divisors are
+                            // integer divisions: 2400 / 56 = 42 and 2400 / 134 = 17, and 2400 /
+                            // 256 = 9 for the tile size. The added 0.0001 nudges a tile off its
+                            // exact corner.
+                            Location Punt = new Location
+                            {
+                                Latitude = ((2400 - 1 - RDYVak + 0.0001) / (2400 / 56)) + 49,
+                                Longitude = ((RDXVak + 0.0001) / (2400 / 134)) + 50,
+                            };
+                            MapLayer.SetPosition(VakkenSelectie, Punt);
+                            VakkenSelectie.Children.Add(Vlak);
+                            RadarLaag.Children.Add(VakkenSelectie);
+
+                            // The optional dashed outline sits at the same spot plus 0.000001
+                            // degrees. The subtracted 0.3 * 2 / 2400 makes room for the 0.3 stroke
+                            // on both sides.
+                            if (ViewModel.RadarInstellingen.RadarCellen == true)
+                            {
+                                Canvas CelSelectie = new Canvas();
+                                Rectangle Cel = new Rectangle
+                                {
+                                    HorizontalAlignment = HorizontalAlignment.Left,
+                                    VerticalAlignment = VerticalAlignment.Top,
+                                    Width = ViewModel.RadarInstellingen.SchaalX / 2400 - (0.3 * 2) / 2400,
+                                    Height = ViewModel.RadarInstellingen.SchaalY / 2400 - (0.3 * 2) / 2400,
+                                    Stroke = Brushes.Black,
+                                    StrokeThickness = 0.3,
+                                    StrokeDashArray = { 4, 20 },
+                                    StrokeDashCap = PenLineCap.Round
+                                };
+                                // Aliased edges keep thin dashed outlines sharp instead of blurred
+                                // at fractional positions.
+                                RenderOptions.SetEdgeMode(Cel, EdgeMode.Aliased);
+                                Location PuntCel = new Location
+                                {
+                                    Latitude = ((2400 - 1 - RDYVak + 0.0001)/(2400/56)) + 49.000001,
+                                    Longitude = ((RDXVak + 0.0001)/(2400/134)) + 50.000001,
+                                };
+                                MapLayer.SetPosition(CelSelectie, PuntCel);
+                                CelSelectie.Children.Add(Cel);
+
+                                MapLayer.SetZIndex(CelSelectie, 0);
+                                RadarLaag.Children.Add(CelSelectie);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            // Drawing errors for a single cell are swallowed so the rest still
+                            // draw. A break happens only when a debugger is attached.
+                            if (Debugger.IsAttached)
+                            {
+                                Debugger.Break();
+                            }
+                        }
+
+                        // Cells without rainfall data get a filled tile. Its colour follows
+                        // AchtergrondTint and ZonderLijnen, and ZonderLijnen forces black.
+                        if (Vak.Neerslagen == null)
+                        {
+                            TekstVeld = Brushes.White;
+
+                            if (ViewModel.RadarInstellingen.ZonderLijnen == true)
+                            {
+                                TekstVeld = Brushes.Black;
+                            }
+
+                            Double Duimafstand = RadarVakkenSchaal.ActualHeight;
+                            Brush Duim = Brushes.White;
+
+                            if (ViewModel.RadarInstellingen.AchtergrondTint == 2)
+                            {
+                                Duim = Brushes.Black;
+                            }
+
+                            if (ViewModel.RadarInstellingen.ZonderLijnen == true)
+                            {
+                                Duim = Brushes.Black;
+                            }
+
+                            Canvas DuimSelectie = new Canvas();
+                            Rectangle Velden = new Rectangle
+                            {
+                                HorizontalAlignment = HorizontalAlignment.Left,
+                                VerticalAlignment = VerticalAlignment.Top,
+                                Width = ViewModel.RadarInstellingen.SchaalX / 2400 - (0.3 * 2) / 2400,
+                                Height = ViewModel.RadarInstellingen.SchaalY / 2400 - (0.3 * 2) / 2400,
+                                Fill = Duim,
+                                Stroke = TekstVeld,
+                                StrokeThickness = 0.3,
+                                StrokeDashArray = { 4, 20 },
+                                StrokeDashCap = PenLineCap.Round
+                            };
+
+                            Location DuimPunt = new Location
+                            {
+                                Latitude = ((2400 - 1 - RDYVak + 0.0001) / (2400 / 56)) + 49.000001,
+                                Longitude = ((RDXVak + 0.0001) / (2400 / 134)) + 50.000001
+                            };
+
+                            RenderOptions.SetEdgeMode(Velden, EdgeMode.Aliased);
+                            DuimSelectie.Children.Add(Velden);
+
+                            // The icon is added only when the scale bar is taller than 4 px, which
+                            // keeps it off very small layouts.
+                            if (Duimafstand > 4)
+                            {
+                                System.Windows.Controls.Image DuimPictogram = new System.Windows.Controls.Image()
+                                {
+                                    HorizontalAlignment = HorizontalAlignment.Left,
+                                    VerticalAlignment = VerticalAlignment.Top,
+                                    Width = ViewModel.RadarInstellingen.SchaalX / 2400 - (0.3 * 2) / 2400,
+                                    Height = ViewModel.RadarInstellingen.SchaalY / 2400 - (0.3 * 2) / 2400,
+                                    Source = new BitmapImage(new Uri(@"/ValneMex;component/Resources/Dashboard.png", UriKind.Relative))
+                                };
+                                RenderOptions.SetEdgeMode(DuimPictogram, EdgeMode.Aliased);
+                                DuimSelectie.Children.Add(DuimPictogram);
+                            }
+
+                            MapLayer.SetPosition(DuimSelectie, DuimPunt);
+                            // ZIndex 2 places placeholder tiles above the outlines, which sit at
+                            // ZIndex 0.
+                            MapLayer.SetZIndex(DuimSelectie, 2);
+                            RadarLaag.Children.Add(DuimSelectie);
+                        }
+
+                        // Forces the map layer to recompute positions after children were added
+                        // from code.
+                        RadarLaag.InvalidateProperty(MapLayer.MapProjectionProperty);
+                    });
                 }
             }
         }

@@ -25,6 +25,7 @@ using RestSharp;
 using Debug = System.Diagnostics.Debug;
 using File = System.IO.File;
 using Pushpin = Microsoft.Maps.MapControl.WPF.Pushpin;
+using Range = Microsoft.Office.Interop.Excel.Range;
 using Rectangle = System.Windows.Shapes.Rectangle;
 
 namespace ValneMex

@@ -18,15 +18,14 @@ using System.Windows.Media;
 using DotSpatial.Projections;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Maps.MapControl.WPF;
-using Excel = Microsoft.Office.Interop.Excel;
 
 namespace ValneMex {
 	public partial class MainWindow : MetroWindow {
 		public ViewModel ViewModel;
 		public ProgressDialogController VoortgangsDialoog;
-		private Excel.Application ExcelApplicatie;
-		private Excel.Workbook Werkboek;
-		private Excel.Worksheet Sheet;
+		private Microsoft.Office.Interop.Excel.Application ExcelApplicatie;
+		private Microsoft.Office.Interop.Excel.Workbook Werkboek;
+		private Microsoft.Office.Interop.Excel.Worksheet Sheet;
 		private BedekkingFactor BedekkingFactorWindow;
 		private Logboek Logboek;
 		private System.Timers.Timer Stopwatch = new System.Timers.Timer ();
@@ -60,14 +59,6 @@ namespace ValneMex {
 		private static class DataFilter {
 			internal const int RuweData = 0;
 			internal const int NaOvernameMetIngeschatte = 2;
-		}
-		/// <summary>
-		/// Export choices of GemeentenSelecteren: ExportType indexes RenderType and ExportIndeling
-		/// indexes RenderAnalyse, in the order of their lists.
-		/// </summary>
-		private static class Render {
-			internal enum RenderType { Analyse, Tijdvakken }
-			internal enum RenderAnalyse { AlleRasters, GemeentenKernen, Kernen }
 		}
 
 		/// <summary>
@@ -110,15 +101,13 @@ namespace ValneMex {
 			ViewModel.RadarInstellingen.RadarAs = Instellingen.RadarAs;
 			ViewModel.RadarInstellingen.Eenheid = Instellingen.Eenheid;
 			AsIndex = ViewModel.Assen.IndexOf (ViewModel.RadarInstellingen.AsSelectie);
-
-			Loaded += VensterGeladen;
 		}
 
 		/// <summary>
 		/// Reads the fixed data, then shows the terms until this version's terms were accepted;
 		/// VoorwaardenAccepteren goes on with VersieControle from there.
 		/// </summary>
-		private void VensterGeladen (object sender, RoutedEventArgs e) {
+		private void WindowLoaded (object sender, RoutedEventArgs e) {
 			GemeentenLaden ();
 			MeldingenLaden ();
 			if (ViewModel.Instellingen.VersieNummer.Equals (Properties.Settings.Default.Voorwaarden)) {

@@ -25,6 +25,14 @@ namespace Microsoft.Office.Interop.Excel
 			get;
 		}
 
+		[DispId(240)]
+		int Column
+		{
+			[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[DispId(240)]
+			get;
+		}
+
 		[DispId(118)]
 		int Count
 		{
@@ -36,10 +44,12 @@ namespace Microsoft.Office.Interop.Excel
 		/// <summary>
 		/// Default member: row and column are optional VARIANTs, so numbers and other values both
 		/// pass.
+		/// The cell comes back dynamic, as from an embedded interop type, so callers reach members
+		/// not declared here, such as Value2 or NumberFormat.
 		/// </summary>
 		[IndexerName("_Default")]
 		[DispId(0)]
-		object this[[In][Optional][MarshalAs(UnmanagedType.Struct)] object RowIndex, [In][Optional][MarshalAs(UnmanagedType.Struct)] object ColumnIndex]
+		dynamic this[[In][Optional][MarshalAs(UnmanagedType.Struct)] object RowIndex, [In][Optional][MarshalAs(UnmanagedType.Struct)] object ColumnIndex]
 		{
 			[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
 			[return: MarshalAs(UnmanagedType.Struct)]
@@ -60,12 +70,33 @@ namespace Microsoft.Office.Interop.Excel
 		[DispId(-4)]
 		new IEnumerator GetEnumerator();
 
+		[DispId(257)]
+		int Row
+		{
+			[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[DispId(257)]
+			get;
+		}
+
 		[DispId(258)]
 		Range Rows
 		{
 			[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
 			[return: MarshalAs(UnmanagedType.Interface)]
 			[DispId(258)]
+			get;
+		}
+
+		/// <summary>
+		/// A range of more than one cell gives its values as a two-dimensional array whose
+		/// indexes start at 1.
+		/// </summary>
+		[DispId(1388)]
+		object Value2
+		{
+			[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: MarshalAs(UnmanagedType.Struct)]
+			[DispId(1388)]
 			get;
 		}
 	}

@@ -9,6 +9,7 @@ namespace Microsoft.Office.Interop.Excel
 	[ComImport]
 	[TypeIdentifier]
 	[Guid("000208D7-0000-0000-C000-000000000046")]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface Sheets : IEnumerable
 	{
 		/// <summary>
@@ -19,7 +20,7 @@ namespace Microsoft.Office.Interop.Excel
 		[LCIDConversion(4)]
 		[DispId(181)]
 		[return: MarshalAs(UnmanagedType.IDispatch)]
-		object Add([In][Optional][MarshalAs(UnmanagedType.Struct)] object Before, [In][Optional][MarshalAs(UnmanagedType.Struct)] object After, [In][Optional][MarshalAs(UnmanagedType.Struct)] object Count, [In][Optional][MarshalAs(UnmanagedType.Struct)] object Type);
+		dynamic Add([In][Optional][MarshalAs(UnmanagedType.Struct)] object Before, [In][Optional][MarshalAs(UnmanagedType.Struct)] object After, [In][Optional][MarshalAs(UnmanagedType.Struct)] object Count, [In][Optional][MarshalAs(UnmanagedType.Struct)] object Type);
 
 		[DispId(118)]
 		int Count
@@ -31,9 +32,10 @@ namespace Microsoft.Office.Interop.Excel
 
 		/// <summary>
 		/// Index is marshalled as a VARIANT, so a position or a name both pass.
+		/// The sheet comes back dynamic, as from an embedded interop type.
 		/// </summary>
 		[DispId(170)]
-		object this[[In][MarshalAs(UnmanagedType.Struct)] object Index]
+		dynamic this[[In][MarshalAs(UnmanagedType.Struct)] object Index]
 		{
 			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
 			[return: MarshalAs(UnmanagedType.IDispatch)]

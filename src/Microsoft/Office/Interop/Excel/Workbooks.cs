@@ -11,6 +11,7 @@ namespace Microsoft.Office.Interop.Excel
 	[DefaultMember("_Default")]
 	[TypeIdentifier]
 	[Guid("000208DB-0000-0000-C000-000000000046")]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface Workbooks : IEnumerable
 	{
 		/// <summary>
