@@ -23,22 +23,8 @@ namespace MahApps.Metro.Controls
             DefaultStyleKeyProperty.OverrideMetadata(typeof(MetroWindow), new FrameworkPropertyMetadata(typeof(MetroWindow)));
         }
 
-        public static readonly DependencyProperty GlowBrushProperty = DependencyProperty.Register(nameof(GlowBrush), typeof(Brush), typeof(MetroWindow));
-        public static readonly DependencyProperty TitleCharacterCasingProperty = DependencyProperty.Register(nameof(TitleCharacterCasing), typeof(CharacterCasing), typeof(MetroWindow));
         public static readonly DependencyProperty RightWindowCommandsProperty = DependencyProperty.Register(nameof(RightWindowCommands), typeof(WindowCommands), typeof(MetroWindow), new PropertyMetadata(null, LogischKindWijzigen));
         public static readonly DependencyProperty FlyoutsProperty = DependencyProperty.Register(nameof(Flyouts), typeof(FlyoutsControl), typeof(MetroWindow), new PropertyMetadata(null, LogischKindWijzigen));
-
-        public Brush GlowBrush
-        {
-            get => (Brush)GetValue(GlowBrushProperty);
-            set => SetValue(GlowBrushProperty, value);
-        }
-
-        public CharacterCasing TitleCharacterCasing
-        {
-            get => (CharacterCasing)GetValue(TitleCharacterCasingProperty);
-            set => SetValue(TitleCharacterCasingProperty, value);
-        }
 
         public WindowCommands RightWindowCommands
         {
@@ -138,18 +124,6 @@ namespace MahApps.Metro.Controls
     /// </summary>
     public class MetroAnimatedSingleRowTabControl : TabControl
     {
-    }
-
-    /// <summary>
-    /// Attached text box settings; the stand-in stores them and shows nothing.
-    /// </summary>
-    public static class TextBoxHelper
-    {
-        public static readonly DependencyProperty WatermarkProperty = DependencyProperty.RegisterAttached("Watermark", typeof(string), typeof(TextBoxHelper));
-
-        public static string GetWatermark(DependencyObject element) => (string)element.GetValue(WatermarkProperty);
-
-        public static void SetWatermark(DependencyObject element, string value) => element.SetValue(WatermarkProperty, value);
     }
 }
 
