@@ -12,8 +12,7 @@ namespace ValneMex
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            double _waarde;
-            double.TryParse(values[1].ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out _waarde);
+            double _waarde = values[1] is IConvertible ? System.Convert.ToDouble(values[1], CultureInfo.InvariantCulture) : 0;
 
             return Kleur(values[0] as Legenda, _waarde);
         }

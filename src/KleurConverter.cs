@@ -16,8 +16,7 @@ namespace ValneMex
             int _filter;
             int.TryParse(values[0].ToString(), out _filter);
             Legenda _legenda = values[1] as Legenda;
-            double _waarde;
-            double.TryParse(values[2 + _filter].ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out _waarde);
+            double _waarde = values[2 + _filter] is IConvertible ? System.Convert.ToDouble(values[2 + _filter], CultureInfo.InvariantCulture) : 0;
 
             return BuiKleurConverter.Kleur(_legenda, _waarde);
         }

@@ -278,6 +278,7 @@ namespace ValneMex
         {
             if (Legenda != null)
             {
+                Directory.CreateDirectory(Pad);
                 using (var LegendaWriter = new StreamWriter(Path.Combine(Pad, $"{Legenda.Naam}.txt")))
                 {
                     LegendaWriter.WriteLine(Legenda.Opacity.ToString(CultureInfo.InvariantCulture));

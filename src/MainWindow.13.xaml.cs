@@ -80,7 +80,7 @@ namespace ValneMex
             {
                 await ShowMessage("RADAR EXPORTEREN", "Radar data geëxporteerd naar Excel.");
                 // Opens the export folder under the projects directory in Explorer.
-                Process.Start(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "export"));
+                Process.Start(new ProcessStartInfo(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "export")) { UseShellExecute = true });
             }
         }
 
@@ -94,7 +94,7 @@ namespace ValneMex
         private void HyperlinkOpenen(object sender, RequestNavigateEventArgs e)
         {
             // Opens the link with the shell's default handler.
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             // Marks the navigation handled so the hosting control does not navigate itself.
             e.Handled = true;
         }

@@ -73,7 +73,7 @@ namespace ValneMex
                 await ShowMessage("IMPORTEREN", "Bui geimporteerd vanuit Excel.", MessageDialogStyle.Affirmative);
                 // The folder with the saved shower files is opened in the shell after a successful
                 // import.
-                Process.Start(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "regenmeters"));
+                Process.Start(new ProcessStartInfo(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "regenmeters")) { UseShellExecute = true });
             }            
         }
 
@@ -560,7 +560,7 @@ namespace ValneMex
                     {
                         await ShowMessage("IMPORTEREN", "Geimporteerd vanuit Excel.", MessageDialogStyle.Affirmative);
                     }
-                    Process.Start(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "regenmeters"));
+                    Process.Start(new ProcessStartInfo(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "regenmeters")) { UseShellExecute = true });
                 }));
             }            
         }

@@ -383,7 +383,7 @@ namespace ValneMex
             {
                 await ShowMessage("REGENMETER EXPORTEREN", "Regenmeter data geëxporteerd naar Excel.", MessageDialogStyle.Affirmative);
                 // The folder is opened only after a successful export.
-                Process.Start(System.IO.Path.Combine(this.ViewModel.Instellingen.ProjectenDirectory, "regenmeter"));
+                Process.Start(new ProcessStartInfo(System.IO.Path.Combine(this.ViewModel.Instellingen.ProjectenDirectory, "regenmeter")) { UseShellExecute = true });
             }
         }
 
@@ -536,7 +536,7 @@ namespace ValneMex
                 // Buien in kaart filteren
                 this.BuienTekenen();
 
-                Process.Start(System.IO.Path.Combine(this.ViewModel.Instellingen.ProjectenDirectory, "regenmeters"));
+                Process.Start(new ProcessStartInfo(System.IO.Path.Combine(this.ViewModel.Instellingen.ProjectenDirectory, "regenmeters")) { UseShellExecute = true });
             }
         }
     }

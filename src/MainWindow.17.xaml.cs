@@ -109,7 +109,7 @@ namespace ValneMex
                     NetatmoZoekopdrachtenTekenen();
                 }));
 
-                Process.Start(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo"));
+                Process.Start(new ProcessStartInfo(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo")) { UseShellExecute = true });
             }
         }
         private void NetatmoZoekopdrachtenInlezen()
@@ -532,7 +532,7 @@ namespace ValneMex
                 GebeurtenissenTabel.ItemsSource = new ObservableCollection<RadarGebeurtenis>(ViewModel.RadarGebeurtenissen.Where(Parameter => RadarGebeurtenissenKaart.BoundingRectangle.Intersects(new LocationRect(new List<Location> { Parameter.Location }))));
                 RadarGebeurtenissenTekenen();
 
-                System.Diagnostics.Process.Start(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "radar"));
+                System.Diagnostics.Process.Start(new ProcessStartInfo(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "radar")) { UseShellExecute = true });
             }
         }
     }

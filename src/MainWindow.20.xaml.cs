@@ -402,6 +402,10 @@ namespace ValneMex
         /// </summary>
         public void ToggleFlyout(int index)
         {
+            if (!VoorwaardenGeaccepteerd)
+            {
+                return;
+            }
             // The cast and indexer throw for an index out of range. The null check only covers an
             // empty slot.
             var flyout = (Flyout)this.Flyouts.Items[index];
@@ -444,11 +448,11 @@ namespace ValneMex
         /// </summary>
         private void VoorwaardenAccepteren(object sender, RoutedEventArgs e)
         {
-            this.Menu.SelectedItem = Home;
             // Storing the current version number records that the terms were accepted for this
             // version.
             Properties.Settings.Default.Voorwaarden = this.ViewModel.Instellingen.VersieNummer;
             Properties.Settings.Default.Save();
+            this.Menu.SelectedItem = Home;
             VersieControle();
         }
 

@@ -91,6 +91,12 @@ namespace ValneMex
         /// </summary>
         private void MenuChanged(object sender, SelectionChangedEventArgs e)
         {
+            // Before the terms are accepted every other page leads back to the terms page.
+            if (e.Source == Menu && !VoorwaardenGeaccepteerd && Menu.SelectedItem != Voorwaarden)
+            {
+                Menu.SelectedItem = Voorwaarden;
+                return;
+            }
             // Acts only when the event comes from the main Menu tab control itself;
             // SelectionChanged bubbles up from nested selectors such as DataGrids, which would
             // otherwise reopen the flyout.

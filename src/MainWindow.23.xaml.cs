@@ -77,7 +77,7 @@ namespace ValneMex
             {
                 await ShowMessage("RADAR EXPORTEREN", "Radar data geëxporteerd naar Excel.", MessageDialogStyle.Affirmative);
 
-                Process.Start(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "export"));
+                Process.Start(new ProcessStartInfo(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "export")) { UseShellExecute = true });
             }
         }
 

@@ -181,7 +181,7 @@ namespace ValneMex
             if (Directory.Exists(AnimatieTempDirectory))
                 Directory.Delete(AnimatieTempDirectory, true);
 
-            _ = Process.Start(AnimatieDirectory);
+            _ = Process.Start(new ProcessStartInfo(AnimatieDirectory) { UseShellExecute = true });
         }
 
 

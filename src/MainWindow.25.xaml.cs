@@ -209,11 +209,13 @@ namespace ValneMex
         }
         private void OpenWebsite(object sender, RoutedEventArgs e)
         {
-            Process.Start(new ProcessStartInfo("https://www.neerslagkaart.example"));
+            Process.Start(new ProcessStartInfo("https://www.neerslagkaart.example") { UseShellExecute = true });
         }
         private void GemeenteRijSelecteren(object sender, SelectionChangedEventArgs e)
         {
-            if ((GemeentenTabel.SelectedItem as Gemeente) is Gemeente Gemeente)
+            // A click on the row's tick box selects the row too; the box's own Click handler
+            // chooses the municipality then, so the row does not choose it a second time.
+            if ((GemeentenTabel.SelectedItem as Gemeente) is Gemeente Gemeente && !(System.Windows.Input.Mouse.Captured is CheckBox))
             {
                 Gemeente.Actief = true;
                 GemeenteSelecteren(Gemeente);

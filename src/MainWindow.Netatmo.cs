@@ -308,7 +308,7 @@ namespace ValneMex
 
             string Omschrijving = e.Result as string;
             string Pad = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo");
-            Process.Start(Pad);
+            Process.Start(new ProcessStartInfo(Pad) { UseShellExecute = true });
         }
 
         /// <summary>
@@ -543,7 +543,7 @@ namespace ValneMex
             ViewModel.RadarInstellingen.NetatmoSlot = false;
             // Opens the output for this run, named by date and description, then saves the search
             // under the same description.
-            Process.Start(Path.Combine(Pad, ViewModel.NetatmoInstellingen.Datum.ToString("yyyyMMdd") + "_" + Omschrijving));
+            Process.Start(new ProcessStartInfo(Path.Combine(Pad, ViewModel.NetatmoInstellingen.Datum.ToString("yyyyMMdd") + "_" + Omschrijving)) { UseShellExecute = true });
             NetatmoZoekopdrachtOpslaan(Omschrijving);
         }
     }

@@ -81,7 +81,6 @@ namespace ValneMex {
 			Window = this;
 			ViewModel = new ViewModel ();
 			DataContext = ViewModel;
-			InitializeComponent ();
 
 			Properties.Settings Instellingen = Properties.Settings.Default;
 			ViewModel.Instellingen.ProjectenDirectory = Instellingen.ProjectenDirectory;
@@ -101,6 +100,12 @@ namespace ValneMex {
 			ViewModel.RadarInstellingen.RadarAs = Instellingen.RadarAs;
 			ViewModel.RadarInstellingen.Eenheid = Instellingen.Eenheid;
 			AsIndex = ViewModel.Assen.IndexOf (ViewModel.RadarInstellingen.AsSelectie);
+			// Filled before the view exists, so no TextChanged handler saves a half-filled set.
+			InitializeComponent ();
+			foreach (Map Kaart in new[] { NetatmoKaart, BuienKaart, RadarGebeurtenissenKaart, ZoekopdrachtenKaart }) {
+				Kaart.Center = Nederland;
+				Kaart.ZoomLevel = 7.25;
+			}
 		}
 
 		/// <summary>
@@ -110,13 +115,19 @@ namespace ValneMex {
 		private void WindowLoaded (object sender, RoutedEventArgs e) {
 			GemeentenLaden ();
 			MeldingenLaden ();
-			if (ViewModel.Instellingen.VersieNummer.Equals (Properties.Settings.Default.Voorwaarden)) {
+			if (VoorwaardenGeaccepteerd) {
 				VersieControle ();
 			}
 			else {
 				Menu.SelectedItem = Voorwaarden;
 			}
 		}
+
+		/// <summary>
+		/// Whether the terms of this version were accepted; until then only the terms page can be
+		/// reached.
+		/// </summary>
+		private bool VoorwaardenGeaccepteerd => ViewModel.Instellingen.VersieNummer.Equals (Properties.Settings.Default.Voorwaarden);
 
 		/// <summary>
 		/// Runs once the terms of this version are accepted: opens the project directory, online
@@ -251,7 +262,7 @@ namespace ValneMex {
 
 		private void LegendasLaden (ObservableCollection<Legenda> Legendas, string Type) {
 			Legendas.Clear ();
-			foreach (string Map in new[] { Path.Combine (AppDomain.CurrentDomain.BaseDirectory, "legendas", Type), Path.Combine (ViewModel.Instellingen.ProjectenDirectory, "legendas", Type) }) {
+			foreach (string Map in new[] { Path.Combine (AppDomain.CurrentDomain.BaseDirectory, "legendas", Type), string.IsNullOrWhiteSpace (ViewModel.Instellingen.ProjectenDirectory) ? null : Path.Combine (ViewModel.Instellingen.ProjectenDirectory, "legendas", Type) }) {
 				if (Directory.Exists (Map)) {
 					foreach (string Bestand in Directory.GetFiles (Map, "*.txt")) {
 						string[] Regels = File.ReadAllLines (Bestand);

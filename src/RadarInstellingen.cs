@@ -817,10 +817,9 @@ namespace ValneMex
         public bool Overzicht { get; set; }
 
         /// <summary>
-        /// Unlike the other two collections, this one starts as null. Readers must handle null
-        /// until it is assigned.
+        /// Like the other two collections, this one starts empty.
         /// </summary>
-        private ObservableCollection<HistogramGebeurtenis> _histogramOverzicht;
+        private ObservableCollection<HistogramGebeurtenis> _histogramOverzicht = new ObservableCollection<HistogramGebeurtenis>();
         private ObservableCollection<HistogramGebeurtenis> _histogramVakken = new ObservableCollection<HistogramGebeurtenis>();
         private ObservableCollection<HistogramGemeenteGebeurtenis> _histogramGemeenten = new ObservableCollection<HistogramGemeenteGebeurtenis>();
         private int _filter;
