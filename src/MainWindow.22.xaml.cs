@@ -162,11 +162,11 @@ namespace ValneMex
                         int gelezen = 0;
                         int geexporteerd = 0;
                         // An event passes when it belongs to this municipality and either both
-                        // built-up and non-built-up are selected, or its built-up flag matches the
-                        // single selected kind. Events are ordered by start date, then Index, so
+                        // built-up and non-built-up are selected, or it has classes of the selected
+                        // kind (BG or OG), as the overview table decides it. Events are ordered by start date, then Index, so
                         // rows come out chronologically with a stable order for equal start times.
-                        foreach (HistogramGemeenteGebeurtenis gebeurtenis in ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(item => ((item.GemeenteCBS.Equals(gemeente.CBS) && (ViewModel.RadarInstellingen.Bebouwd && ViewModel.RadarInstellingen.Onbebouwd || (ViewModel.RadarInstellingen.Bebouwd && item.Bebouwd > 0) ||
-                        (ViewModel.RadarInstellingen.Onbebouwd && item.Bebouwd == 0)))))
+                        foreach (HistogramGemeenteGebeurtenis gebeurtenis in ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(item => ((item.GemeenteCBS.Equals(gemeente.CBS) && (ViewModel.RadarInstellingen.Bebouwd && ViewModel.RadarInstellingen.Onbebouwd || (ViewModel.RadarInstellingen.Bebouwd && (item.BG7 > 0 || item.BG6 > 0 || item.BG5 > 0 || item.BG4 > 0 || item.BG3 > 0 || item.BG2 > 0 || item.BG1 > 0)) ||
+                        (ViewModel.RadarInstellingen.Onbebouwd && (item.OG7 > 0 || item.OG6 > 0 || item.OG5 > 0 || item.OG4 > 0 || item.OG3 > 0 || item.OG2 > 0 || item.OG1 > 0))))))
                             .OrderBy(item => item.DatumBegin)
                             .ThenBy(item => item.Index))
                         {
@@ -186,8 +186,8 @@ namespace ValneMex
                             // read; the filter is re-evaluated for every event, so the fraction
                             // restarts at zero for each municipality.
                             VoortgangsDialoog.SetProgress(gelezen / (double)ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(
-                            item => ((item.GemeenteCBS.Equals(gemeente.CBS) && (ViewModel.RadarInstellingen.Bebouwd && ViewModel.RadarInstellingen.Onbebouwd || (ViewModel.RadarInstellingen.Bebouwd && item.Bebouwd > 0) ||
-                        (ViewModel.RadarInstellingen.Onbebouwd && item.Bebouwd == 0))))).Count());
+                            item => ((item.GemeenteCBS.Equals(gemeente.CBS) && (ViewModel.RadarInstellingen.Bebouwd && ViewModel.RadarInstellingen.Onbebouwd || (ViewModel.RadarInstellingen.Bebouwd && (item.BG7 > 0 || item.BG6 > 0 || item.BG5 > 0 || item.BG4 > 0 || item.BG3 > 0 || item.BG2 > 0 || item.BG1 > 0)) ||
+                        (ViewModel.RadarInstellingen.Onbebouwd && (item.OG7 > 0 || item.OG6 > 0 || item.OG5 > 0 || item.OG4 > 0 || item.OG3 > 0 || item.OG2 > 0 || item.OG1 > 0)))))).Count());
                             // The "#" column counts only events without a core, so rows for cores
                             // repeat the number of the most recent whole-municipality event before
                             // them (0 if there was none yet).

@@ -14,8 +14,8 @@ namespace ValneMex
     {
         public event PropertyChangedEventHandler PropertyChanged;
         /// <summary>
-        /// Has no change notification, so it is filled in the constructor; assigning a new list
-        /// later will not update bindings.
+        /// Has no change notification, so it is filled in the constructor before the view binds
+        /// to it; assigning a new list later will not update bindings.
         /// </summary>
         public List<string> Typen { get; set; }
         public int Type
@@ -51,9 +51,9 @@ namespace ValneMex
 
         public RadarExporteren()
         {
-            InitializeComponent();
-
             Typen = new List<string> {"selectie vak", "raster", "overzicht"};
+
+            InitializeComponent();
         }
         private void Exporteer(object sender, RoutedEventArgs e)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Maps.MapControl.WPF: the plain location types, free of WPF so tests can link this file. Not the real library.
+// Stand-in for Microsoft.Maps.MapControl.WPF: the plain location types, free of WPF. Not the real library.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
