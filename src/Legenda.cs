@@ -1,5 +1,7 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Windows;
+using System.Windows.Media;
 
 namespace ValneMex
 {
@@ -60,6 +62,23 @@ namespace ValneMex
             {
                 _kleuren = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Kleuren"));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("LegendaAfbeelding"));
+            }
+        }
+
+        /// <summary>
+        /// One band per colour, left to right in the order of Kleuren, built anew on every read.
+        /// </summary>
+        public ImageSource LegendaAfbeelding
+        {
+            get
+            {
+                DrawingGroup Banden = new DrawingGroup();
+                for (int i = 0; i < _kleuren.Count; i++)
+                {
+                    Banden.Children.Add(new GeometryDrawing(new SolidColorBrush(_kleuren[i].Kleur), null, new RectangleGeometry(new Rect(i, 0, 1, 1))));
+                }
+                return new DrawingImage(Banden);
             }
         }
 

@@ -32,6 +32,31 @@ namespace ValneMex
     {
         //-----------------------------------------------
 
+        /// <summary>
+        /// Imports a shower from a rain-gauge file, started as RegenmeterImporteren starts its
+        /// import.
+        /// </summary>
+        private async void BuiImporteren(object sender, RoutedEventArgs e)
+        {
+            OpenFileDialog BuiBestand = new OpenFileDialog
+            {
+                Filter = "CSV (*.csv)|*.csv|Excel (*.xlsx)|*.xlsx|Excel 97-2003 (*.xls)|*.xls"
+            };
+
+            if ((Boolean)BuiBestand.ShowDialog())
+            {
+                VoortgangsDialoog = await ShowProgressMessage("IMPORTEREN", "Bezig met het importeren vanuit Excel.");
+                BackgroundWorker Buiworker = new BackgroundWorker
+                {
+                    WorkerReportsProgress = false
+                };
+
+                Buiworker.DoWork += (Bron, Argumenten) => ImporteerBui((string)Argumenten.Argument);
+                Buiworker.RunWorkerCompleted += ImporteerBuiCompleet;
+                Buiworker.RunWorkerAsync(BuiBestand.FileName);
+            }
+        }
+
         private async void ImporteerBuiCompleet(object sender, RunWorkerCompletedEventArgs e)
         {
             // The progress dialog is closed first so that the error or success message below is

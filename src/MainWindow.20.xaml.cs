@@ -444,6 +444,17 @@ namespace ValneMex
         }
 
         /// <summary>
+        /// Open de radarhistorie rond het geselecteerde station over de gezochte periode.
+        /// </summary>
+        private void RadarHistorieOpenen(object sender, EventArgs e)
+        {
+            if (NetatmoTabel.SelectedItem is NetatmoStation Station)
+            {
+                new Radar(Station.Location, ViewModel.NetatmoInstellingen.Datum, ViewModel.NetatmoInstellingen.Datum.AddHours(ViewModel.NetatmoInstellingen.Duur)) { Owner = this, DataContext = DataContext }.Show();
+            }
+        }
+
+        /// <summary>
         /// Voorwaarden accepteren.
         /// </summary>
         private void VoorwaardenAccepteren(object sender, RoutedEventArgs e)

@@ -110,6 +110,14 @@ namespace ValneMex
         }
 
         /// <summary>
+        /// Wisselt de ingevulde autorisatiecode in voor Netatmo tokens.
+        /// </summary>
+        private void NetatmoAutoriseren(object sender, RoutedEventArgs e)
+        {
+            NetatmoAuthenticatie(NetatmoAutorisatieCode.Text);
+        }
+
+        /// <summary>
         /// Opslaat netatmo toegangsgegevens.
         /// </summary>
         private void NetatmoChanged(object sender, EventArgs e)

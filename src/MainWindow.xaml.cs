@@ -10,6 +10,7 @@ using System.ComponentModel;
 using System.Net.NetworkInformation;
 using Point = System.Windows.Point;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
@@ -146,6 +147,7 @@ namespace ValneMex {
 				}
 				else {
 					NeerslagReeksPad = Argumenten;
+					NeerslagReeksZoekgebied (Argumenten);
 				}
 				Menu.SelectedItem = Radarmetingen;
 			}
@@ -291,6 +293,36 @@ namespace ValneMex {
 			Regenmeterworker.DoWork += ImporteerRegenmeter;
 			Regenmeterworker.RunWorkerCompleted += ImporteerRegenmeterCompleet;
 			Regenmeterworker.RunWorkerAsync (Pad);
+		}
+
+		/// <summary>
+		/// Sets the search point and period from a rain-gauge series, read as ImporteerRegenmeter
+		/// reads it: the gauge's coordinates from row 2, the readings' local times turned into UTC;
+		/// the period runs over the days from the first to the last reading.
+		/// </summary>
+		private void NeerslagReeksZoekgebied (string Pad) {
+			ExcelApplicatie = new Microsoft.Office.Interop.Excel.Application () { Visible = false, DisplayAlerts = false };
+			Werkboek = ExcelApplicatie.Workbooks.Open (Pad);
+			Sheet = Werkboek.Sheets[1];
+			double Lengtegraad, Breedtegraad;
+			double.TryParse ((Sheet.Cells[2, 2].Value2).ToString (CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out Lengtegraad);
+			double.TryParse ((Sheet.Cells[2, 3].Value2).ToString (CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out Breedtegraad);
+			TimeZoneInfo RadarTimeZoneInfo = TimeZoneInfo.FindSystemTimeZoneById ("W. Europe Standard Time");
+			string[] Formatters = new[] { "yyyy/MM/dd HH:mm:ss", "yyyy-MM-dd HH:mm:ss" };
+			List<DateTime> Tijden = new List<DateTime> ();
+			foreach (Microsoft.Office.Interop.Excel.Range Rij in Sheet.UsedRange.Rows) {
+				DateTime Datum;
+				if (DateTime.TryParseExact ((Rij.Cells[1, 2].Value2).ToString (CultureInfo.InvariantCulture), Formatters, null, DateTimeStyles.None, out Datum)) {
+					Tijden.Add (TimeZoneInfo.ConvertTimeToUtc (Datum, RadarTimeZoneInfo));
+				}
+			}
+			Werkboek.Close ();
+			ExcelApplicatie.Quit ();
+
+			ViewModel.RadarInstellingen.Lengtegraad = Lengtegraad.ToString (CultureInfo.InvariantCulture);
+			ViewModel.RadarInstellingen.Breedtegraad = Breedtegraad.ToString (CultureInfo.InvariantCulture);
+			ViewModel.RadarInstellingen.DatumBegin = Tijden.Min ().Date;
+			ViewModel.RadarInstellingen.DatumEind = Tijden.Max ().Date;
 		}
 
 		public Task<MessageDialogResult> ShowMessage (string title, string message) {
