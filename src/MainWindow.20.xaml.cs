@@ -373,7 +373,7 @@ namespace ValneMex
         private void HistogramSelecteren(object sender, SelectionChangedEventArgs e)
         {
             //Rebuild
-            if (this.ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht != null)
+            if (IsLoaded)
             {
                 HistogramTabellenFilteren();
             }

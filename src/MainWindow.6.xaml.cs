@@ -38,8 +38,9 @@ namespace ValneMex
                 }
             }
 
-            // Before a histogram is loaded there is nothing to filter.
-            if(ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht != null)
+            // The bindings already set the filters while the view is being built; the tables to
+            // filter exist once the window has loaded.
+            if(IsLoaded)
             {
                 HistogramTabellenFilteren();
             }
@@ -47,7 +48,7 @@ namespace ValneMex
 
         private void NeerslagFilterAanpassen(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if(ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht != null)
+            if(IsLoaded)
             {
                 HistogramTabellenFilteren();
             }
