@@ -163,8 +163,9 @@ namespace ValneMex
                         int geexporteerd = 0;
                         // An event passes when it belongs to this municipality and either both
                         // built-up and non-built-up are selected, or it has classes of the selected
-                        // kind (BG or OG), as the overview table decides it. Events are ordered by start date, then Index, so
-                        // rows come out chronologically with a stable order for equal start times.
+                        // kind (BG or OG), as the overview table decides it. Events are ordered by
+                        // start date, then Index, so rows come out chronologically with a stable
+                        // order for equal start times.
                         foreach (HistogramGemeenteGebeurtenis gebeurtenis in ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(item => ((item.GemeenteCBS.Equals(gemeente.CBS) && (ViewModel.RadarInstellingen.Bebouwd && ViewModel.RadarInstellingen.Onbebouwd || (ViewModel.RadarInstellingen.Bebouwd && (item.BG7 > 0 || item.BG6 > 0 || item.BG5 > 0 || item.BG4 > 0 || item.BG3 > 0 || item.BG2 > 0 || item.BG1 > 0)) ||
                         (ViewModel.RadarInstellingen.Onbebouwd && (item.OG7 > 0 || item.OG6 > 0 || item.OG5 > 0 || item.OG4 > 0 || item.OG3 > 0 || item.OG2 > 0 || item.OG1 > 0))))))
                             .OrderBy(item => item.DatumBegin)
