@@ -52,7 +52,7 @@ namespace ValneMex
         }
 
         /// <summary>
-        /// Returns a bearing in degrees from the y axis: 90 when x is about 0, 0 to 90 for positive
+        /// Returns a bearing in degrees from the y axis: 0 when x is about 0, 0 to 90 for positive
         /// x and 270 to 360 for negative x. The sign of y is ignored, so points above and below map
         /// to the same angle.
         /// </summary>
@@ -61,7 +61,7 @@ namespace ValneMex
             double Hoek;
 
             if (Math.Abs(pVerschilX) < 0.00001)
-                return 90;
+                return 0;
 
             if (pVerschilX > 0)
             {

@@ -28,5 +28,13 @@ namespace ValneMex.Tests
         {
             Assert.Equal(Verwacht, Formules.HerhalingstijdBerekenen(Neerslag, Minuten), 1e-9);
         }
+
+        [Theory]
+        [InlineData(0, 5, 0)]
+        [InlineData(0.001, 5, 0.011459)]
+        public void HoekLangsDeYAs(double X, double Y, double Verwacht)
+        {
+            Assert.Equal(Verwacht, Formules.BerekenHoek(X, Y), 0.0001);
+        }
     }
 }
