@@ -76,6 +76,8 @@ namespace ValneMex
                     {
                         case 2:
                             #region Single Gebeurtenis
+                            // Without a selected histogram nothing matches and the cell fades.
+                            if (_selectie == null) { break; }
                             // With both area types on, the cell's own rainfall counts whether it
                             // is built-up or not. With neither on, _gebeurtenis stays null and the
                             // cell fades in the rainfall view, though reports are still not
@@ -117,6 +119,7 @@ namespace ValneMex
                         #endregion
                         #region Gemeente Gebeurtenis
                         case 1:
+                            if (_selectie == null) { break; }
                             // Only the first visible area event that overlaps the period is used;
                             // later events for the same area are ignored.
                             HistogramGemeenteGebeurtenis _gemeenteGebeurtenis = _selectie.HistogramGemeenten.Where(Parameter => Parameter.Gemeente.Equals(_vak.Gemeente) && Parameter.Zichtbaar && Parameter.DatumBegin < _filterEind.AddDays(1) && Parameter.DatumEind > _filterBegin).FirstOrDefault();
