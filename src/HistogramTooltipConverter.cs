@@ -204,16 +204,16 @@ namespace ValneMex
                                     }
                                     if (_gebeurtenis != null || _meldingenAantal > 0)
                                     {
-                                        // The header and date are written only once, by the first
-                                        // histogram with a hit, so the date shown belongs to that
+                                        // The header and date are written only once; the date by the
+                                        // first histogram with a hit, so the date shown belongs to that
                                         // histogram's event.
                                         if (_sp.Children.Count.Equals(0))
                                         {
                                             _sp.Children.Add(new TextBlock { Text = _vakTekst, FontWeight = FontWeights.SemiBold });
-                                            if (_gebeurtenis != null)
-                                            {
-                                                _sp.Children.Add(new TextBlock { Text = _gebeurtenis.Datum.ToString("yyyyMMdd HH:mm"), FontWeight = FontWeights.SemiBold });
-                                            }
+                                        }
+                                        if (_gebeurtenis != null && _sp.Children.Count.Equals(1))
+                                        {
+                                            _sp.Children.Add(new TextBlock { Text = _gebeurtenis.Datum.ToString("yyyyMMdd HH:mm"), FontWeight = FontWeights.SemiBold });
                                         }
                                         if (_gebeurtenis != null)
                                         {
