@@ -197,7 +197,8 @@ namespace ValneMex
                     afwijking /= 2;
 
                     // Truncated toward zero. For example, afwijking 1 and gemiddelde 10 give 90.
-                    int Percentage = (int)(((1 - (afwijking / gemiddelde)) * 100));
+                    // Without rain in cell and gauge there is no factor; -1 marks it unknown.
+                    int Percentage = gemiddelde.Equals(0) ? -1 : (int)(((1 - (afwijking / gemiddelde)) * 100));
                     MapPolygonExtended Vierkant = new MapPolygonExtended()
                     {
                         Locations = Locations,
