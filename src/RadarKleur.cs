@@ -35,6 +35,7 @@ namespace ValneMex
                 }
 
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Grenswaarde"));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("GrenswaardeString"));
             }
         }
 
