@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Controls;
 
 namespace ValneMex
@@ -9,17 +10,17 @@ namespace ValneMex
     public static class LayoutClass
     {
         /// <summary>
-        /// Adds ToevoegenStekPanel itself to StekPanel, then each of its children as well. Every
-        /// child must be a StackPanel or the foreach cast throws. Adding a child that already has a
-        /// parent throws in WPF, so this only works when the children are not yet attached
-        /// elsewhere.
+        /// Adds ToevoegenStekPanel itself to StekPanel, then moves each of its children over as
+        /// well. A child that still has a parent cannot be added in WPF, so each one is taken out
+        /// of ToevoegenStekPanel first; the loop runs over a copy of the list it changes.
         /// </summary>
         public static void StekToevoegen(StackPanel StekPanel, StackPanel ToevoegenStekPanel)
         {
             StekPanel.Children.Add(ToevoegenStekPanel);
 
-            foreach (StackPanel LayoutStekPanel in ToevoegenStekPanel.Children)
+            foreach (System.Windows.UIElement LayoutStekPanel in ToevoegenStekPanel.Children.Cast<System.Windows.UIElement>().ToList())
             {
+                ToevoegenStekPanel.Children.Remove(LayoutStekPanel);
                 StekPanel.Children.Add(LayoutStekPanel);
             }
         }
@@ -38,16 +39,16 @@ namespace ValneMex
 
             // The label width of 55 matches the map row so the two text boxes line up.
             TekstBlok BrowserPadTekstBlok = new TekstBlok { BorderSetClass = BorderSet, Tekst = "Browser:", Width = 55 };
-            // The Name is what the click handler looks up with FindName, so it must stay in step
-            // with the string used there.
+            // The Name is what the click handler looks up with FindLogicalNode, so it must stay in
+            // step with the string used there.
             TextBox BrowserPadTextBox = new TextBox() { Name = "BrowserPadTextBox", Text = string.Empty, ToolTip = "Browserlocatie", Width = 250 };
 
             ToepassenKnop ToepassenKnop = new ToepassenKnop { BorderSetClass = BorderSet, Margin = FormatMarge.Rond(0) };
 
             Button BrowserPadSelecterenKnop = new Button() { Content = "Bladeren", Margin = FormatMarge.Links(20) };
 
-            // The sender's Parent is cast to StackPanel, so the button must sit directly inside a
-            // StackPanel; inside the DockPanel built below that cast throws.
+            // The sender's Parent is cast to DockPanel, so the button must sit directly inside the
+            // DockPanel built below, beside the text box it fills.
             BrowserPadSelecterenKnop.Click += (Afzender, e) =>
             {
                 System.Windows.Forms.OpenFileDialog OpenFileDialog = new System.Windows.Forms.OpenFileDialog
@@ -65,12 +66,10 @@ namespace ValneMex
 
                 if (Resultaat == System.Windows.Forms.DialogResult.OK)
                 {
-                    StackPanel Parent = (StackPanel)((Button)Afzender).Parent;
-                    TextBox TextBox = (TextBox)Parent.FindName("BrowserPadTextBox");
-                    // The path is built from InitialDirectory plus FileName. FileName is already a
-                    // full path after OK, so the result only holds when the dialog did not change
-                    // directory.
-                    TextBox.Text = OpenFileDialog.InitialDirectory + @"\" + OpenFileDialog.FileName;
+                    DockPanel Parent = (DockPanel)((Button)Afzender).Parent;
+                    TextBox TextBox = (TextBox)System.Windows.LogicalTreeHelper.FindLogicalNode(Parent, "BrowserPadTextBox");
+                    // FileName is already a full path after OK, so no joining is needed.
+                    TextBox.Text = OpenFileDialog.FileName;
                 }
             };
 
@@ -108,7 +107,7 @@ namespace ValneMex
             };
 
             TekstBlok VensterMapTekstBlok = new TekstBlok { BorderSetClass = BorderSet, Tekst = "Map:", Width = 55 };
-            // The Name must match the FindName lookup in the click handler.
+            // The Name must match the FindLogicalNode lookup in the click handler.
             TextBox VensterMapTextBox = new TextBox() { Name = "VensterMapTextBox", Text = string.Empty, ToolTip = "Map", Width = 250 };
 
             ToepassenKnop VensterMapToepassenKnop = new ToepassenKnop { BorderSetClass = BorderSet, Margin = FormatMarge.Rond(0) };
@@ -128,8 +127,8 @@ namespace ValneMex
 
                 if (Resultaat == System.Windows.Forms.DialogResult.OK)
                 {
-                    StackPanel Parent = (StackPanel)((Button)Afzender).Parent;
-                    TextBox TextBox = (TextBox)Parent.FindName("VensterMapTextBox");
+                    DockPanel Parent = (DockPanel)((Button)Afzender).Parent;
+                    TextBox TextBox = (TextBox)System.Windows.LogicalTreeHelper.FindLogicalNode(Parent, "VensterMapTextBox");
                     // SelectedPath is a full path, so no joining is needed.
                     TextBox.Text = FolderBrowserDialog.SelectedPath;
                 }
@@ -195,8 +194,8 @@ namespace ValneMex
 
                 if (Resultaat == System.Windows.Forms.DialogResult.OK)
                 {
-                    StackPanel Parent = (StackPanel)((Button)Afzender).Parent;
-                    TextBox TextBox = (TextBox)Parent.FindName("SimulatieNaamTextBox");
+                    DockPanel Parent = (DockPanel)((Button)Afzender).Parent;
+                    TextBox TextBox = (TextBox)System.Windows.LogicalTreeHelper.FindLogicalNode(Parent, "SimulatieNaamTextBox");
                     TextBox.Text = FolderBrowserDialog.SelectedPath;
                 }
             };
