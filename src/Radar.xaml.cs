@@ -476,6 +476,12 @@ namespace ValneMex
 
         private async void WindowLoaded(object sender, RoutedEventArgs e)
         {
+            // Without a location the constructor built no corners, so there is nothing to show.
+            if (Locatie == null)
+            {
+                return;
+            }
+
             // The view is fitted to the four corners so that the whole grid is visible.
             LocationRect RadarRand = new LocationRect(Hoeken);
             RadarKaart.SetView(RadarRand);
@@ -539,8 +545,8 @@ namespace ValneMex
                 {
                     for (int Lengtegraad = (int)Math.Floor(lonlatmet[0]) - (Raster - 1) / 2; Lengtegraad <= Math.Floor(lonlatmet[0]) + (Raster - 1) / 2; Lengtegraad++)
                     {
-                        // Progress is SkipSom divided by Raster * Raster.
-                        VoortgangsDialoog.SetProgress(((double)SkipSom) / (Raster * Raster));
+                        // Progress is SkipSom divided by the 81 cells of the 9 by 9 block.
+                        VoortgangsDialoog.SetProgress(((double)SkipSom) / ((Raster - 1) * (Raster - 1)));
 
                         List<double> Neerslagen = new List<double> { };
                         List<double> N10 = new List<double> { };
@@ -859,11 +865,18 @@ namespace ValneMex
 
         /// <summary>
         /// This runs on the thread that started the worker, here the UI thread, so it can close the
-        /// dialog and add map children.
+        /// dialog and add map children. The progress dialog is closed first, because two Metro
+        /// dialogs cannot overlap; a failed load is reported before the cells read so far are drawn.
         /// </summary>
-        private void RadarVakkenLadenCompleet(object sender, RunWorkerCompletedEventArgs e)
+        private async void RadarVakkenLadenCompleet(object sender, RunWorkerCompletedEventArgs e)
         {
-            VoortgangsDialoog.CloseAsync();
+            await VoortgangsDialoog.CloseAsync();
+
+            if (e.Error != null)
+            {
+                await DialogManager.ShowMessageAsync(this, "RADARGEGEVENS INLEZEN", "Er is een fout opgetreden bij het inlezen van radargegevens.", MessageDialogStyle.Affirmative, this.MetroDialogOptions);
+            }
+
             RadarTekenen(this, new EventArgs());
             return;
         }
