@@ -23,7 +23,7 @@ namespace ValneMex
         private RadarGebeurtenis radarGebeurtenis;
         public RadarGebeurtenis RadarGebeurtenis { get { return radarGebeurtenis; } set { radarGebeurtenis = value; if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("RadarGebeurtenis")); } }
         private NetatmoZoekopdracht _zoekopdracht;
-        public NetatmoZoekopdracht Zoekopdracht { get { return _zoekopdracht; } set { _zoekopdracht = value; if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("NetatmoZoekopdracht")); } }
+        public NetatmoZoekopdracht Zoekopdracht { get { return _zoekopdracht; } set { _zoekopdracht = value; if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("Zoekopdracht")); } }
         private string _buiPad = string.Empty;
         public string BuiPad { get { return _buiPad; } set { _buiPad = value; if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("BuiPad")); } }
 
@@ -106,7 +106,7 @@ namespace ValneMex
             {
                 // Places the logbook beside the saved shower file, with the same name ending in
                 // .txt.
-                logboekPad = BuiPad.Replace(".valnemex", ".txt");
+                logboekPad = Path.ChangeExtension(BuiPad, ".txt");
             }
 
             if (File.Exists(logboekPad) == true)
@@ -147,12 +147,12 @@ namespace ValneMex
             }
             else
             {
-                logboekPad = BuiPad.Replace(".valnemex", ".txt");
+                logboekPad = Path.ChangeExtension(BuiPad, ".txt");
             }
 
-            string[] schrijfCode = { Text.Text };
-            // Overwrites the whole file; the single element is written with a trailing line break.
-            File.WriteAllLines(logboekPad, schrijfCode);
+            // Overwrites the whole file with the text as it stands, so a reopened logbook reads
+            // back exactly what was saved.
+            File.WriteAllText(logboekPad, Text.Text);
         }
 
         /// <summary>
