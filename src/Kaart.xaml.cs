@@ -193,9 +193,15 @@ namespace ValneMex
             Worker.RunWorkerAsync();
         }
 
-        private void RadarVakkenTekenenCompleet(object sender, RunWorkerCompletedEventArgs e)
+        private async void RadarVakkenTekenenCompleet(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.VoortgangsDialoog.CloseAsync();
+            // The progress dialog is closed first, because two Metro dialogs cannot overlap.
+            await this.VoortgangsDialoog.CloseAsync();
+
+            if (e.Error != null)
+            {
+                await this.ShowMessageAsync("RADARGEGEVENS TEKENEN", "Er is een fout opgetreden bij het tekenen van radargegevens.", MessageDialogStyle.Affirmative, this.MetroDialogOptions);
+            }
         }
 
         private void Screenshot(int Factor)
