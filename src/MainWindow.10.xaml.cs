@@ -664,10 +664,10 @@ namespace ValneMex
 
                 this.RegenmeterVerloopLegen();
 
-                // The gauge interval is taken from the first two readings, so this needs at least
-                // two readings and assumes they are evenly spaced. With 10-minute readings over
-                // one day, each bar is Breedte/144 wide.
-                double timespan = (this.ViewModel.RadarInstellingen.RegenmeterWaarden[1].Datum - this.ViewModel.RadarInstellingen.RegenmeterWaarden[0].Datum).TotalMinutes;
+                // The gauge interval is taken from the first two readings, assuming they are
+                // evenly spaced; a single reading gets the 5-minute radar interval. With 10-minute
+                // readings over one day, each bar is Breedte/144 wide.
+                double timespan = this.ViewModel.RadarInstellingen.RegenmeterWaarden.Count > 1 ? (this.ViewModel.RadarInstellingen.RegenmeterWaarden[1].Datum - this.ViewModel.RadarInstellingen.RegenmeterWaarden[0].Datum).TotalMinutes : 5;
                 double Schaal = this.ViewModel.RadarInstellingen.AsSelectie * 10000;
 
                 double Totaal = 0;
