@@ -87,10 +87,11 @@ namespace ValneMex
         {
             if (sender.Equals(NeerslagLegendaVerwijderen))
             {
-                string BestandLocatie = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "legendas", "neerslag", $"{ViewModel.RadarInstellingen.NeerslagLegenda.Naam}.txt");
+                string BestandLocatie = Path.Combine(ViewModel.RadarInstellingen.NeerslagLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "neerslag", $"{ViewModel.RadarInstellingen.NeerslagLegenda.Naam}.txt");
 
-                // Only the file in the application folder is deleted. A missing file is not an
-                // error, and the legend is still removed from the list.
+                // The file is deleted where the legend was loaded from: the application folder for
+                // a default legend, the projects directory for the user's own. A missing file is
+                // not an error, and the legend is still removed from the list.
                 if (File.Exists(BestandLocatie))
                 {
                     File.Delete(BestandLocatie);
@@ -108,7 +109,7 @@ namespace ValneMex
             }
             else if (sender.Equals(FrequentieLegendaVerwijderen))
             {
-                string BestandLocatie = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "legendas", "frequentie", $"{ViewModel.RadarInstellingen.FrequentieLegenda.Naam}.txt");
+                string BestandLocatie = Path.Combine(ViewModel.RadarInstellingen.FrequentieLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "frequentie", $"{ViewModel.RadarInstellingen.FrequentieLegenda.Naam}.txt");
 
                 if (File.Exists(BestandLocatie))
                 {
@@ -124,7 +125,7 @@ namespace ValneMex
             }
             else if (sender.Equals(BedekkingLegendaVerwijderen))
             {
-                string BestandLocatie = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "legendas", "bedekking", $"{ViewModel.RadarInstellingen.BedekkingLegenda.Naam}.txt");
+                string BestandLocatie = Path.Combine(ViewModel.RadarInstellingen.BedekkingLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "bedekking", $"{ViewModel.RadarInstellingen.BedekkingLegenda.Naam}.txt");
 
                 if (File.Exists(BestandLocatie))
                 {
