@@ -127,7 +127,7 @@ namespace ValneMex
                                 // is at or below its Herhalingstijd, so the colours are expected in
                                 // ascending Grenswaarde order. Events below the lowest
                                 // threshold are not counted.
-                                KleurenArray[ViewModel.HerhalingstijdLegendas.FirstOrDefault().Kleuren.IndexOf(ViewModel.RadarInstellingen.HerhalingstijdLegenda.Kleuren.Where(Parameter => Parameter.Grenswaarde <= Gebeurtenis.Herhalingstijd).LastOrDefault())]++;
+                                KleurenArray[ViewModel.RadarInstellingen.HerhalingstijdLegenda.Kleuren.IndexOf(ViewModel.RadarInstellingen.HerhalingstijdLegenda.Kleuren.Where(Parameter => Parameter.Grenswaarde <= Gebeurtenis.Herhalingstijd).LastOrDefault())]++;
                             }
                         }
 
