@@ -95,6 +95,8 @@ namespace ValneMex
 
             // The value lookup uses the radar settings' own cell list, not the municipality's. A
             // cell can therefore show a value while the header says "Buitenland", and the reverse.
+            // The value is cleared first, so a cell without data shows none.
+            ViewModel.RadarInstellingen.ToolTip = string.Empty;
             RadarVak OpgezochtVak = ViewModel.RadarInstellingen.RadarVakken.Where(Parameter => Parameter.X.Equals(VakX) && Parameter.Y.Equals(VakY)).FirstOrDefault();
             if (OpgezochtVak != null)
             {
