@@ -30,6 +30,9 @@ namespace ValneMex
                 Gemeente.HerhalingstijdKort = null;
                 Gemeente.HerhalingstijdMidden = null;
                 Gemeente.HerhalingstijdLang = null;
+                Gemeente.MaxOppervlak = 0;
+                Gemeente.MaxHerhalingstijd = 0;
+                Gemeente.MaxHerhalingstijdSub = "-";
                 int Kort20 = 0;
                 int Kort25 = 0;
                 int Kort30 = 0;
@@ -165,9 +168,8 @@ namespace ValneMex
                 if (Kort20Log > 0 || Kort25Log > 0 || Kort30Log > 0) Gemeente.HerhalingstijdKort = (Kort20Log + Kort25Log + Kort30Log) / (Kort20AantalLog + Kort25AantalLog + Kort30AantalLog);
                 if (Midden35Log > 0 || Midden40Log > 0) Gemeente.HerhalingstijdMidden = (Midden35Log + Midden40Log) / (Midden35AantalLog + Midden40AantalLog);
                 if (Lang45Log > 0 || Lang50Log > 0) Gemeente.HerhalingstijdLang = (Lang45Log + Lang50Log) / (Lang45AantalLog + Lang50AantalLog);
-                // Short, middle and long are compared in that order against the existing maximum,
-                // so on a tie the class checked first keeps it. MaxHerhalingstijd is not reset at
-                // the start of this method, so a value from an earlier run can keep the maximum.
+                // Short, middle and long are compared in that order against the maximum, reset
+                // above for this run, so on a tie the class checked first keeps it.
                 if (Gemeente.HerhalingstijdKort != null)
                 {
                     if (Gemeente.HerhalingstijdKort > Gemeente.MaxHerhalingstijd)
