@@ -402,9 +402,15 @@ namespace ValneMex
             RegenmeterTekenen();
         }
 
-        private void RadarVakkenLadenCompleet(object sender, RunWorkerCompletedEventArgs e)
+        private async void RadarVakkenLadenCompleet(object sender, RunWorkerCompletedEventArgs e)
         {
-            VoortgangsDialoog.CloseAsync();
+            await VoortgangsDialoog.CloseAsync();
+
+            if (e.Error != null)
+            {
+                await ShowMessage("RADARGEGEVENS INLEZEN", "Er is een fout opgetreden bij het inlezen van radargegevens.");
+                return;
+            }
 
             using (StreamWriter sw = File.AppendText(LogPad))
             {
