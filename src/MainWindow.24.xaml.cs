@@ -89,8 +89,9 @@ namespace ValneMex
                 Duur = 0;
             Duur *= 60 / Factor2;
             // Minus one so the duration is inclusive of the start slot: 2 hours gives 24 slots,
-            // indices Tijdstip to Tijdstip + 23.
-            Duur -= 1;
+            // indices Tijdstip to Tijdstip + 23. A duration of 0 keeps only the start slot.
+            if (Duur > 0)
+                Duur -= 1;
             _ = int.TryParse(Parameters.Tijdstap, out var Tijdstap);
             if (Tijdstap < 5)
                 Tijdstap = 5;
@@ -293,6 +294,11 @@ namespace ValneMex
             // change matters, not the value.
             ViewModel.RadarInstellingen.LandAanpassing = !ViewModel.RadarInstellingen.LandAanpassing;
             await VoortgangsDialoog.CloseAsync();
+            if (e.Error != null)
+            {
+                await ShowMessage("RADARGEGEVENS INLEZEN", "Er is een fout opgetreden bij het inlezen van radargegevens.");
+                return;
+            }
             VoortgangsDialoog = await ShowProgressMessage("RADARTELLINGEN TEKENEN", "Bezig met het tekenen van de radartellingen.");
 
             var LandVakkenTekenenThread = new BackgroundWorker
