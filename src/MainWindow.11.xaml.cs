@@ -65,6 +65,10 @@ namespace ValneMex
             {
                 if (sender.Equals(NeerslagLegendaWijzigen))
                 {
+                    string LegendaMap = Path.Combine(ViewModel.RadarInstellingen.NeerslagLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "neerslag");
+                    // The legend's file goes with the new name, so no file under the old name is
+                    // left to load it a second time.
+                    if (File.Exists(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"))) File.Move(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"), Path.Combine(LegendaMap, $"{NieuweLegendaNaam}.txt"));
                     ViewModel.RadarInstellingen.NeerslagLegenda.Naam = NieuweLegendaNaam;
                     // Setting the flag makes the renamed legend get written on the next selection
                     // change or in LegendasWijzigen.
@@ -72,11 +76,15 @@ namespace ValneMex
                 }
                 else if (sender.Equals(FrequentieLegendaWijzigen))
                 {
+                    string LegendaMap = Path.Combine(ViewModel.RadarInstellingen.FrequentieLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "frequentie");
+                    if (File.Exists(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"))) File.Move(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"), Path.Combine(LegendaMap, $"{NieuweLegendaNaam}.txt"));
                     ViewModel.RadarInstellingen.FrequentieLegenda.Naam = NieuweLegendaNaam;
                     FrequentieLegendaGewijzigd = true;
                 }
                 else if (sender.Equals(BedekkingLegendaWijzigen))
                 {
+                    string LegendaMap = Path.Combine(ViewModel.RadarInstellingen.BedekkingLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "bedekking");
+                    if (File.Exists(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"))) File.Move(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"), Path.Combine(LegendaMap, $"{NieuweLegendaNaam}.txt"));
                     ViewModel.RadarInstellingen.BedekkingLegenda.Naam = NieuweLegendaNaam;
                     BedekkingLegendaGewijzigd = true;
                 }
@@ -87,10 +95,11 @@ namespace ValneMex
         {
             if (sender.Equals(NeerslagLegendaVerwijderen))
             {
-                string BestandLocatie = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "legendas", "neerslag", $"{ViewModel.RadarInstellingen.NeerslagLegenda.Naam}.txt");
+                string BestandLocatie = Path.Combine(ViewModel.RadarInstellingen.NeerslagLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "neerslag", $"{ViewModel.RadarInstellingen.NeerslagLegenda.Naam}.txt");
 
-                // Only the file in the application folder is deleted. A missing file is not an
-                // error, and the legend is still removed from the list.
+                // The file is deleted where the legend was loaded from: the application folder for
+                // a default legend, the projects directory for the user's own. A missing file is
+                // not an error, and the legend is still removed from the list.
                 if (File.Exists(BestandLocatie))
                 {
                     File.Delete(BestandLocatie);
@@ -108,7 +117,7 @@ namespace ValneMex
             }
             else if (sender.Equals(FrequentieLegendaVerwijderen))
             {
-                string BestandLocatie = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "legendas", "frequentie", $"{ViewModel.RadarInstellingen.FrequentieLegenda.Naam}.txt");
+                string BestandLocatie = Path.Combine(ViewModel.RadarInstellingen.FrequentieLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "frequentie", $"{ViewModel.RadarInstellingen.FrequentieLegenda.Naam}.txt");
 
                 if (File.Exists(BestandLocatie))
                 {
@@ -124,7 +133,7 @@ namespace ValneMex
             }
             else if (sender.Equals(BedekkingLegendaVerwijderen))
             {
-                string BestandLocatie = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "legendas", "bedekking", $"{ViewModel.RadarInstellingen.BedekkingLegenda.Naam}.txt");
+                string BestandLocatie = Path.Combine(ViewModel.RadarInstellingen.BedekkingLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "bedekking", $"{ViewModel.RadarInstellingen.BedekkingLegenda.Naam}.txt");
 
                 if (File.Exists(BestandLocatie))
                 {
