@@ -396,28 +396,24 @@ namespace ValneMex
                         {
                             case false:
                                 {                                    
-                                    // This prompt is not awaited. The loop and the saving below go
-                                    // on right away, and the dispatcher runs the posted steps
-                                    // later, in the order they were posted.
-                                    this.ShowInputAsync("REGENMETER-UPLOAD", "Geef het rij-getal in waar de tekst \"stationMetadataId\" voorkomt.").ContinueWith(Parameter =>
+                                    // The prompt is awaited, so the showers are read with the
+                                    // row given before they are saved below.
+                                    string Invoer = await this.ShowInputAsync("REGENMETER-UPLOAD", "Geef het rij-getal in waar de tekst \"stationMetadataId\" voorkomt.");
+                                    if (Invoer != null)
                                     {
-                                        if (Parameter.Result != null)
+                                        int Rij;
+                                        int.TryParse(Invoer, out Rij);
+                                        if (Rij > 0)
                                         {
-                                            int Rij;
-                                            int.TryParse(Parameter.Result, out Rij);
-                                            if (Rij > 0)
-                                            {
-                                                // The workbook must be open before the sheet is
-                                                // taken from it, and the sheet before reading. The
-                                                // posted order keeps that sequence.
-                                                Dispatcher.BeginInvoke(new Action(() => Werkboek = null));
-                                                Dispatcher.BeginInvoke(new Action(() => Werkboek = Bestand.Openen()));
-                                                Dispatcher.BeginInvoke(new Action(() => Sheet = null));
-                                                Dispatcher.BeginInvoke(new Action(() => Sheet = (Microsoft.Office.Interop.Excel.Worksheet)Werkboek.Sheets[1]));
-                                                Dispatcher.BeginInvoke(new Action(async () => Buien = await Bestand.VVDB_InlezenAsync(Sheet, Rij)));                                                
-                                            }
+                                            // The data points below are read from this same row.
+                                            RegenmeterRij = Rij;
+                                            Werkboek = null;
+                                            Werkboek = Bestand.Openen();
+                                            Sheet = null;
+                                            Sheet = (Microsoft.Office.Interop.Excel.Worksheet)Werkboek.Sheets[1];
+                                            Buien = await Bestand.VVDB_InlezenAsync(Sheet, Rij);
                                         }
-                                    });                                    
+                                    }
                                 }
                                 break;
                             // VVDB ---
