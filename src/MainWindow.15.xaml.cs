@@ -540,7 +540,7 @@ namespace ValneMex
                                 }
                                 // Loop ---
                                 string Regel = newstring.Replace("LOCATION", Datapunt.PlaatsLandCode).Replace("DATETIME", Datapunt.DatumBegin.AddHours(-(ExtraTijd * (Loops + 1))).ToString("yyyy-MM-dd HH:mm:ss"));
-                                Tekst += Regel.Replace("unknown", "2023") + "\r\n" + deltastr.Replace("\r\n", "") + Datapunt.Regenwaarde + ",";
+                                Tekst += Regel.Replace("unknown", "2023") + "\r\n" + deltastr.Replace("\r\n", "") + "," + Datapunt.Regenwaarde + ",";
                                 // Each record holds Azimut × Azimut cells. The rain value fills
                                 // the first cell and this loop pads the rest with zeros. For
                                 // example, Azimut 3 gives the value plus 8 zeros, so 9 cells.
