@@ -500,9 +500,10 @@ namespace ValneMex
                             var schema = @"x,y,lengtegraad,breedtegraad,cbs_code,straal,weerstation
 
 0,0,{Lengtegraad},{Breedtegraad},CBS,0,";
-                            // The schema's header words are replaced by the cell's actual values.
-                            // When the cell has no weather station, "-1" is written instead.
-                            schema = schema.Replace("x,y,lengtegraad,breedtegraad,cbs_code,straal,weerstation", Bui.Vak.X.ToString() + "," + Bui.Vak.Y.ToString() + "," + Bui.Vak.Lengtegraad.ToString(CultureInfo.InvariantCulture) + "," + Bui.Vak.Breedtegraad.ToString(CultureInfo.InvariantCulture) + ",CBS,0," + (string.IsNullOrWhiteSpace(Bui.Vak.Weerstation) ? "-1" : Bui.Vak.Weerstation));
+                            // The schema's value row is filled with the cell's actual values under
+                            // its header. When the cell has no weather station, "-1" is written
+                            // instead.
+                            schema = schema.Replace("0,0,{Lengtegraad},{Breedtegraad},CBS,0", Bui.Vak.X.ToString() + "," + Bui.Vak.Y.ToString() + "," + Bui.Vak.Lengtegraad.ToString(CultureInfo.InvariantCulture) + "," + Bui.Vak.Breedtegraad.ToString(CultureInfo.InvariantCulture) + ",CBS,0," + (string.IsNullOrWhiteSpace(Bui.Vak.Weerstation) ? "-1" : Bui.Vak.Weerstation));
                             var headstring = @"LOCATION,DATETIME,GRID:120 x 120 x 1 x 1,5,0";
                             LocationRect MapBoundingRectangle = BuienKaart.BoundingRectangle;
                             int Azimut = (int)ViewModel.ExtraInstellingen.BuienWeergaveGrootteSpinner.Value;
