@@ -267,9 +267,9 @@ namespace ValneMex
             }
             else
             {
-                // With no selected row this is null, and the Bui properties used below then throw.
+                // With no selected row this is null, and nothing happens.
                 Bui = BuienTabel.SelectedItem as Bui;
-                Reageren = true;
+                Reageren = Bui != null;
             }
             if (Reageren)
             {
