@@ -130,11 +130,11 @@ namespace ValneMex
             {
                 Directory.CreateDirectory(Map);
             }
-            if (HistogramGemeentenOverzichtTabel.ItemsSource is ObservableCollection<HistogramGemeenteGebeurtenis> HistogramGemeenten)
+            // Without an active municipality nothing is captured.
+            if (HistogramGemeentenOverzichtTabel.ItemsSource is ObservableCollection<HistogramGemeenteGebeurtenis> HistogramGemeenten && ViewModel.Gemeenten.Any(Parameter => Parameter.Actief))
             {
                 // One subfolder per run, named after the first active municipality plus a
-                // timestamp, keeps each series of images apart. If no municipality is active,
-                // FirstOrDefault returns null and this line throws.
+                // timestamp, keeps each series of images apart.
                 string SubMap = Path.Combine(Map, ViewModel.Gemeenten.Where(Parameter => Parameter.Actief).FirstOrDefault().Omschrijving + "_" + DateTime.Now.ToString("yyyyMMdd HHmmss"));
                 Directory.CreateDirectory(SubMap);
                 Menu.SelectedItem = Radartellingen;
