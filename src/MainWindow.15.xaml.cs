@@ -254,7 +254,7 @@ namespace ValneMex
         private void BuiSelecteren(object sender, MouseButtonEventArgs e)
         {
             // A Bui as sender (a map pin) reacts only to a double click. Any other sender uses the
-            // table selection and always reacts.
+            // table selection and reacts when a row is selected.
             e.Handled = true;
             Bui Bui = sender as Bui;
             bool Reageren = false;
