@@ -56,7 +56,7 @@ namespace ValneMex
 
             ObservableCollection<RegenmeterWaarde> Regenmeterwaarden = new ObservableCollection<RegenmeterWaarde>();
 
-            if (Path.GetExtension(Bestand).Equals(".csv"))
+            if (Path.GetExtension(Bestand).Equals(".csv", StringComparison.OrdinalIgnoreCase))
             {
                 using (FileStream fs = File.OpenRead(Bestand))
                 {
