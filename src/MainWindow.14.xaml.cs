@@ -155,8 +155,8 @@ namespace ValneMex
                         double DatumWaarde = 0;
                         double Neerslag = 0;
                         var LocalDatum = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
-                        if (double.TryParse(Regel.Cells[1, 2].Value2.ToString(CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out DatumWaarde)
-                            && double.TryParse(Regel.Cells[1, 3].Value2.ToString(CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out Neerslag))
+                        if (double.TryParse((string)Regel.Cells[1, 2].Value2?.ToString(CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out DatumWaarde)
+                            && double.TryParse((string)Regel.Cells[1, 3].Value2?.ToString(CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out Neerslag))
                         {
                             // Excel stores date and time as an OLE Automation serial number.
                             DateTime Datum = DateTime.FromOADate(DatumWaarde);

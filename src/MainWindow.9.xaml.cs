@@ -70,10 +70,10 @@ namespace ValneMex
 	            // daylight-saving offset in force on each date.
 	            TimeZoneInfo RadarTimeZoneInfo = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
 	            string[] Formatters = new[] { "yyyy/MM/dd HH:mm:ss", "yyyy-MM-dd HH:mm:ss" };
-	            // Rows whose time or amount does not parse, such as the header row, are skipped
-	            // but still count toward progress.
-	            if (DateTime.TryParseExact((Rij).Cells[1, 2].Value2.ToString(CultureInfo.InvariantCulture), Formatters, null, System.Globalization.DateTimeStyles.None, out Datum) == true
-                    && double.TryParse(((Rij).Cells[1, 3].Value2).ToString(CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out Neerslag) == true)
+	            // Rows whose time or amount is empty or does not parse, such as the header row, are
+	            // skipped but still count toward progress.
+	            if (DateTime.TryParseExact((string)(Rij).Cells[1, 2].Value2?.ToString(CultureInfo.InvariantCulture), Formatters, null, System.Globalization.DateTimeStyles.None, out Datum) == true
+                    && double.TryParse((string)((Rij).Cells[1, 3].Value2)?.ToString(CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Any, CultureInfo.InvariantCulture, out Neerslag) == true)
 	            {
 	                this.ViewModel.RadarInstellingen.RegenmeterWaardenBron.Add(new RegenmeterWaarde()
 	                {
