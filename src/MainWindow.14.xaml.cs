@@ -243,9 +243,9 @@ namespace ValneMex
 
                 double Neerslag = 0;
 
-                // Slots are written while their start lies before the last reading's time, so the
-                // last reading's own span past that point adds no slot.
-                while (StartTijd < Regenmeterwaarden.LastOrDefault().Datum)
+                // Slots are written while their start lies before the end of the last reading's
+                // five-minute span, so its rainfall is in the output too.
+                while (StartTijd < Regenmeterwaarden.LastOrDefault().Datum.AddMinutes(5))
                 {
                     // Year and month pairs are collected once each; radar files are stored per
                     // year and month, so they set which folders are downloaded.
