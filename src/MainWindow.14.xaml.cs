@@ -56,7 +56,7 @@ namespace ValneMex
 
             ObservableCollection<RegenmeterWaarde> Regenmeterwaarden = new ObservableCollection<RegenmeterWaarde>();
 
-            if (Path.GetExtension(Bestand).Equals(".csv"))
+            if (Path.GetExtension(Bestand).Equals(".csv", StringComparison.OrdinalIgnoreCase))
             {
                 using (FileStream fs = File.OpenRead(Bestand))
                 {
@@ -155,8 +155,8 @@ namespace ValneMex
                         double DatumWaarde = 0;
                         double Neerslag = 0;
                         var LocalDatum = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
-                        if (double.TryParse(Regel.Cells[1, 2].Value2.ToString(CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out DatumWaarde)
-                            && double.TryParse(Regel.Cells[1, 3].Value2.ToString(CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out Neerslag))
+                        if (double.TryParse((string)Regel.Cells[1, 2].Value2?.ToString(CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out DatumWaarde)
+                            && double.TryParse((string)Regel.Cells[1, 3].Value2?.ToString(CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out Neerslag))
                         {
                             // Excel stores date and time as an OLE Automation serial number.
                             DateTime Datum = DateTime.FromOADate(DatumWaarde);
@@ -243,9 +243,9 @@ namespace ValneMex
 
                 double Neerslag = 0;
 
-                // Slots are written while their start lies before the last reading's time, so the
-                // last reading's own span past that point adds no slot.
-                while (StartTijd < Regenmeterwaarden.LastOrDefault().Datum)
+                // Slots are written while their start lies before the end of the last reading's
+                // five-minute span, so its rainfall is in the output too.
+                while (StartTijd < Regenmeterwaarden.LastOrDefault().Datum.AddMinutes(5))
                 {
                     // Year and month pairs are collected once each; radar files are stored per
                     // year and month, so they set which folders are downloaded.

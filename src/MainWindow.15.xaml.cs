@@ -130,11 +130,11 @@ namespace ValneMex
             {
                 Directory.CreateDirectory(Map);
             }
-            if (HistogramGemeentenOverzichtTabel.ItemsSource is ObservableCollection<HistogramGemeenteGebeurtenis> HistogramGemeenten)
+            // Without an active municipality nothing is captured.
+            if (HistogramGemeentenOverzichtTabel.ItemsSource is ObservableCollection<HistogramGemeenteGebeurtenis> HistogramGemeenten && ViewModel.Gemeenten.Any(Parameter => Parameter.Actief))
             {
                 // One subfolder per run, named after the first active municipality plus a
-                // timestamp, keeps each series of images apart. If no municipality is active,
-                // FirstOrDefault returns null and this line throws.
+                // timestamp, keeps each series of images apart.
                 string SubMap = Path.Combine(Map, ViewModel.Gemeenten.Where(Parameter => Parameter.Actief).FirstOrDefault().Omschrijving + "_" + DateTime.Now.ToString("yyyyMMdd HHmmss"));
                 Directory.CreateDirectory(SubMap);
                 Menu.SelectedItem = Radartellingen;
@@ -254,7 +254,7 @@ namespace ValneMex
         private void BuiSelecteren(object sender, MouseButtonEventArgs e)
         {
             // A Bui as sender (a map pin) reacts only to a double click. Any other sender uses the
-            // table selection and always reacts.
+            // table selection and reacts when a row is selected.
             e.Handled = true;
             Bui Bui = sender as Bui;
             bool Reageren = false;
@@ -267,9 +267,9 @@ namespace ValneMex
             }
             else
             {
-                // With no selected row this is null, and the Bui properties used below then throw.
+                // With no selected row this is null, and nothing happens.
                 Bui = BuienTabel.SelectedItem as Bui;
-                Reageren = true;
+                Reageren = Bui != null;
             }
             if (Reageren)
             {
@@ -396,28 +396,24 @@ namespace ValneMex
                         {
                             case false:
                                 {                                    
-                                    // This prompt is not awaited. The loop and the saving below go
-                                    // on right away, and the dispatcher runs the posted steps
-                                    // later, in the order they were posted.
-                                    this.ShowInputAsync("REGENMETER-UPLOAD", "Geef het rij-getal in waar de tekst \"stationMetadataId\" voorkomt.").ContinueWith(Parameter =>
+                                    // The prompt is awaited, so the showers are read with the
+                                    // row given before they are saved below.
+                                    string Invoer = await this.ShowInputAsync("REGENMETER-UPLOAD", "Geef het rij-getal in waar de tekst \"stationMetadataId\" voorkomt.");
+                                    if (Invoer != null)
                                     {
-                                        if (Parameter.Result != null)
+                                        int Rij;
+                                        int.TryParse(Invoer, out Rij);
+                                        if (Rij > 0)
                                         {
-                                            int Rij;
-                                            int.TryParse(Parameter.Result, out Rij);
-                                            if (Rij > 0)
-                                            {
-                                                // The workbook must be open before the sheet is
-                                                // taken from it, and the sheet before reading. The
-                                                // posted order keeps that sequence.
-                                                Dispatcher.BeginInvoke(new Action(() => Werkboek = null));
-                                                Dispatcher.BeginInvoke(new Action(() => Werkboek = Bestand.Openen()));
-                                                Dispatcher.BeginInvoke(new Action(() => Sheet = null));
-                                                Dispatcher.BeginInvoke(new Action(() => Sheet = (Microsoft.Office.Interop.Excel.Worksheet)Werkboek.Sheets[1]));
-                                                Dispatcher.BeginInvoke(new Action(async () => Buien = await Bestand.VVDB_InlezenAsync(Sheet, Rij)));                                                
-                                            }
+                                            // The data points below are read from this same row.
+                                            RegenmeterRij = Rij;
+                                            Werkboek = null;
+                                            Werkboek = Bestand.Openen();
+                                            Sheet = null;
+                                            Sheet = (Microsoft.Office.Interop.Excel.Worksheet)Werkboek.Sheets[1];
+                                            Buien = await Bestand.VVDB_InlezenAsync(Sheet, Rij);
                                         }
-                                    });                                    
+                                    }
                                 }
                                 break;
                             // VVDB ---
@@ -504,9 +500,10 @@ namespace ValneMex
                             var schema = @"x,y,lengtegraad,breedtegraad,cbs_code,straal,weerstation
 
 0,0,{Lengtegraad},{Breedtegraad},CBS,0,";
-                            // The schema's header words are replaced by the cell's actual values.
-                            // When the cell has no weather station, "-1" is written instead.
-                            schema = schema.Replace("x,y,lengtegraad,breedtegraad,cbs_code,straal,weerstation", Bui.Vak.X.ToString() + "," + Bui.Vak.Y.ToString() + "," + Bui.Vak.Lengtegraad.ToString(CultureInfo.InvariantCulture) + "," + Bui.Vak.Breedtegraad.ToString(CultureInfo.InvariantCulture) + ",CBS,0," + (string.IsNullOrWhiteSpace(Bui.Vak.Weerstation) ? "-1" : Bui.Vak.Weerstation));
+                            // The schema's value row is filled with the cell's actual values under
+                            // its header. When the cell has no weather station, "-1" is written
+                            // instead.
+                            schema = schema.Replace("0,0,{Lengtegraad},{Breedtegraad},CBS,0", Bui.Vak.X.ToString() + "," + Bui.Vak.Y.ToString() + "," + Bui.Vak.Lengtegraad.ToString(CultureInfo.InvariantCulture) + "," + Bui.Vak.Breedtegraad.ToString(CultureInfo.InvariantCulture) + ",CBS,0," + (string.IsNullOrWhiteSpace(Bui.Vak.Weerstation) ? "-1" : Bui.Vak.Weerstation));
                             var headstring = @"LOCATION,DATETIME,GRID:120 x 120 x 1 x 1,5,0";
                             LocationRect MapBoundingRectangle = BuienKaart.BoundingRectangle;
                             int Azimut = (int)ViewModel.ExtraInstellingen.BuienWeergaveGrootteSpinner.Value;
@@ -544,7 +541,7 @@ namespace ValneMex
                                 }
                                 // Loop ---
                                 string Regel = newstring.Replace("LOCATION", Datapunt.PlaatsLandCode).Replace("DATETIME", Datapunt.DatumBegin.AddHours(-(ExtraTijd * (Loops + 1))).ToString("yyyy-MM-dd HH:mm:ss"));
-                                Tekst += Regel.Replace("unknown", "2023") + "\r\n" + deltastr.Replace("\r\n", "") + Datapunt.Regenwaarde + ",";
+                                Tekst += Regel.Replace("unknown", "2023") + "\r\n" + deltastr.Replace("\r\n", "") + "," + Datapunt.Regenwaarde + ",";
                                 // Each record holds Azimut × Azimut cells. The rain value fills
                                 // the first cell and this loop pads the rest with zeros. For
                                 // example, Azimut 3 gives the value plus 8 zeros, so 9 cells.
