@@ -203,10 +203,9 @@ namespace ValneMex
             }
             else
             {
-                // When nothing is selected this is null, and the Logboek and Datum lines below use
-                // it without checking.
+                // When nothing is selected this is null, and there is no search to open.
                 Zoekopdracht = ZoekopdrachtenTabel.SelectedItem as NetatmoZoekopdracht;
-                SelecteerKlik = true;
+                SelecteerKlik = Zoekopdracht != null;
             }
 
             if (SelecteerKlik)
@@ -330,7 +329,7 @@ namespace ValneMex
             else
             {
                 Gebeurtenis = GebeurtenissenTabel.SelectedItem as RadarGebeurtenis;
-                SelecteerKlik = true;
+                SelecteerKlik = Gebeurtenis != null;
             }
 
             if (SelecteerKlik)
