@@ -292,10 +292,10 @@ namespace ValneMex
                             // Same 10000 factor as RadarOpslaan, which writes the undivided sum to
                             // "neerslag".
                             Gebeurtenis.Neerslag = NeerslagEen / 10000;
-                            // Rounded hours between begin and end, with no extra day added. A
-                            // failed date parse leaves DateTime.MinValue, which can give a very
-                            // large or negative value.
-                            Gebeurtenis.Duur = (int)Math.Round((Gebeurtenis.DatumEind - Gebeurtenis.DatumBegin).TotalHours);
+                            // Rounded hours between begin and the end of the end day, the same
+                            // AddDays(1) as RadarOpslaan. A failed date parse leaves
+                            // DateTime.MinValue, which can give a very large or negative value.
+                            Gebeurtenis.Duur = (int)Math.Round((Gebeurtenis.DatumEind.AddDays(1) - Gebeurtenis.DatumBegin).TotalHours);
 
                             ViewModel.RadarGebeurtenissen.Add(Gebeurtenis);
                         }
@@ -451,8 +451,7 @@ namespace ValneMex
                 // together.
                 RadarGebeurtenis.Neerslag = NeerslagTandem / 10000;
                 // The AddDays(1) counts the end day as a whole day, so one start date with the
-                // same end date gives 24 hours. RadarGebeurtenissenInlezen works out Duur without
-                // this day, so a reloaded event shows 24 hours less than a new one.
+                // same end date gives 24 hours. RadarGebeurtenissenInlezen adds the same day.
                 RadarGebeurtenis.Duur = (RadarGebeurtenis.DatumEind.AddDays(1) - RadarGebeurtenis.DatumBegin).TotalHours;
 
                 XmlWriter.WriteAttributeString("neerslag", NeerslagTandem.ToString(CultureInfo.InvariantCulture));
