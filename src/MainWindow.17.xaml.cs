@@ -392,9 +392,9 @@ namespace ValneMex
             int.TryParse(ViewModel.RadarInstellingen.VakX, out int X);
             int.TryParse(ViewModel.RadarInstellingen.VakY, out int Y);
 
-            // Same lookup as when reading events. Here nothing catches a miss, so a cell outside
-            // every Gemeente throws from this handler.
-            RadarVak Vak = ViewModel.Gemeenten.Where(Parameter => Parameter.RadarVakken.Count(SubParameter => SubParameter.X.Equals(X) && SubParameter.Y.Equals(Y)) > 0).FirstOrDefault().RadarVakken.Where(Parameter => Parameter.X.Equals(X) && Parameter.Y.Equals(Y)).FirstOrDefault();
+            // Same lookup as when reading events. A cell outside every Gemeente gives null, and
+            // nothing is saved below.
+            RadarVak Vak = ViewModel.Gemeenten.Where(Parameter => Parameter.RadarVakken.Count(SubParameter => SubParameter.X.Equals(X) && SubParameter.Y.Equals(Y)) > 0).FirstOrDefault()?.RadarVakken.Where(Parameter => Parameter.X.Equals(X) && Parameter.Y.Equals(Y)).FirstOrDefault();
 
             RadarGebeurtenis RadarGebeurtenis = new RadarGebeurtenis
             {
@@ -413,6 +413,14 @@ namespace ValneMex
             // 5 gives (2*5)+2 = 12, the middle of indexes 0..24. Raster 0 or an unparsable value
             // gives index 0, and an even Raster lands below and right of the true centre.
             int Index = (((Raster - 1) / 2) * Raster) + ((Raster - 1) / 2);
+
+            // Without a Gemeente for the cell, or before a search has filled the cells, there is
+            // no event to save.
+            if (Vak == null || Index >= ViewModel.RadarInstellingen.RadarVakken.Count)
+            {
+                ShowMessage("RADAR OPSLAAN", "Zoek eerst de radargegevens van een vak binnen een gemeente.", MessageDialogStyle.Affirmative).ConfigureAwait(false);
+                return;
+            }
 
             // The walk starts at midnight of the start day, not at DatumBegin, so the month list
             // assumes the rain values begin at the start of that day.
