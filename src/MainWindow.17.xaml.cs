@@ -30,7 +30,15 @@ namespace ValneMex
                 // A null result means the dialog was cancelled, so nothing is saved.
                 if (Input.Result != null)
                 {
-                    NetatmoZoekopdrachtOpslaan(Input.Result);
+                    // A failed save is reported, since nothing observes this continuation.
+                    try
+                    {
+                        NetatmoZoekopdrachtOpslaan(Input.Result);
+                    }
+                    catch (Exception)
+                    {
+                        Dispatcher.Invoke(() => ShowMessage("NETATMO ZOEKOPDRACHT OPSLAAN", "Er is een fout opgetreden bij het opslaan.", MessageDialogStyle.Affirmative));
+                    }
                 }
             });
         }
@@ -63,8 +71,8 @@ namespace ValneMex
                     DatumArchief = DateTime.Now,
                     Datum = ViewModel.NetatmoInstellingen.Datum,
                     Duur = ViewModel.NetatmoInstellingen.Duur,
-                    Neerslag = ViewModel.NetatmoStations.Max(Parameter => Parameter.Neerslag),
-                    M60 = ViewModel.NetatmoStations.Max(Parameter => Parameter.M60),
+                    Neerslag = ViewModel.NetatmoStations.Select(Parameter => Parameter.Neerslag).DefaultIfEmpty().Max(),
+                    M60 = ViewModel.NetatmoStations.Select(Parameter => Parameter.M60).DefaultIfEmpty().Max(),
                 };
             }));
 
