@@ -45,11 +45,12 @@ namespace ValneMex
             double e_radius = 6378135; // equatorial
             double p_radius = 6356750; // polar
 
-            // The earth radius is taken at the first latitude only, as (a*b*cos)^2 / ((a*cos)^2 +
-            // (b*sin)^2); at the equator this gives b, about 6356750 m, and the result is that
-            // radius times the angle in metres. Example: one degree of latitude along the equator
-            // gives about 110.9 km.
-            double numerator = Math.Pow((e_radius * p_radius * Math.Cos(Latitude1 / 180 * Math.PI)), 2);
+            // The earth radius is taken at the first latitude only, as the square root of
+            // ((a*a*cos)^2 + (b*b*sin)^2) / ((a*cos)^2 + (b*sin)^2); at the equator this gives a,
+            // about 6378135 m, at 52 degrees about 6365 km, and the result is that radius times
+            // the angle in metres. Example: one degree of latitude along the equator gives about
+            // 111.3 km.
+            double numerator = Math.Pow((e_radius * e_radius * Math.Cos(Latitude1 / 180 * Math.PI)), 2) + Math.Pow((p_radius * p_radius * Math.Sin(Latitude1 / 180 * Math.PI)), 2);
             double denominator = Math.Pow((e_radius * Math.Cos(Latitude1 / 180 * Math.PI)), 2) + Math.Pow((p_radius * Math.Sin(Latitude1 / 180 * Math.PI)), 2);
             return (Math.Sqrt(numerator / denominator) * angle);
         }
