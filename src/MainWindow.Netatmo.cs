@@ -302,10 +302,17 @@ namespace ValneMex
         /// <summary>
         /// Wordt uitgevoerd als de downloaden van Netatmo data klaar is.
         /// </summary>
-        private void NetatmoSamenvattingDownloadenCompleet(object sender, RunWorkerCompletedEventArgs e)
+        private async void NetatmoSamenvattingDownloadenCompleet(object sender, RunWorkerCompletedEventArgs e)
         {
             // Voortgangsdialoog sluiten
-            VoortgangsDialoog.CloseAsync();
+            await VoortgangsDialoog.CloseAsync();
+
+            // A failed worker has no result, so the user is told instead.
+            if (e.Error != null)
+            {
+                await ShowMessage("NETATMO DATA DOWNLOADEN", "Er is een fout opgetreden bij het opslaan van de samenvatting.", MessageDialogStyle.Affirmative);
+                return;
+            }
 
             string Omschrijving = e.Result as string;
             string Pad = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo");
@@ -449,8 +456,9 @@ namespace ValneMex
             }
             ws = null;
 
-            // Save and close failures are swallowed, so the completion handler runs and opens the
-            // folder even when no file was written.
+            // A save or close failure is kept until Excel has been closed, and then thrown so the
+            // completion handler reports it.
+            Exception OpslaanFout = null;
             try
             {
                 _Workbook.SaveAs(Bestand, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
@@ -461,8 +469,9 @@ namespace ValneMex
                 Marshal.ReleaseComObject(_Workbook);
                 _Workbook = null;
             }
-            catch (Exception)
+            catch (Exception Fout)
             {
+                OpslaanFout = Fout;
             }
 
             // Excel afsluiten
@@ -480,6 +489,11 @@ namespace ValneMex
             GC.WaitForPendingFinalizers();
             GC.Collect();
             GC.WaitForPendingFinalizers();
+
+            if (OpslaanFout != null)
+            {
+                throw OpslaanFout;
+            }
 
             // The description is passed on to the completion handler through the result.
             e.Result = Omschrijving;
@@ -533,10 +547,18 @@ namespace ValneMex
         /// <summary>
         /// Wordt uitgevoerd als de downloaden van Netatmo data klaar is.
         /// </summary>
-        private void NetatmoDownloadenCompleet(object sender, RunWorkerCompletedEventArgs e)
+        private async void NetatmoDownloadenCompleet(object sender, RunWorkerCompletedEventArgs e)
         {
             // Voortgangsdialoog sluiten
-            VoortgangsDialoog.CloseAsync();
+            await VoortgangsDialoog.CloseAsync();
+
+            // A failed worker has no result: the lock is released and the user is told.
+            if (e.Error != null)
+            {
+                ViewModel.RadarInstellingen.NetatmoSlot = false;
+                await ShowMessage("NETATMO DATA DOWNLOADEN", "Er is een fout opgetreden bij het downloaden.", MessageDialogStyle.Affirmative);
+                return;
+            }
 
             string Omschrijving = e.Result as string;
             string Pad = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo");
