@@ -142,12 +142,14 @@ namespace ValneMex
             IRestResponse response = Client.Execute(Request);
 
             // The response content is deserialized without checking the status code. An error body
-            // may still produce a non-null object whose token fields are null, and those nulls
-            // would then be stored below.
-            ViewModel.NetatmoAuth = JsonConvert.DeserializeObject<NetatmoAuth>(response.Content);
+            // may still produce a non-null object whose token fields are null, so only a response
+            // with both tokens replaces the stored ones.
+            NetatmoAuth Nieuw = JsonConvert.DeserializeObject<NetatmoAuth>(response.Content);
 
-            if (ViewModel.NetatmoAuth != null)
+            if (Nieuw != null && Nieuw.access_token != null && Nieuw.refresh_token != null)
             {
+                ViewModel.NetatmoAuth = Nieuw;
+
                 // Opslaan
                 ViewModel.NetatmoAuth.Datum = DateTime.Now;
 
@@ -176,13 +178,14 @@ namespace ValneMex
             Request.AddParameter("application/x-www-form-urlencoded", $"grant_type=refresh_token&refresh_token={ViewModel.NetatmoAuth.refresh_token}&client_id={NetatmoID}&client_secret={NetatmoSecret}", ParameterType.RequestBody);
             IRestResponse response = Client.Execute(Request);
 
-            // This replaces the auth object that holds the refresh token used in the request
-            // above. If deserialization yields null, the refresh token is gone and later loads
-            // skip the expiry check entirely.
-            ViewModel.NetatmoAuth = JsonConvert.DeserializeObject<NetatmoAuth>(response.Content);
+            // Only a response with new tokens replaces the auth object that holds the refresh
+            // token used in the request above. An error body or no body keeps the current one.
+            NetatmoAuth Vernieuwd = JsonConvert.DeserializeObject<NetatmoAuth>(response.Content);
 
-            if (ViewModel.NetatmoAuth != null)
+            if (Vernieuwd != null && Vernieuwd.access_token != null && Vernieuwd.refresh_token != null)
             {
+                ViewModel.NetatmoAuth = Vernieuwd;
+
                 // Opslaan
                 ViewModel.NetatmoAuth.Datum = DateTime.Now;
 
@@ -229,7 +232,7 @@ namespace ValneMex
                     NetatmoError = "Netatmo authenticatie mislukt.";
                 }
 
-                // This is checked again because a refresh may have replaced NetatmoAuth with null.
+                // NetatmoAuth is null when no tokens were ever set.
                 if (ViewModel.NetatmoAuth != null)
                 {
                     // The counter is raised in memory only. It is written to disk only when a
