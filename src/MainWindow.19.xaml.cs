@@ -375,7 +375,9 @@ namespace ValneMex
 								}
 								catch
 								{
-
+									// A failed or short file leaves no radar total for this cell,
+									// rather than a partial one.
+									RadarNeerslagen = new List<double>();
 								}
 							}
 						}
@@ -421,7 +423,12 @@ namespace ValneMex
 											Neerslag = 0;
 										}
 
-										Station.Neerslag = Station.Neerslag + Neerslag;
+										// Readings from the 15 minutes before the period only
+										// count in the split below, not in the total.
+										if (DateTime >= ViewModel.NetatmoInstellingen.Datum)
+										{
+											Station.Neerslag = Station.Neerslag + Neerslag;
+										}
 										Station.BronWaarden.Add(new RegenmeterWaarde() { Datum = DateTime, Neerslag = Neerslag });
 
 										Nummering++;
@@ -442,11 +449,11 @@ namespace ValneMex
 						if (Station.BronWaarden.Count > 0)
 						{
 							// Without a step_time in the response, the length of the
-							// second-to-last range is used. This needs at least two values; with
-							// one, the index is -1 and the outer catch is reached.
+							// second-to-last range is used. With one value there is none, and
+							// one 5-minute step is used.
 							if (Tijdstap.Equals(0))
 							{
-								Tijdstap = (int)Station.BronWaarden[Station.BronWaarden.Count - 2].DatumRange.Duration.TotalSeconds;
+								Tijdstap = Station.BronWaarden.Count > 1 ? (int)Station.BronWaarden[Station.BronWaarden.Count - 2].DatumRange.Duration.TotalSeconds : 300;
 							}
 
 							// The last value has no next timestamp, so its range is given one step
@@ -558,7 +565,8 @@ namespace ValneMex
 								// difference / mean of both totals). For example, radar total
 								// 20000 and station total 2 (× 10000 = 20000) give a mean of
 								// 20000. Differences summing to 4000 are halved to 2000, giving (1
-								// − 0.1) × 100 = 90.
+								// − 0.1) × 100 = 90. With both totals zero the factor stays
+								// unknown (-1).
 								double SomRadarNeerslag = (RadarNeerslagen.Sum() + StationNeerslagen.Sum() * 10000) / 2;
 
 								double VerschilRadarNeerslag = 0;
@@ -574,7 +582,7 @@ namespace ValneMex
 
 								VerschilRadarNeerslag = VerschilRadarNeerslag / 2;
 
-								Station.BedekkingFactor = (int)((1 - (VerschilRadarNeerslag / SomRadarNeerslag)) * 100);
+								Station.BedekkingFactor = SomRadarNeerslag > 0 ? (int)((1 - (VerschilRadarNeerslag / SomRadarNeerslag)) * 100) : -1;
 							}
 						}
 					}
