@@ -30,7 +30,15 @@ namespace ValneMex
                 // A null result means the dialog was cancelled, so nothing is saved.
                 if (Input.Result != null)
                 {
-                    NetatmoZoekopdrachtOpslaan(Input.Result);
+                    // A failed save is reported, since nothing observes this continuation.
+                    try
+                    {
+                        NetatmoZoekopdrachtOpslaan(Input.Result);
+                    }
+                    catch (Exception)
+                    {
+                        Dispatcher.Invoke(() => ShowMessage("NETATMO ZOEKOPDRACHT OPSLAAN", "Er is een fout opgetreden bij het opslaan.", MessageDialogStyle.Affirmative));
+                    }
                 }
             });
         }
@@ -63,8 +71,8 @@ namespace ValneMex
                     DatumArchief = DateTime.Now,
                     Datum = ViewModel.NetatmoInstellingen.Datum,
                     Duur = ViewModel.NetatmoInstellingen.Duur,
-                    Neerslag = ViewModel.NetatmoStations.Max(Parameter => Parameter.Neerslag),
-                    M60 = ViewModel.NetatmoStations.Max(Parameter => Parameter.M60),
+                    Neerslag = ViewModel.NetatmoStations.Select(Parameter => Parameter.Neerslag).DefaultIfEmpty().Max(),
+                    M60 = ViewModel.NetatmoStations.Select(Parameter => Parameter.M60).DefaultIfEmpty().Max(),
                 };
             }));
 
@@ -203,10 +211,9 @@ namespace ValneMex
             }
             else
             {
-                // When nothing is selected this is null, and the Logboek and Datum lines below use
-                // it without checking.
+                // When nothing is selected this is null, and there is no search to open.
                 Zoekopdracht = ZoekopdrachtenTabel.SelectedItem as NetatmoZoekopdracht;
-                SelecteerKlik = true;
+                SelecteerKlik = Zoekopdracht != null;
             }
 
             if (SelecteerKlik)
@@ -293,10 +300,10 @@ namespace ValneMex
                             // Same 10000 factor as RadarOpslaan, which writes the undivided sum to
                             // "neerslag".
                             Gebeurtenis.Neerslag = NeerslagEen / 10000;
-                            // Rounded hours between begin and end, with no extra day added. A
-                            // failed date parse leaves DateTime.MinValue, which can give a very
-                            // large or negative value.
-                            Gebeurtenis.Duur = (int)Math.Round((Gebeurtenis.DatumEind - Gebeurtenis.DatumBegin).TotalHours);
+                            // Rounded hours between begin and the end of the end day, the same
+                            // AddDays(1) as RadarOpslaan. A failed date parse leaves
+                            // DateTime.MinValue, which can give a very large or negative value.
+                            Gebeurtenis.Duur = (int)Math.Round((Gebeurtenis.DatumEind.AddDays(1) - Gebeurtenis.DatumBegin).TotalHours);
 
                             ViewModel.RadarGebeurtenissen.Add(Gebeurtenis);
                         }
@@ -330,7 +337,7 @@ namespace ValneMex
             else
             {
                 Gebeurtenis = GebeurtenissenTabel.SelectedItem as RadarGebeurtenis;
-                SelecteerKlik = true;
+                SelecteerKlik = Gebeurtenis != null;
             }
 
             if (SelecteerKlik)
@@ -393,9 +400,9 @@ namespace ValneMex
             int.TryParse(ViewModel.RadarInstellingen.VakX, out int X);
             int.TryParse(ViewModel.RadarInstellingen.VakY, out int Y);
 
-            // Same lookup as when reading events. Here nothing catches a miss, so a cell outside
-            // every Gemeente throws from this handler.
-            RadarVak Vak = ViewModel.Gemeenten.Where(Parameter => Parameter.RadarVakken.Count(SubParameter => SubParameter.X.Equals(X) && SubParameter.Y.Equals(Y)) > 0).FirstOrDefault().RadarVakken.Where(Parameter => Parameter.X.Equals(X) && Parameter.Y.Equals(Y)).FirstOrDefault();
+            // Same lookup as when reading events. A cell outside every Gemeente gives null, and
+            // nothing is saved below.
+            RadarVak Vak = ViewModel.Gemeenten.Where(Parameter => Parameter.RadarVakken.Count(SubParameter => SubParameter.X.Equals(X) && SubParameter.Y.Equals(Y)) > 0).FirstOrDefault()?.RadarVakken.Where(Parameter => Parameter.X.Equals(X) && Parameter.Y.Equals(Y)).FirstOrDefault();
 
             RadarGebeurtenis RadarGebeurtenis = new RadarGebeurtenis
             {
@@ -414,6 +421,14 @@ namespace ValneMex
             // 5 gives (2*5)+2 = 12, the middle of indexes 0..24. Raster 0 or an unparsable value
             // gives index 0, and an even Raster lands below and right of the true centre.
             int Index = (((Raster - 1) / 2) * Raster) + ((Raster - 1) / 2);
+
+            // Without a Gemeente for the cell, or before a search has filled the cells, there is
+            // no event to save.
+            if (Vak == null || Index >= ViewModel.RadarInstellingen.RadarVakken.Count)
+            {
+                ShowMessage("RADAR OPSLAAN", "Zoek eerst de radargegevens van een vak binnen een gemeente.", MessageDialogStyle.Affirmative).ConfigureAwait(false);
+                return;
+            }
 
             // The walk starts at midnight of the start day, not at DatumBegin, so the month list
             // assumes the rain values begin at the start of that day.
@@ -452,8 +467,7 @@ namespace ValneMex
                 // together.
                 RadarGebeurtenis.Neerslag = NeerslagTandem / 10000;
                 // The AddDays(1) counts the end day as a whole day, so one start date with the
-                // same end date gives 24 hours. RadarGebeurtenissenInlezen works out Duur without
-                // this day, so a reloaded event shows 24 hours less than a new one.
+                // same end date gives 24 hours. RadarGebeurtenissenInlezen adds the same day.
                 RadarGebeurtenis.Duur = (RadarGebeurtenis.DatumEind.AddDays(1) - RadarGebeurtenis.DatumBegin).TotalHours;
 
                 XmlWriter.WriteAttributeString("neerslag", NeerslagTandem.ToString(CultureInfo.InvariantCulture));

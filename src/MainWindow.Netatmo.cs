@@ -45,11 +45,12 @@ namespace ValneMex
             double e_radius = 6378135; // equatorial
             double p_radius = 6356750; // polar
 
-            // The earth radius is taken at the first latitude only, as (a*b*cos)^2 / ((a*cos)^2 +
-            // (b*sin)^2); at the equator this gives b, about 6356750 m, and the result is that
-            // radius times the angle in metres. Example: one degree of latitude along the equator
-            // gives about 110.9 km.
-            double numerator = Math.Pow((e_radius * p_radius * Math.Cos(Latitude1 / 180 * Math.PI)), 2);
+            // The earth radius is taken at the first latitude only, as the square root of
+            // ((a*a*cos)^2 + (b*b*sin)^2) / ((a*cos)^2 + (b*sin)^2); at the equator this gives a,
+            // about 6378135 m, at 52 degrees about 6365 km, and the result is that radius times
+            // the angle in metres. Example: one degree of latitude along the equator gives about
+            // 111.3 km.
+            double numerator = Math.Pow((e_radius * e_radius * Math.Cos(Latitude1 / 180 * Math.PI)), 2) + Math.Pow((p_radius * p_radius * Math.Sin(Latitude1 / 180 * Math.PI)), 2);
             double denominator = Math.Pow((e_radius * Math.Cos(Latitude1 / 180 * Math.PI)), 2) + Math.Pow((p_radius * Math.Sin(Latitude1 / 180 * Math.PI)), 2);
             return (Math.Sqrt(numerator / denominator) * angle);
         }
@@ -301,10 +302,17 @@ namespace ValneMex
         /// <summary>
         /// Wordt uitgevoerd als de downloaden van Netatmo data klaar is.
         /// </summary>
-        private void NetatmoSamenvattingDownloadenCompleet(object sender, RunWorkerCompletedEventArgs e)
+        private async void NetatmoSamenvattingDownloadenCompleet(object sender, RunWorkerCompletedEventArgs e)
         {
             // Voortgangsdialoog sluiten
-            VoortgangsDialoog.CloseAsync();
+            await VoortgangsDialoog.CloseAsync();
+
+            // A failed worker has no result, so the user is told instead.
+            if (e.Error != null)
+            {
+                await ShowMessage("NETATMO DATA DOWNLOADEN", "Er is een fout opgetreden bij het opslaan van de samenvatting.", MessageDialogStyle.Affirmative);
+                return;
+            }
 
             string Omschrijving = e.Result as string;
             string Pad = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo");
@@ -448,8 +456,9 @@ namespace ValneMex
             }
             ws = null;
 
-            // Save and close failures are swallowed, so the completion handler runs and opens the
-            // folder even when no file was written.
+            // A save or close failure is kept until Excel has been closed, and then thrown so the
+            // completion handler reports it.
+            Exception OpslaanFout = null;
             try
             {
                 _Workbook.SaveAs(Bestand, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
@@ -460,8 +469,9 @@ namespace ValneMex
                 Marshal.ReleaseComObject(_Workbook);
                 _Workbook = null;
             }
-            catch (Exception)
+            catch (Exception Fout)
             {
+                OpslaanFout = Fout;
             }
 
             // Excel afsluiten
@@ -479,6 +489,11 @@ namespace ValneMex
             GC.WaitForPendingFinalizers();
             GC.Collect();
             GC.WaitForPendingFinalizers();
+
+            if (OpslaanFout != null)
+            {
+                throw OpslaanFout;
+            }
 
             // The description is passed on to the completion handler through the result.
             e.Result = Omschrijving;
@@ -532,10 +547,18 @@ namespace ValneMex
         /// <summary>
         /// Wordt uitgevoerd als de downloaden van Netatmo data klaar is.
         /// </summary>
-        private void NetatmoDownloadenCompleet(object sender, RunWorkerCompletedEventArgs e)
+        private async void NetatmoDownloadenCompleet(object sender, RunWorkerCompletedEventArgs e)
         {
             // Voortgangsdialoog sluiten
-            VoortgangsDialoog.CloseAsync();
+            await VoortgangsDialoog.CloseAsync();
+
+            // A failed worker has no result: the lock is released and the user is told.
+            if (e.Error != null)
+            {
+                ViewModel.RadarInstellingen.NetatmoSlot = false;
+                await ShowMessage("NETATMO DATA DOWNLOADEN", "Er is een fout opgetreden bij het downloaden.", MessageDialogStyle.Affirmative);
+                return;
+            }
 
             string Omschrijving = e.Result as string;
             string Pad = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo");
