@@ -381,11 +381,12 @@ namespace ValneMex
             }
             catch (Exception)
             {
-
+                // RadarExportCompleet closes the workbook, quits Excel and reports the failure.
+                throw;
             }
 
-            // Quit runs separately from SaveAs, so Excel is still closed and released when saving
-            // throws. Save errors are swallowed.
+            // Quit runs in its own try after a successful save, so a failure to quit is not
+            // reported as a failed export.
             try
             {
                 ExcelApplicatie.Quit();
