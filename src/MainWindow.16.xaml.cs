@@ -267,10 +267,10 @@ namespace ValneMex
             // name "VakX_VakY" must stay within those rules.
             Werkboek.Worksheets.Add(After: Werkboek.Sheets[Werkboek.Sheets.Count]).Name = this.ViewModel.RadarInstellingen.VakX + "_" + this.ViewModel.RadarInstellingen.VakY;
             // Workbooks.Add creates a workbook with its default sheet. Deleting index 1 after
-            // adding the named sheet behind it leaves the named sheet as the first sheet. This
-            // only works if the new workbook starts with exactly one sheet.
+            // adding the named sheet behind it leaves the named sheet as the last sheet, also
+            // when Excel starts a new workbook with more than one sheet.
             Werkboek.Worksheets[1].Delete();
-            Sheet = Werkboek.Worksheets[1] as Microsoft.Office.Interop.Excel.Worksheet;
+            Sheet = Werkboek.Worksheets[Werkboek.Sheets.Count] as Microsoft.Office.Interop.Excel.Worksheet;
 
             // Titelregel
             this.Sheet.Cells[1, 1] = "LocatieNaam";
@@ -307,6 +307,8 @@ namespace ValneMex
             // before the Excel process can exit.
             this.Sheet = null;
 
+            // A failed save is passed on to RegenmeterExportCompleet, which closes the workbook,
+            // quits Excel and reports the failure.
             try
             {
                 Werkboek.SaveAs(File,
@@ -326,7 +328,7 @@ namespace ValneMex
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(Werkboek);
                 Werkboek = null;
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
 
             try
             {
