@@ -48,11 +48,12 @@ namespace ValneMex
             this.ExcelApplicatie.DisplayAlerts = false;
             Microsoft.Office.Interop.Excel.Workbook OverzichtWerkboek = ExcelApplicatie.Workbooks.Add(Type.Missing);
             // A new sheet is added after the last one and the first sheet is then deleted, so the
-            // workbook ends up with one sheet called "Worksheet". Index 1 then refers to it.
+            // sheet called "Worksheet" is the last one, also when Excel starts a new workbook
+            // with more than one sheet.
             OverzichtWerkboek.Worksheets.Add(After: OverzichtWerkboek.Sheets[OverzichtWerkboek.Sheets.Count]).Name = "Worksheet";
             OverzichtWerkboek.Worksheets[1].Delete();
 
-            Microsoft.Office.Interop.Excel.Worksheet OverzichtSheet = (Microsoft.Office.Interop.Excel.Worksheet)OverzichtWerkboek.Worksheets[1];
+            Microsoft.Office.Interop.Excel.Worksheet OverzichtSheet = (Microsoft.Office.Interop.Excel.Worksheet)OverzichtWerkboek.Worksheets[OverzichtWerkboek.Sheets.Count];
             OverzichtSheet.Cells[6, 1] = "Datum";
            
             int count = 0;
@@ -92,7 +93,7 @@ namespace ValneMex
                 this.Werkboek.Worksheets.Add(After: this.Werkboek.Sheets[this.Werkboek.Sheets.Count]).Name = "Worksheet";
                 this.Werkboek.Worksheets[1].Delete();
 
-                this.Sheet = (Microsoft.Office.Interop.Excel.Worksheet)this.Werkboek.Worksheets[1];
+                this.Sheet = (Microsoft.Office.Interop.Excel.Worksheet)this.Werkboek.Worksheets[this.Werkboek.Sheets.Count];
                 this.Sheet.Cells[1, 1] = "StationName";
                 this.Sheet.Cells[1, 2] = "Long";
                 this.Sheet.Cells[1, 3] = "Lat";
