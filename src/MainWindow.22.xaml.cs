@@ -65,8 +65,8 @@ namespace ValneMex
                 aantalWerkbladen = 1;
                 rij = new int[] { 5 };
                 // Each sheet is appended after the last one, and the default first sheet of the
-                // new workbook is deleted afterwards. After that deletion, worksheet index 1 is
-                // the first added sheet, which is what sheetNo + 1 relies on later.
+                // new workbook is deleted afterwards. The added sheets are then the last
+                // aantalWerkbladen sheets, whatever number of sheets Excel starts a workbook with.
                 switch (ExportParameters[1])
                 {
                     case (int)Render.RenderAnalyse.AlleRasters:
@@ -75,8 +75,8 @@ namespace ValneMex
                     case (int)Render.RenderAnalyse.GemeentenKernen:
                         Werkboek.Worksheets.Add(After: Werkboek.Sheets[Werkboek.Sheets.Count]).Name = "gemeenten";
                         Werkboek.Worksheets.Add(After: Werkboek.Sheets[Werkboek.Sheets.Count]).Name = "kernen";
-                        // Only GemeentenKernen uses two sheets: "gemeenten" at index 1 for
-                        // whole-municipality events and "kernen" at index 2 for events with a
+                        // Only GemeentenKernen uses two sheets: "gemeenten" first for
+                        // whole-municipality events and "kernen" second for events with a
                         // core.
                         aantalWerkbladen = 2;
                         rij = new int[] { 5, 5 };
@@ -88,7 +88,7 @@ namespace ValneMex
                 Werkboek.Worksheets[1].Delete();
                 for (int i = 1; i <= aantalWerkbladen; i++)
                 {
-                    Sheet = Werkboek.Worksheets[i];
+                    Sheet = Werkboek.Worksheets[Werkboek.Worksheets.Count - aantalWerkbladen + i];
                     Sheet.Cells[1, 14] = "weegfactoren";
                     Sheet.Cells[1, 23] = "herhalingstijd";
                     Sheet.Cells[2, 30] = "bebouwd";
@@ -172,7 +172,8 @@ namespace ValneMex
                             .ThenBy(item => item.Index))
                         {
                             // sheetNo is 0 unless the GemeentenKernen export has an event with a
-                            // core; in the single-sheet modes every event goes to sheet index 1.
+                            // core; in the single-sheet modes every event goes to the one added
+                            // sheet.
                             int sheetNo = 0;
                             if (ExportParameters[1].Equals((int)Render.RenderAnalyse.GemeentenKernen))
                             {
@@ -181,7 +182,7 @@ namespace ValneMex
                                     sheetNo = 1;
                                 }
                             }
-                            Sheet = Werkboek.Worksheets[sheetNo + 1];
+                            Sheet = Werkboek.Worksheets[Werkboek.Worksheets.Count - aantalWerkbladen + sheetNo + 1];
                             VoortgangsDialoog.SetMessage($"Bezig met het exporteren naar Excel.{Environment.NewLine}{Environment.NewLine}Huidige gemeente: {gemeente.Omschrijving}");
                             // Progress is the share of this municipality's matching events already
                             // read; the filter is re-evaluated for every event, so the fraction
@@ -213,10 +214,10 @@ namespace ValneMex
                                 {
                                     // For a whole-municipality event the area is the count of
                                     // radar cells without a core, and column 7 gets the count of
-                                    // built-up cells; for a core it is the count of cells in that
-                                    // core.
+                                    // non-built-up cells; for a core it is the count of cells in
+                                    // that core.
                                     kop = gemeente.RadarVakken.Where(item => string.IsNullOrWhiteSpace(item.Kern)).Count();
-                                    Sheet.Cells[rij[sheetNo], 7] = gemeente.RadarVakken.Where(item => item.Bebouwd).Count();
+                                    Sheet.Cells[rij[sheetNo], 7] = gemeente.RadarVakken.Where(item => !item.Bebouwd).Count();
                                 }
                                 else
                                 {
@@ -347,8 +348,8 @@ namespace ValneMex
                 Werkboek.Worksheets.Add(After: Werkboek.Sheets[Werkboek.Sheets.Count]).Name = werkbladNaam;
                 Werkboek.Worksheets.Add(After: Werkboek.Sheets[Werkboek.Sheets.Count]).Name = ViewModel.RadarInstellingen.HistogramSelectie.Code;
                 Werkboek.Worksheets[1].Delete();
-                Sheet = Werkboek.Worksheets[1];
-                Excel.Worksheet gemeentenSheet = Werkboek.Worksheets[2];
+                Sheet = Werkboek.Worksheets[ViewModel.RadarInstellingen.HistogramSelectie.Code];
+                Excel.Worksheet gemeentenSheet = Werkboek.Worksheets[werkbladNaam];
                 // i is the next event row on the events sheet (rows 1 and 2 are headers); j is the
                 // next row on the summary sheet (row 1 is the header).
                 int i = 3;
@@ -369,16 +370,17 @@ namespace ValneMex
                 {
                     gemeentenSheet.Cells[1, 3 + n] = ">" + 10 * (n + 1) + " mm";
                 }
+                int t = 0;
                 foreach (var gemeente in ViewModel.Gemeenten.Where(item => item.Exporteren))
                 {
                     if (!gemeente.Geladen)
                     {
                         HistogramGemeenteLaden(gemeente);
                     }
-                    int t = 0;
                     int v = 1;
                     // v restarts at 1 per municipality so "#" numbers events within the
-                    // municipality, while t only drives progress.
+                    // municipality, while t counts on over all municipalities and only drives
+                    // progress.
                     int[] overMaxArray = new int[12];
                     double maxNeerslag = 0;
                     foreach (HistogramGebeurtenis gebeurtenis in ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht.Where(item => item.Vak.GemeenteCBS.Equals(gemeente.CBS)))
@@ -436,9 +438,8 @@ namespace ValneMex
             Sheet = null;
             try
             {
-                // Failures during saving or quitting are swallowed so that the Excel process is
-                // still shut down and released; the caller is not told whether the file was
-                // written.
+                // A failed save is passed on to HistogramExportCompleet, which closes the workbook,
+                // quits Excel and reports the failure.
                 Werkboek.SaveAs(fileName);
                 Werkboek.Close();
                 Marshal.ReleaseComObject(Werkboek);
@@ -446,6 +447,7 @@ namespace ValneMex
             }
             catch (Exception)
             {
+                throw;
             }
             try
             {
