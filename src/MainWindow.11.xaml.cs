@@ -68,7 +68,7 @@ namespace ValneMex
                     string LegendaMap = Path.Combine(ViewModel.RadarInstellingen.NeerslagLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "neerslag");
                     // The legend's file goes with the new name, so no file under the old name is
                     // left to load it a second time.
-                    if (File.Exists(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"))) File.Move(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"), Path.Combine(LegendaMap, $"{NieuweLegendaNaam}.txt"));
+                    if (File.Exists(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"))) File.Move(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"), Path.Combine(LegendaMap, $"{NieuweLegendaNaam}.txt"), true);
                     ViewModel.RadarInstellingen.NeerslagLegenda.Naam = NieuweLegendaNaam;
                     // Setting the flag makes the renamed legend get written on the next selection
                     // change or in LegendasWijzigen.
@@ -77,14 +77,14 @@ namespace ValneMex
                 else if (sender.Equals(FrequentieLegendaWijzigen))
                 {
                     string LegendaMap = Path.Combine(ViewModel.RadarInstellingen.FrequentieLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "frequentie");
-                    if (File.Exists(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"))) File.Move(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"), Path.Combine(LegendaMap, $"{NieuweLegendaNaam}.txt"));
+                    if (File.Exists(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"))) File.Move(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"), Path.Combine(LegendaMap, $"{NieuweLegendaNaam}.txt"), true);
                     ViewModel.RadarInstellingen.FrequentieLegenda.Naam = NieuweLegendaNaam;
                     FrequentieLegendaGewijzigd = true;
                 }
                 else if (sender.Equals(BedekkingLegendaWijzigen))
                 {
                     string LegendaMap = Path.Combine(ViewModel.RadarInstellingen.BedekkingLegenda.Default ? AppDomain.CurrentDomain.BaseDirectory : ViewModel.Instellingen.ProjectenDirectory, "legendas", "bedekking");
-                    if (File.Exists(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"))) File.Move(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"), Path.Combine(LegendaMap, $"{NieuweLegendaNaam}.txt"));
+                    if (File.Exists(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"))) File.Move(Path.Combine(LegendaMap, $"{OudeLegendaNaam}.txt"), Path.Combine(LegendaMap, $"{NieuweLegendaNaam}.txt"), true);
                     ViewModel.RadarInstellingen.BedekkingLegenda.Naam = NieuweLegendaNaam;
                     BedekkingLegendaGewijzigd = true;
                 }

@@ -58,6 +58,9 @@ namespace ValneMex
            
             int count = 0;
             int total = this.ViewModel.NetatmoStations.Where(Parameter => Parameter.Downloaden).Count();
+            // A failed save is kept until Excel has been closed, and then thrown so the
+            // completion handler reports it.
+            System.Exception OpslaanFout = null;
 
             //Onderzoek de datum
             DateTime Start = DateTime.Now;
@@ -220,7 +223,7 @@ namespace ValneMex
                     Marshal.ReleaseComObject(this.Werkboek);
                     this.Werkboek = null;
                 }
-                catch (System.Exception) { }
+                catch (System.Exception Fout) { OpslaanFout = Fout; }
 
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
@@ -240,7 +243,7 @@ namespace ValneMex
                 Marshal.ReleaseComObject(OverzichtWerkboek);
                 OverzichtWerkboek = null;
             }
-            catch (System.Exception) { }
+            catch (System.Exception Fout) { OpslaanFout = Fout; }
 
             //Stop het Excel proces
             try
@@ -256,6 +259,11 @@ namespace ValneMex
             GC.WaitForPendingFinalizers();
             GC.Collect();
             GC.WaitForPendingFinalizers();
+
+            if (OpslaanFout != null)
+            {
+                throw OpslaanFout;
+            }
 
             //Return meta data
             e.Result = Voorwaarden;

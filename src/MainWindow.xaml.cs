@@ -312,7 +312,7 @@ namespace ValneMex {
 			List<DateTime> Tijden = new List<DateTime> ();
 			foreach (Microsoft.Office.Interop.Excel.Range Rij in Sheet.UsedRange.Rows) {
 				DateTime Datum;
-				if (DateTime.TryParseExact ((Rij.Cells[1, 2].Value2).ToString (CultureInfo.InvariantCulture), Formatters, null, DateTimeStyles.None, out Datum)) {
+				if (DateTime.TryParseExact ((string)(Rij.Cells[1, 2].Value2)?.ToString (CultureInfo.InvariantCulture), Formatters, null, DateTimeStyles.None, out Datum)) {
 					Tijden.Add (TimeZoneInfo.ConvertTimeToUtc (Datum, RadarTimeZoneInfo));
 				}
 			}
