@@ -5,11 +5,11 @@ namespace ValneMex
 {
 	public partial class MainWindow : MahApps.Metro.Controls.MetroWindow
 	{
-		private void ha()
+		private void NetatmoTabelVullen()
 		{
 			// Copies the filtered stations, so later source changes appear only after calling
 			// again.
-			NetatmoTabel.ItemsSource = new ObservableCollection<NetatmoStation>(ViewModel.NetatmoStations.Where(Parameter => (bool)Parameter.Tabel));
+			NetatmoTabel.ItemsSource = new ObservableCollection<NetatmoStation>(ViewModel.NetatmoStations.Where(Parameter => Parameter.Tabel));
 		}
 	}
 }

@@ -241,7 +241,7 @@ namespace ValneMex
 
             foreach (Gemeente Gemeente in ViewModel.Gemeenten.Where(Parameter => Parameter.Actief))
             {
-                VakGemeente VakGemeente = new VakGemeente { Gemeente = Gemeente, bux = this };
+                VakGemeente VakGemeente = new VakGemeente { Gemeente = Gemeente, Venster = this };
                 foreach (Histogram Histogram in ViewModel.RadarInstellingen.Histogrammen)
                 {
                     foreach (HistogramGebeurtenis Eigenschap in Histogram.HistogramOverzicht.Where(Parameter => Parameter.AbsX.Equals(Gemeente.RDX)  || Parameter.AbsX.Equals(Gemeente.RDXOpt2) || Parameter.AbsX.Equals(Gemeente.RDXOpt3) || Parameter.AbsX.Equals(Gemeente.RDXOpt4)))
@@ -253,7 +253,7 @@ namespace ValneMex
                 foreach (RadarVak Vak in Gemeente.RadarVakken)
                 {
                     // The cell's own polygon, coloured live from its histogram events.
-                    Dispatcher.Invoke(new Action(new ed { Vak = Vak, bve = VakGemeente }.TekenVakgebied));
+                    Dispatcher.Invoke(new Action(new VakTekening { Vak = Vak, VakGemeente = VakGemeente }.TekenVakgebied));
                     Dispatcher.Invoke(() =>
                     {
                         // Stored X is shifted back by 3650 to get the column used for map

@@ -27,7 +27,7 @@ namespace ValneMex
 {
     public partial class MainWindow : Window, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
     {
-        private sealed partial class ed
+        private sealed partial class VakTekening
         {
             /// <summary>
             /// Builds one map polygon for the cell Vak, binds its visibility, fill, opacity and
@@ -75,7 +75,7 @@ namespace ValneMex
                     new Binding(
                         "Actief")
                     {
-                        Source = bve.Gemeente,
+                        Source = VakGemeente.Gemeente,
                         Mode = BindingMode.TwoWay,
                         UpdateSourceTrigger =
                             UpdateSourceTrigger.PropertyChanged,
@@ -198,7 +198,7 @@ namespace ValneMex
                 // Only entries for this cell's municipality with an empty or whitespace Kern are
                 // bound. If none match, the marker directly follows the fixed inputs. The list is
                 // read only once here, so entries added later are not picked up by this polygon.
-                foreach (var item in bve.bux.ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(Parameter => Parameter.Gemeente.Equals(bve.Gemeente.Omschrijving) &&
+                foreach (var item in VakGemeente.Venster.ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(Parameter => Parameter.Gemeente.Equals(VakGemeente.Gemeente.Omschrijving) &&
                                                                                                                           string.IsNullOrWhiteSpace(Parameter.Kern)))
                 {
                     multiBinding.Bindings.Add(
@@ -213,7 +213,7 @@ namespace ValneMex
                 // Histograms are passed longest Minuten first, so the converter gets them in a
                 // fixed order no matter how the collection is stored. The one-time read means
                 // histograms added later are not bound.
-                foreach (var item in bve.bux.ViewModel.RadarInstellingen.Histogrammen.OrderByDescending(Parameter => Parameter.Minuten))
+                foreach (var item in VakGemeente.Venster.ViewModel.RadarInstellingen.Histogrammen.OrderByDescending(Parameter => Parameter.Minuten))
                 {
                     multiBinding.Bindings.Add(new Binding {Source = item});
                 }
@@ -314,7 +314,7 @@ namespace ValneMex
 
                 // Uses the same filter as the fill binding, so both converters receive the same
                 // set of event entries.
-                foreach (var item in bve.bux.ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(Parameter => Parameter.Gemeente.Equals(bve.Gemeente.Omschrijving) &&
+                foreach (var item in VakGemeente.Venster.ViewModel.RadarInstellingen.HistogramGebeurtenisOverzicht.Where(Parameter => Parameter.Gemeente.Equals(VakGemeente.Gemeente.Omschrijving) &&
                                                                                                                           string.IsNullOrWhiteSpace(Parameter.Kern)))
                 {
                     tooltipBinding.Bindings.Add(
@@ -326,7 +326,7 @@ namespace ValneMex
                 tooltipBinding.Bindings.Add(new Binding {Source = "histogrammen"});
 
                 // Uses the same ordering as the fill binding.
-                foreach (var item in bve.bux.ViewModel.RadarInstellingen.Histogrammen.OrderByDescending(Parameter => Parameter.Minuten))
+                foreach (var item in VakGemeente.Venster.ViewModel.RadarInstellingen.Histogrammen.OrderByDescending(Parameter => Parameter.Minuten))
                 {
                     tooltipBinding.Bindings.Add(new Binding {Source = item});
                 }
@@ -341,7 +341,7 @@ namespace ValneMex
 
                 // The polygon is added only after all its bindings are set, so it first appears
                 // with its final appearance.
-                bve.bux.RadarLaag.Children.Add(vakgebied);
+                VakGemeente.Venster.RadarLaag.Children.Add(vakgebied);
             }
         }
 

@@ -65,13 +65,13 @@ namespace ValneMex {
 		/// <summary>
 		/// One counted cell and its municipality, drawn by TekenVakgebied.
 		/// </summary>
-		private sealed partial class ed {
+		private sealed partial class VakTekening {
 			internal RadarVak Vak;
-			internal VakGemeente bve;
+			internal VakGemeente VakGemeente;
 		}
 		private sealed class VakGemeente {
 			internal Gemeente Gemeente;
-			internal MainWindow bux;
+			internal MainWindow Venster;
 		}
 
 		/// <summary>
