@@ -38,14 +38,14 @@ namespace ValneMex
             // All five fields must be non-blank. Bestand is only checked for that.
             if (!string.IsNullOrWhiteSpace(Bestand) && !string.IsNullOrWhiteSpace(Tijdstip) && !string.IsNullOrWhiteSpace(Duur) && !string.IsNullOrWhiteSpace(Tijdstap) && !string.IsNullOrWhiteSpace(Snelheid))
             {
-                int.TryParse(Tijdstip, out int Tijd);
-                int.TryParse(Duur, out int Du);
-                int.TryParse(Tijdstap, out int Tijds);
-                int.TryParse(Snelheid, out int Snel);
+                int.TryParse(Tijdstip, out int TijdstipGetal);
+                int.TryParse(Duur, out int DuurGetal);
+                int.TryParse(Tijdstap, out int TijdstapGetal);
+                int.TryParse(Snelheid, out int SnelheidGetal);
 
                 // Each number must read back exactly as typed, as in IntValidation. A failed parse
                 // gives 0, so only a literal "0" survives it. Negative values still pass.
-                if (Tijd.ToString().Equals(Tijdstip) && Du.ToString().Equals(Duur) && Tijds.ToString().Equals(Tijdstap) && Snel.ToString().Equals(Snelheid))
+                if (TijdstipGetal.ToString().Equals(Tijdstip) && DuurGetal.ToString().Equals(Duur) && TijdstapGetal.ToString().Equals(Tijdstap) && SnelheidGetal.ToString().Equals(Snelheid))
                 {
                     // Setting DialogResult closes the window and returns true to the ShowDialog
                     // caller.
@@ -70,14 +70,11 @@ namespace ValneMex
 
         public async Task<MessageDialogResult> ShowMessage(string title, string message, MessageDialogStyle dialogStyle)
         {
-            MessageDialogResult Result = new MessageDialogResult();
-
             // Sets the theme color scheme on the window's shared dialog options before every
             // message.
             this.MetroDialogOptions.ColorScheme = MetroDialogColorScheme.Theme;
 
-            Result = await DialogManager.ShowMessageAsync(this, title, message, dialogStyle, this.MetroDialogOptions);
-            return Result;
+            return await DialogManager.ShowMessageAsync(this, title, message, dialogStyle, this.MetroDialogOptions);
         }
     }
 }
