@@ -118,7 +118,7 @@ namespace ValneMex
                 // A vertical marker after every 36th value, placed at the right edge of that slot.
                 if ((Station.Waarden.IndexOf(Waarde) + 1) % 36 == 0)
                 {
-                    Line Label = new Line()
+                    Line Markering = new Line()
                     {
                         X1 = X,
                         X2 = X,
@@ -132,12 +132,12 @@ namespace ValneMex
                     // Every 288th value, which is every eighth marker, gets a thicker line.
                     if ((Station.Waarden.IndexOf(Waarde) + 1) % 288 == 0)
                     {
-                        Label.StrokeThickness = 2;
+                        Markering.StrokeThickness = 2;
                     }
 
-                    RenderOptions.SetEdgeMode(Label, EdgeMode.Aliased);
-                    Panel.SetZIndex(Label, -1);
-                    Canvas.Children.Add(Label);
+                    RenderOptions.SetEdgeMode(Markering, EdgeMode.Aliased);
+                    Panel.SetZIndex(Markering, -1);
+                    Canvas.Children.Add(Markering);
                 }
             }
         }
