@@ -77,8 +77,7 @@ namespace ValneMex
             Rand.Add(new Location() { Longitude = HoekNW[0], Latitude = HoekNW[1] });
             Rand.Add(new Location() { Longitude = RadarBegin[0], Latitude = RadarBegin[1] });
 
-            LocationRect kaart = new LocationRect(Hoeken);
-            RadarKaart.SetView(kaart);
+            RadarKaart.SetView(new LocationRect(Hoeken));
 
             // Viewport ring first, then the grid corners in the opposite order, both joined at the
             // viewport's Northeast corner. The fill covers the view around the grid but leaves the
@@ -133,9 +132,9 @@ namespace ValneMex
             };
             RadarLaag.Children.Add(Masker);
 
-            // This is the gauge total over all readings, not a maximum. It is averaged with each
-            // cell's total below.
-            double VakMax = ViewModel.RadarInstellingen.RegenmeterWaarden.Sum(Parameter => Parameter.Neerslag);
+            // This is the gauge total over all readings. It is averaged with each cell's total
+            // below.
+            double RegenmeterTotaal = ViewModel.RadarInstellingen.RegenmeterWaarden.Sum(Parameter => Parameter.Neerslag);
             foreach (RadarVak Vak in ViewModel.RadarInstellingen.RadarVakken)
             {
                 // Cells with no precipitation series are not drawn.
@@ -169,7 +168,7 @@ namespace ValneMex
                     }
                     double regensom = 0;
                     // For example, a cell total of 12 and a gauge total of 8 give 10.
-                    double gemiddelde = (som + VakMax) / 2;
+                    double gemiddelde = (som + RegenmeterTotaal) / 2;
                     double afwijking = 0;
 
                     DateTime date = ViewModel.RadarInstellingen.DatumBegin;
