@@ -33,8 +33,7 @@ namespace ValneMex
             ViewModel = DataContext as ViewModel;
 
             // BASE
-            ProjectionInfo WGS1984 = new ProjectionInfo();
-            WGS1984 = KnownCoordinateSystems.Geographic.World.WGS1984;
+            ProjectionInfo WGS1984 = KnownCoordinateSystems.Geographic.World.WGS1984;
 
             ProjectionInfo Stereographic = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
 
@@ -50,49 +49,49 @@ namespace ValneMex
             // Cell numbers map to stereographic kilometres (the projection's axes are in km): x =
             // Y + 0.5 and y = -X - 3650.5, so a cell index becomes its kilometre centre. For
             // example, X = 100 gives y = -3750.5.
-            double minX1 = BlokXmin * -1 - 3650.5;
-            double minY1 = BlokYmin + 0.5;
-            double minX2 = BlokXmax * -1 - 3650.5;
-            double minY2 = BlokYmin + 0.5;
-            double maxX = BlokXmax * -1 - 3650.5;
-            double maxY = BlokYmax + 0.5;
-            double maxX1 = BlokXmin * -1 - 3650.5;
-            double maxY1 = BlokYmax + 0.5;
+            double Kader1X = BlokXmin * -1 - 3650.5;
+            double Kader1Y = BlokYmin + 0.5;
+            double Kader2X = BlokXmax * -1 - 3650.5;
+            double Kader2Y = BlokYmin + 0.5;
+            double Kader3X = BlokXmax * -1 - 3650.5;
+            double Kader3Y = BlokYmax + 0.5;
+            double Kader4X = BlokXmin * -1 - 3650.5;
+            double Kader4Y = BlokYmax + 0.5;
 
             // Each pair is stored as {x, y}, which is {Y-based value, X-based value}, because the
             // grid's X index runs along the projection's y axis.
-            double[] xy = new double[2] { minY1, minX1 };
-            double[] xy1 = new double[2] { minY2, minX2 };
-            double[] xy2 = new double[2] { maxY, maxX };
-            double[] xy3 = new double[2] { maxY1, maxX1 };
+            double[] Kader1 = new double[2] { Kader1Y, Kader1X };
+            double[] Kader2 = new double[2] { Kader2Y, Kader2X };
+            double[] Kader3 = new double[2] { Kader3Y, Kader3X };
+            double[] Kader4 = new double[2] { Kader4Y, Kader4X };
 
-            // The single-element z array is only there to satisfy the signature; after the call xy
-            // holds longitude, latitude.
-            Reproject.ReprojectPoints(xy, new double[1], Stereographic, WGS1984, 0, 1);
-            Reproject.ReprojectPoints(xy1, new double[1], Stereographic, WGS1984, 0, 1);
-            Reproject.ReprojectPoints(xy2, new double[1], Stereographic, WGS1984, 0, 1);
-            Reproject.ReprojectPoints(xy3, new double[1], Stereographic, WGS1984, 0, 1);
+            // The single-element z array is only there to satisfy the signature; after the call
+            // Kader1 holds longitude, latitude.
+            Reproject.ReprojectPoints(Kader1, new double[1], Stereographic, WGS1984, 0, 1);
+            Reproject.ReprojectPoints(Kader2, new double[1], Stereographic, WGS1984, 0, 1);
+            Reproject.ReprojectPoints(Kader3, new double[1], Stereographic, WGS1984, 0, 1);
+            Reproject.ReprojectPoints(Kader4, new double[1], Stereographic, WGS1984, 0, 1);
 
             LocationRect rect = new LocationRect(new List<Location> {
             new Location()
                 {
-                    Longitude = xy[0],
-                    Latitude = xy[1]
+                    Longitude = Kader1[0],
+                    Latitude = Kader1[1]
                 },
                 new Location()
                 {
-                    Longitude = xy1[0],
-                    Latitude = xy1[1]
+                    Longitude = Kader2[0],
+                    Latitude = Kader2[1]
                 },
                 new Location()
                 {
-                    Longitude = xy2[0],
-                    Latitude = xy2[1]
+                    Longitude = Kader3[0],
+                    Latitude = Kader3[1]
                 },
                 new Location()
                 {
-                    Longitude = xy3[0],
-                    Latitude = xy3[1]
+                    Longitude = Kader4[0],
+                    Latitude = Kader4[1]
                 }
             });
 
@@ -115,77 +114,77 @@ namespace ValneMex
 
             // Longitude goes first and latitude second, the order ReprojectPoints reads and writes
             // each pair in; after reprojection index 0 is stereographic x and index 1 is y.
-            double[] xy_Kaart = new double[2] { Gemiddelde_Lengtegraad, Gemiddelde_Breedtegraad };
-            double[] xyz_Kaart = new double[1];
+            double[] Positie = new double[2] { Gemiddelde_Lengtegraad, Gemiddelde_Breedtegraad };
+            double[] Z = new double[1];
 
-            Reproject.ReprojectPoints(xy_Kaart, xyz_Kaart, WGS1984, Stereographic, 0, 1);
+            Reproject.ReprojectPoints(Positie, Z, WGS1984, Stereographic, 0, 1);
 
             int RadarGrootte = 50;
 
             // Loops over a RadarGrootte-wide square centred on the cell under the mean position:
             // (50 - 1) / 2 = 24 in integer division, so the range runs centre - 24 to centre + 24,
             // which is 49 cells per side, not 50.
-            for (int X = (int)Math.Floor(Math.Abs(xy_Kaart[1] + 3650)) - ((RadarGrootte - 1) / 2); X <= Math.Floor(Math.Abs(xy_Kaart[1] + 3650)) + ((RadarGrootte - 1) / 2); X++)
+            for (int X = (int)Math.Floor(Math.Abs(Positie[1] + 3650)) - ((RadarGrootte - 1) / 2); X <= Math.Floor(Math.Abs(Positie[1] + 3650)) + ((RadarGrootte - 1) / 2); X++)
             {
-                for (int Y = (int)Math.Floor(xy_Kaart[0]) - ((RadarGrootte - 1) / 2); Y <= Math.Floor(xy_Kaart[0]) + ((RadarGrootte - 1) / 2); Y++)
+                for (int Y = (int)Math.Floor(Positie[0]) - ((RadarGrootte - 1) / 2); Y <= Math.Floor(Positie[0]) + ((RadarGrootte - 1) / 2); Y++)
                 {
                     // The cell centre in kilometres; corners 2 to 5 are offset half a kilometre
                     // each way, giving a 1 km square.
-                    double minX_kaart1 = X * -1 - 3650.5;
-                    double minY_kaart1 = Y + 0.5;
-                    double minX_kaart2 = minX_kaart1 - 0.5;
-                    double minY_kaart2 = minY_kaart1 - 0.5;
-                    double minX_kaart3 = minX_kaart1 - 0.5;
-                    double minY_kaart3 = minY_kaart1 + 0.5;
-                    double minX_kaart4 = minX_kaart1 + 0.5;
-                    double minY_kaart4 = minY_kaart1 + 0.5;
-                    double minX_kaart5 = minX_kaart1 + 0.5;
-                    double minY_kaart5 = minY_kaart1 - 0.5;
+                    double MiddenX = X * -1 - 3650.5;
+                    double MiddenY = Y + 0.5;
+                    double Hoek2X = MiddenX - 0.5;
+                    double Hoek2Y = MiddenY - 0.5;
+                    double Hoek3X = MiddenX - 0.5;
+                    double Hoek3Y = MiddenY + 0.5;
+                    double Hoek4X = MiddenX + 0.5;
+                    double Hoek4Y = MiddenY + 0.5;
+                    double Hoek5X = MiddenX + 0.5;
+                    double Hoek5Y = MiddenY - 0.5;
 
 
-                    double[] xy_Kaart1 = new double[2] { minY_kaart1, minX_kaart1 };
-                    double[] xy_Kaart2 = new double[2] { minY_kaart2, minX_kaart2 };
-                    double[] xy_Kaart3 = new double[2] { minY_kaart3, minX_kaart3 };
-                    double[] xy_Kaart4 = new double[2] { minY_kaart4, minX_kaart4 };
-                    double[] xy_Kaart5 = new double[2] { minY_kaart5, minX_kaart5 };
+                    double[] Midden = new double[2] { MiddenY, MiddenX };
+                    double[] Hoek2 = new double[2] { Hoek2Y, Hoek2X };
+                    double[] Hoek3 = new double[2] { Hoek3Y, Hoek3X };
+                    double[] Hoek4 = new double[2] { Hoek4Y, Hoek4X };
+                    double[] Hoek5 = new double[2] { Hoek5Y, Hoek5X };
 
 
 
-                    double[] xyz_Kaart1 = new double[1];
-                    double[] xyz_Kaart2 = new double[1];
-                    double[] xyz_Kaart3 = new double[1];
-                    double[] xyz_Kaart4 = new double[1];
-                    double[] xyz_Kaart5 = new double[1];
+                    double[] ZMidden = new double[1];
+                    double[] ZHoek2 = new double[1];
+                    double[] ZHoek3 = new double[1];
+                    double[] ZHoek4 = new double[1];
+                    double[] ZHoek5 = new double[1];
 
 
-                    Reproject.ReprojectPoints(xy_Kaart1, xyz_Kaart1, Stereographic, WGS1984, 0, 1);
-                    Reproject.ReprojectPoints(xy_Kaart2, xyz_Kaart2, Stereographic, WGS1984, 0, 1);
-                    Reproject.ReprojectPoints(xy_Kaart3, xyz_Kaart3, Stereographic, WGS1984, 0, 1);
-                    Reproject.ReprojectPoints(xy_Kaart4, xyz_Kaart4, Stereographic, WGS1984, 0, 1);
-                    Reproject.ReprojectPoints(xy_Kaart5, xyz_Kaart5, Stereographic, WGS1984, 0, 1);
+                    Reproject.ReprojectPoints(Midden, ZMidden, Stereographic, WGS1984, 0, 1);
+                    Reproject.ReprojectPoints(Hoek2, ZHoek2, Stereographic, WGS1984, 0, 1);
+                    Reproject.ReprojectPoints(Hoek3, ZHoek3, Stereographic, WGS1984, 0, 1);
+                    Reproject.ReprojectPoints(Hoek4, ZHoek4, Stereographic, WGS1984, 0, 1);
+                    Reproject.ReprojectPoints(Hoek5, ZHoek5, Stereographic, WGS1984, 0, 1);
 
                     // The corners are added in a fixed order (2, 3, 4, 5) so the polygon traces
                     // the square's outline without crossing itself.
                     LocationCollection locationCollection = new LocationCollection();
                     locationCollection.Add(new Location()
                     {
-                        Longitude = xy_Kaart2[0],
-                        Latitude = xy_Kaart2[1]
+                        Longitude = Hoek2[0],
+                        Latitude = Hoek2[1]
                     });
                     locationCollection.Add(new Location()
                     {
-                        Longitude = xy_Kaart3[0],
-                        Latitude = xy_Kaart3[1]
+                        Longitude = Hoek3[0],
+                        Latitude = Hoek3[1]
                     });
                     locationCollection.Add(new Location()
                     {
-                        Longitude = xy_Kaart4[0],
-                        Latitude = xy_Kaart4[1]
+                        Longitude = Hoek4[0],
+                        Latitude = Hoek4[1]
                     });
                     locationCollection.Add(new Location()
                     {
-                        Longitude = xy_Kaart5[0],
-                        Latitude = xy_Kaart5[1]
+                        Longitude = Hoek5[0],
+                        Latitude = Hoek5[1]
                     });
 
                     double Opacity = 0.75;
@@ -193,7 +192,7 @@ namespace ValneMex
 
                     // X and Y are compared as doubles, so a cell only matches when its stored
                     // coordinates are exact whole numbers.
-                    RadarVak radarvak = Gemeente.RadarVakken.Where(Parameter => Parameter.X.Equals((Double)X) && Parameter.Y.Equals((Double)Y)).FirstOrDefault();
+                    RadarVak radarvak = Gemeente.RadarVakken.Where(Parameter => Parameter.X.Equals(X) && Parameter.Y.Equals(Y)).FirstOrDefault();
                     if (radarvak != null)
                     {
                         if (radarvak.Bebouwd == false)
@@ -221,10 +220,10 @@ namespace ValneMex
 
                     // The tooltip lists longitude,latitude for each corner. The labels follow the
                     // corner order of the polygon.
-                    stackpanel.Children.Add(new Label() { Content = "NW: " + xy_Kaart5[0].ToString() + "," + xy_Kaart5[1].ToString() });
-                    stackpanel.Children.Add(new Label() { Content = "NE: " + xy_Kaart4[0].ToString() + "," + xy_Kaart4[1].ToString() });
-                    stackpanel.Children.Add(new Label() { Content = "SE: " + xy_Kaart3[0].ToString() + "," + xy_Kaart3[1].ToString() });
-                    stackpanel.Children.Add(new Label() { Content = "SW: " + xy_Kaart2[0].ToString() + "," + xy_Kaart2[1].ToString() });
+                    stackpanel.Children.Add(new Label() { Content = "NW: " + Hoek5[0].ToString() + "," + Hoek5[1].ToString() });
+                    stackpanel.Children.Add(new Label() { Content = "NE: " + Hoek4[0].ToString() + "," + Hoek4[1].ToString() });
+                    stackpanel.Children.Add(new Label() { Content = "SE: " + Hoek3[0].ToString() + "," + Hoek3[1].ToString() });
+                    stackpanel.Children.Add(new Label() { Content = "SW: " + Hoek2[0].ToString() + "," + Hoek2[1].ToString() });
 
                     var tooltip = new System.Windows.Data.Binding()
                     {
@@ -246,8 +245,8 @@ namespace ValneMex
 
                     RadarLaag.AddChild(Text, new Location()
                     {
-                        Longitude = xy_Kaart1[0],
-                        Latitude = xy_Kaart1[1]
+                        Longitude = Midden[0],
+                        Latitude = Midden[1]
                     });
                 }
             }
@@ -296,14 +295,14 @@ namespace ValneMex
 
             // Renders at the window's Width and Height at 96 DPI, multiplied by
             // renderSchalingsfactor to raise the output resolution.
-            RenderTargetBitmap rtb = new RenderTargetBitmap((Int32)Width * renderSchalingsfactor, (Int32)Height * renderSchalingsfactor, 96 * renderSchalingsfactor, 96 * renderSchalingsfactor, PixelFormats.Pbgra32); ;
+            RenderTargetBitmap Bitmap = new RenderTargetBitmap((Int32)Width * renderSchalingsfactor, (Int32)Height * renderSchalingsfactor, 96 * renderSchalingsfactor, 96 * renderSchalingsfactor, PixelFormats.Pbgra32);
 
-            rtb.Render(this);
+            Bitmap.Render(this);
             PngBitmapEncoder png = new PngBitmapEncoder();
-            png.Frames.Add(BitmapFrame.Create(rtb));
-            using (System.IO.Stream stm = System.IO.File.Create(FilePath))
+            png.Frames.Add(BitmapFrame.Create(Bitmap));
+            using (System.IO.Stream Stroom = System.IO.File.Create(FilePath))
             {
-                png.Save(stm);
+                png.Save(Stroom);
             }
         }
 
@@ -311,7 +310,7 @@ namespace ValneMex
         {
             // The export dialog receives this window as owner and shares its DataContext so it
             // uses the same ViewModel.
-            Boolean? Resultaat = new GemeenteExporteer(Gemeente) { Owner = this, DataContext = DataContext }.ShowDialog();
+            new GemeenteExporteer(Gemeente) { Owner = this, DataContext = DataContext }.ShowDialog();
         }
 
         #endregion
