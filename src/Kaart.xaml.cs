@@ -83,7 +83,7 @@ namespace ValneMex
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch,
                 VerticalAlignment = VerticalAlignment.Stretch,
-                Fill = (Brush)Brushes.White
+                Fill = Brushes.White
             };
             Achtergrond.SetBinding(UIElement.OpacityProperty, OpacityBinding);
             // Z-index 0 keeps the background under every square.
