@@ -65,7 +65,7 @@ namespace ValneMex
                               {
                                   // This binding has no Source, so it resolves against the
                                   // DataContext that the rectangle inherits from the map.
-                                  Binding EigenschapBinding = new Binding
+                                  Binding OpacityBinding = new Binding
                                                               {
                                                                   Path = new PropertyPath("RadarInstellingen.Opacity"),
                                                                   Mode = BindingMode.OneWay,
@@ -85,7 +85,7 @@ namespace ValneMex
                                   // A fill of white whose opacity follows
                                   // RadarInstellingen.Opacity lets the user fade out the map tiles
                                   // beneath it.
-                                  Achtergrond.SetBinding(OpacityProperty, EigenschapBinding);
+                                  Achtergrond.SetBinding(OpacityProperty, OpacityBinding);
                                   // A Z-index of -1 keeps the background under the cell layer and
                                   // the zoom overlay.
                                   Panel.SetZIndex(Achtergrond, -1);
@@ -145,25 +145,25 @@ namespace ValneMex
                                                              };
                                               // Opacity is recalculated whenever the land filter
                                               // or the opacity of either legend changes.
-                                              var EigenschapBinding = new MultiBinding
+                                              var OpacityBinding = new MultiBinding
                                                                       {
                                                                           Converter = new OpacityConverter(),
                                                                           Mode = BindingMode.OneWay
                                                                       };
-                                              EigenschapBinding.Bindings.Add(new Binding
+                                              OpacityBinding.Bindings.Add(new Binding
                                                                              {
                                                                                  Source = ViewModel,
                                                                                  Path = new PropertyPath("RadarInstellingen.LandFilter"),
                                                                                  Mode = BindingMode.OneWay
                                                                              });
-                                              EigenschapBinding.Bindings.Add(new Binding
+                                              OpacityBinding.Bindings.Add(new Binding
                                                                              {
                                                                                  Source = ViewModel,
                                                                                  Path = new PropertyPath("RadarInstellingen.NeerslagLegenda.Opacity"),
                                                                                  Mode = BindingMode.OneWay,
                                                                                  UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                              });
-                                              EigenschapBinding.Bindings.Add(new Binding
+                                              OpacityBinding.Bindings.Add(new Binding
                                                                              {
                                                                                  Source = ViewModel,
                                                                                  Path = new PropertyPath("RadarInstellingen.FrequentieLegenda.Opacity"),
@@ -175,7 +175,7 @@ namespace ValneMex
                                               // input except the cell is OneWay, so changing a
                                               // setting recolours every polygon already drawn
                                               // without drawing them again.
-                                              var EigenschapBinding1 = new MultiBinding
+                                              var KleurBinding = new MultiBinding
                                                                        {
                                                                            Converter = new KaartKleurConverter(),
                                                                            Mode = BindingMode.OneWay
@@ -183,40 +183,40 @@ namespace ValneMex
                                               // The cell does not change after drawing, so its
                                               // binding is OneTime. It has no Path, so the
                                               // converter receives the RadarVak object itself.
-                                              EigenschapBinding1.Bindings.Add(new Binding
+                                              KleurBinding.Bindings.Add(new Binding
                                                                               {
                                                                                   Source = Vak,
                                                                                   Mode = BindingMode.OneTime
                                                                               });
-                                              EigenschapBinding1.Bindings.Add(new Binding
+                                              KleurBinding.Bindings.Add(new Binding
                                                                               {
                                                                                   Source = ViewModel,
                                                                                   Path = new PropertyPath("RadarInstellingen.LandFilter"),
                                                                                   Mode = BindingMode.OneWay,
                                                                                   UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                               });
-                                              EigenschapBinding1.Bindings.Add(new Binding
+                                              KleurBinding.Bindings.Add(new Binding
                                                                               {
                                                                                   Source = ViewModel,
                                                                                   Path = new PropertyPath("RadarInstellingen.NeerslagLegenda"),
                                                                                   Mode = BindingMode.OneWay,
                                                                                   UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                               });
-                                              EigenschapBinding1.Bindings.Add(new Binding
+                                              KleurBinding.Bindings.Add(new Binding
                                                                               {
                                                                                   Source = ViewModel,
                                                                                   Path = new PropertyPath("RadarInstellingen.FrequentieLegenda"),
                                                                                   Mode = BindingMode.OneWay,
                                                                                   UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                               });
-                                              EigenschapBinding1.Bindings.Add(new Binding
+                                              KleurBinding.Bindings.Add(new Binding
                                                                               {
                                                                                   Source = ViewModel,
                                                                                   Path = new PropertyPath("RadarInstellingen.NeerslagFilter"),
                                                                                   Mode = BindingMode.OneWay,
                                                                                   UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                               });
-                                              EigenschapBinding1.Bindings.Add(new Binding
+                                              KleurBinding.Bindings.Add(new Binding
                                                                               {
                                                                                   Source = ViewModel,
                                                                                   Path = new PropertyPath("RadarInstellingen.HistogramSelectie"),
@@ -232,7 +232,7 @@ namespace ValneMex
                                               // must stay in step with them.
                                               if (Vak.Bebouwd == true)
                                               {
-                                                  EigenschapBinding1.Bindings.Add(new Binding
+                                                  KleurBinding.Bindings.Add(new Binding
                                                                                   {
                                                                                       Source = ViewModel,
                                                                                       Path = new PropertyPath("RadarInstellingen.Bebouwd"),
@@ -242,7 +242,7 @@ namespace ValneMex
                                               }
                                               if (Vak.Bebouwd == false)
                                               {
-                                                  EigenschapBinding1.Bindings.Add(new Binding
+                                                  KleurBinding.Bindings.Add(new Binding
                                                                                   {
                                                                                       Source = ViewModel,
                                                                                       Path = new PropertyPath("RadarInstellingen.Onbebouwd"),
@@ -255,24 +255,24 @@ namespace ValneMex
                                               // and built-up inputs as the fill but no legend.
                                               // Because of this, its value indexes differ from
                                               // those of the colour converter.
-                                              var EigenschapBinding2 = new MultiBinding
+                                              var ToolTipBinding = new MultiBinding
                                                                        {
                                                                            Converter = new KaartToolTipConverter(),
                                                                            Mode = BindingMode.OneWay
                                                                        };
-                                              EigenschapBinding2.Bindings.Add(new Binding
+                                              ToolTipBinding.Bindings.Add(new Binding
                                                                               {
                                                                                   Source = Vak,
                                                                                   Mode = BindingMode.OneTime
                                                                               });
-                                              EigenschapBinding2.Bindings.Add(new Binding
+                                              ToolTipBinding.Bindings.Add(new Binding
                                                                               {
                                                                                   Source = ViewModel,
                                                                                   Path = new PropertyPath("RadarInstellingen.NeerslagFilter"),
                                                                                   Mode = BindingMode.OneWay,
                                                                                   UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                               });
-                                              EigenschapBinding2.Bindings.Add(new Binding
+                                              ToolTipBinding.Bindings.Add(new Binding
                                                                               {
                                                                                   Source = ViewModel,
                                                                                   Path = new PropertyPath("RadarInstellingen.HistogramSelectie"),
@@ -281,7 +281,7 @@ namespace ValneMex
                                                                               });
                                               if (Vak.Bebouwd == true)
                                               {
-                                                  EigenschapBinding2.Bindings.Add(new Binding
+                                                  ToolTipBinding.Bindings.Add(new Binding
                                                                                   {
                                                                                       Source = ViewModel,
                                                                                       Path = new PropertyPath("RadarInstellingen.Bebouwd"),
@@ -291,7 +291,7 @@ namespace ValneMex
                                               }
                                               if (Vak.Bebouwd == false)
                                               {
-                                                  EigenschapBinding2.Bindings.Add(new Binding
+                                                  ToolTipBinding.Bindings.Add(new Binding
                                                                                   {
                                                                                       Source = ViewModel,
                                                                                       Path = new PropertyPath("RadarInstellingen.Onbebouwd"),
@@ -299,9 +299,9 @@ namespace ValneMex
                                                                                       UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                                                                   });
                                               }
-                                              Polygoon.SetBinding(OpacityProperty, EigenschapBinding);
-                                              Polygoon.SetBinding(MapPolygonExtended.FillProperty, EigenschapBinding1);
-                                              Polygoon.SetBinding(ToolTipProperty, EigenschapBinding2);
+                                              Polygoon.SetBinding(OpacityProperty, OpacityBinding);
+                                              Polygoon.SetBinding(MapPolygonExtended.FillProperty, KleurBinding);
+                                              Polygoon.SetBinding(ToolTipProperty, ToolTipBinding);
 
                                               // The layer is not on the map yet at this point. The
                                               // map receives the finished layer in a single step
