@@ -86,8 +86,7 @@ namespace ValneMex
             // Corners, border and the slider range are set only when a location is given.
             if (Locatie != null)
             {
-                ProjectionInfo WGS84 = new ProjectionInfo();
-                WGS84 = KnownCoordinateSystems.Geographic.World.WGS1984;
+                ProjectionInfo WGS84 = KnownCoordinateSystems.Geographic.World.WGS1984;
 
                 // The ellipsoid axes are given in kilometres, so projected x and y come out in
                 // kilometres and each radar cell is 1 by 1.
@@ -211,8 +210,7 @@ namespace ValneMex
 
         private void RadarTekenen(object sender, EventArgs e)
         {
-            ProjectionInfo WGS84 = new ProjectionInfo();
-            WGS84 = KnownCoordinateSystems.Geographic.World.WGS1984;
+            ProjectionInfo WGS84 = KnownCoordinateSystems.Geographic.World.WGS1984;
 
             ProjectionInfo PP_Hirlam = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
             
@@ -299,7 +297,7 @@ namespace ValneMex
                     Latitude = HoekLinksBoven[1]
                 });
 
-                MapPolygonExtended Vak2 = new MapPolygonExtended
+                MapPolygonExtended Polygoon = new MapPolygonExtended
                 {
                     Locations = Vierkant,
                     StrokeThickness = 1,
@@ -307,7 +305,7 @@ namespace ValneMex
                 };
 
                 // Every cell's opacity follows the legend's opacity in the DataContext.
-                Binding ChoroplethManipulatie = new Binding
+                Binding OpacityBinding = new Binding
                 {
                     Path = new PropertyPath("RadarInstellingen.NeerslagLegenda.Opacity", new object[0]),
                     Mode = BindingMode.OneWay,
@@ -317,7 +315,7 @@ namespace ValneMex
                 // The converter receives values by position, in this order: Filter, Eenheid,
                 // Tijdstip, NeerslagLegenda, Neerslagen, N10, N15, N60, N180, N360, N720, N1440.
                 // Reordering these Add calls changes what each index means.
-                MultiBinding LocatieChoroplethConverter = new MultiBinding
+                MultiBinding KleurBinding = new MultiBinding
                 {
                     Converter = new RadarKleurConverter(),
                     Mode = BindingMode.OneWay,
@@ -327,27 +325,27 @@ namespace ValneMex
                 // Filter and Tijdstip bind to the window itself, and their setters raise
                 // PropertyChanged, so every cell recolours when either changes. Paths without a
                 // Source resolve against the inherited DataContext.
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Source = this,
                     Path = new PropertyPath("Filter", new object[0]),
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Path = new PropertyPath("RadarInstellingen.Eenheid", new object[0]),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Source = this,
                     Path = new PropertyPath("Tijdstip", new object[0]),
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Path = new PropertyPath("RadarInstellingen.NeerslagLegenda", new object[0]),
                     Mode = BindingMode.OneWay,
@@ -355,42 +353,42 @@ namespace ValneMex
                 });
                 // The cell lists are complete before drawing and are not replaced, so these
                 // bindings need no change notification.
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("Neerslagen", new object[0])
                 });
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N10", new object[0])
                 });
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N15", new object[0])
                 });
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N60", new object[0])
                 });
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N180", new object[0])
                 });
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N360", new object[0])
                 });
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N720", new object[0])
                 });
-                LocatieChoroplethConverter.Bindings.Add(new Binding
+                KleurBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N1440", new object[0])
@@ -398,79 +396,79 @@ namespace ValneMex
 
                 // The tooltip converter uses the same order as the colour converter but without
                 // NeerslagLegenda. From index 3 on, Neerslagen comes first.
-                MultiBinding ToolTipConverter = new MultiBinding
+                MultiBinding ToolTipBinding = new MultiBinding
                 {
                     Converter = new RadarToolTipConverter(),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 };
 
-                ToolTipConverter.Bindings.Add(new Binding
+                ToolTipBinding.Bindings.Add(new Binding
                 {
                     Source = this,
                     Path = new PropertyPath("Filter", new object[0]),
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
-                ToolTipConverter.Bindings.Add(new Binding
+                ToolTipBinding.Bindings.Add(new Binding
                 {
                     Path = new PropertyPath("RadarInstellingen.Eenheid", new object[0]),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
-                ToolTipConverter.Bindings.Add(new Binding
+                ToolTipBinding.Bindings.Add(new Binding
                 {
                     Source = this,
                     Path = new PropertyPath("Tijdstip", new object[0]),
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
-                ToolTipConverter.Bindings.Add(new Binding
+                ToolTipBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("Neerslagen", new object[0])
                 });
-                ToolTipConverter.Bindings.Add(new Binding
+                ToolTipBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N10", new object[0])
                 });
-                ToolTipConverter.Bindings.Add(new Binding
+                ToolTipBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N15", new object[0])
                 });
-                ToolTipConverter.Bindings.Add(new Binding
+                ToolTipBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N60", new object[0])
                 });
-                ToolTipConverter.Bindings.Add(new Binding
+                ToolTipBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N180", new object[0])
                 });
-                ToolTipConverter.Bindings.Add(new Binding
+                ToolTipBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N360", new object[0])
                 });
-                ToolTipConverter.Bindings.Add(new Binding
+                ToolTipBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N720", new object[0])
                 });
-                ToolTipConverter.Bindings.Add(new Binding
+                ToolTipBinding.Bindings.Add(new Binding
                 {
                     Source = Vak,
                     Path = new PropertyPath("N1440", new object[0])
                 });
 
-                BindingOperations.SetBinding(Vak2, MapPolygonExtended.FillProperty, LocatieChoroplethConverter);
-                BindingOperations.SetBinding(Vak2, OpacityProperty, ChoroplethManipulatie);
-                BindingOperations.SetBinding(Vak2, ToolTipProperty, ToolTipConverter);
+                BindingOperations.SetBinding(Polygoon, MapPolygonExtended.FillProperty, KleurBinding);
+                BindingOperations.SetBinding(Polygoon, OpacityProperty, OpacityBinding);
+                BindingOperations.SetBinding(Polygoon, ToolTipProperty, ToolTipBinding);
 
-                RadarLaag.Children.Add(Vak2);
+                RadarLaag.Children.Add(Polygoon);
             }
         }
 
@@ -483,8 +481,7 @@ namespace ValneMex
             }
 
             // The view is fitted to the four corners so that the whole grid is visible.
-            LocationRect RadarRand = new LocationRect(Hoeken);
-            RadarKaart.SetView(RadarRand);
+            RadarKaart.SetView(new LocationRect(Hoeken));
 
             // The outer ring comes from the map's bounding rectangle, read after SetView has
             // fitted the view to the square. The ring then goes to the square's corners in reverse
@@ -523,30 +520,29 @@ namespace ValneMex
             {
                 char[] ScheidingsTeken = new char[] { ' ' };
 
-                ProjectionInfo WGS84 = new ProjectionInfo();
-                WGS84 = KnownCoordinateSystems.Geographic.World.WGS1984;
+                ProjectionInfo WGS84 = KnownCoordinateSystems.Geographic.World.WGS1984;
 
                 ProjectionInfo PP_Hirlam = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
 
-                double[] lonlatmet = new double[2];
-                lonlatmet[0] = Locatie.Longitude;
-                lonlatmet[1] = Locatie.Latitude;
+                double[] Positie = new double[2];
+                Positie[0] = Locatie.Longitude;
+                Positie[1] = Locatie.Latitude;
                 double[] z = new double[1] { 0 };
 
-                Reproject.ReprojectPoints(lonlatmet, z, WGS84, PP_Hirlam, 0, 1);
+                Reproject.ReprojectPoints(Positie, z, WGS84, PP_Hirlam, 0, 1);
 
-                int SkipSom = 0;
+                int VakTeller = 0;
 
                 // Rows count 1 km steps southward from y = -3650, which assumes the projected y is
                 // below -3650. Example: y = -3700.3 gives floor(|-50.3|) = 50, so rows 46 to 54
                 // are loaded. (Raster - 1) / 2 is integer division (9 / 2 = 4), so each loop
                 // covers 9 values and the block is 9 by 9 cells.
-                for (int Breedtegraad = (int)Math.Floor(Math.Abs(lonlatmet[1] + 3650)) - (Raster - 1) / 2; Breedtegraad <= Math.Floor(Math.Abs(lonlatmet[1] + 3650)) + (Raster - 1) / 2; Breedtegraad++)
+                for (int Rij = (int)Math.Floor(Math.Abs(Positie[1] + 3650)) - (Raster - 1) / 2; Rij <= Math.Floor(Math.Abs(Positie[1] + 3650)) + (Raster - 1) / 2; Rij++)
                 {
-                    for (int Lengtegraad = (int)Math.Floor(lonlatmet[0]) - (Raster - 1) / 2; Lengtegraad <= Math.Floor(lonlatmet[0]) + (Raster - 1) / 2; Lengtegraad++)
+                    for (int Kolom = (int)Math.Floor(Positie[0]) - (Raster - 1) / 2; Kolom <= Math.Floor(Positie[0]) + (Raster - 1) / 2; Kolom++)
                     {
-                        // Progress is SkipSom divided by the 81 cells of the 9 by 9 block.
-                        VoortgangsDialoog.SetProgress(((double)SkipSom) / ((Raster - 1) * (Raster - 1)));
+                        // Progress is VakTeller divided by the 81 cells of the 9 by 9 block.
+                        VoortgangsDialoog.SetProgress(((double)VakTeller) / ((Raster - 1) * (Raster - 1)));
 
                         List<double> Neerslagen = new List<double> { };
                         List<double> N10 = new List<double> { };
@@ -557,11 +553,11 @@ namespace ValneMex
                         List<double> N720 = new List<double> { };
                         List<double> N1440 = new List<double> { };
 
-                        string VakinformatieNaam = Breedtegraad.ToString() + "_" + Lengtegraad.ToString();
+                        string VakinformatieNaam = Rij.ToString() + "_" + Kolom.ToString();
                         string Vakinformatie = string.Empty;
 
                         // Only WebException is caught. On a download failure the cell gets no
-                        // RadarVak and is not drawn, but SkipSom still advances. Any other
+                        // RadarVak and is not drawn, but VakTeller still advances. Any other
                         // exception ends DoWork and reaches RunWorkerCompleted as e.Error.
                         try
                         {
@@ -579,8 +575,8 @@ namespace ValneMex
                             // RadarVak initialiser. As a result RadarVak.Breedtegraad holds the y
                             // centre and RadarVak.Lengtegraad the x centre, and RadarTekenen uses
                             // them that way round.
-                            double Vaklengtegraad = Breedtegraad * -1 - 3650.5;
-                            double Vakbreedtegraad = Lengtegraad + 0.5;
+                            double Vaklengtegraad = Rij * -1 - 3650.5;
+                            double Vakbreedtegraad = Kolom + 0.5;
                             string[] VakWaardenN = Vakinformatie.Split(ScheidingsTeken, StringSplitOptions.RemoveEmptyEntries);
 
                             // Steps run from the first of the month on a fixed five-minute grid.
@@ -855,7 +851,7 @@ namespace ValneMex
                         {
                         }
 
-                        SkipSom++;
+                        VakTeller++;
                     }
                 }
             }
