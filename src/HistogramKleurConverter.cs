@@ -45,11 +45,11 @@ namespace ValneMex
 
                     Histogram _selectie = values[8] as Histogram;
 
-                    bool _drieBebouwd;
-                    bool.TryParse(values[9].ToString(), out _drieBebouwd);
+                    bool _bebouwd;
+                    bool.TryParse(values[9].ToString(), out _bebouwd);
 
-                    bool _drieBuitengebied;
-                    bool.TryParse(values[10].ToString(), out _drieBuitengebied);
+                    bool _onbebouwd;
+                    bool.TryParse(values[10].ToString(), out _onbebouwd);
 
                     ObservableCollection<Melding> _alleMeldingen = values[11] as ObservableCollection<Melding>;
 
@@ -65,8 +65,7 @@ namespace ValneMex
                         // marker is present it stays 13, and the overview loop then treats the
                         // area events as histograms.
                         if (values[i].Equals("histogrammen")) { _histogramStart = i + 1; break; }
-                        HistogramGemeenteGebeurtenis _item = values[i] as HistogramGemeenteGebeurtenis;
-                        _gemeenteLijst.Add(_item);
+                        _gemeenteLijst.Add(values[i] as HistogramGemeenteGebeurtenis);
                     }
 
                     HistogramGebeurtenis _gebeurtenis = null;
@@ -82,7 +81,7 @@ namespace ValneMex
                             // is built-up or not. With neither on, _gebeurtenis stays null and the
                             // cell fades in the rainfall view, though reports are still not
                             // counted in this tab.
-                            if (_drieBebouwd && _drieBuitengebied)
+                            if (_bebouwd && _onbebouwd)
                             {
                                 // A record overlaps the chosen period when it starts before the
                                 // day after _filterEind and ends, at Datum plus Minuten, after
@@ -93,14 +92,14 @@ namespace ValneMex
                                     _gebeurtenis = _selectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Zichtbaar && Parameter.Neerslag >= _neerslagFilter && Parameter.Datum < _filterEind.AddDays(1) && Parameter.Datum.AddMinutes(_selectie.Minuten) > _filterBegin).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
                                 }
                             }
-                            else if (_drieBebouwd)
+                            else if (_bebouwd)
                             {
                                 if (_selectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Zichtbaar && Parameter.Vak.Bebouwd && Parameter.Neerslag >= _neerslagFilter && Parameter.Datum < _filterEind.AddDays(1) && Parameter.Datum.AddMinutes(_selectie.Minuten) > _filterBegin).Count() > 0)
                                 {
                                     _gebeurtenis = _selectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Zichtbaar && Parameter.Vak.Bebouwd && Parameter.Neerslag >= _neerslagFilter && Parameter.Datum < _filterEind.AddDays(1) && Parameter.Datum.AddMinutes(_selectie.Minuten) > _filterBegin).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
                                 }
                             }
-                            else if (_drieBuitengebied)
+                            else if (_onbebouwd)
                             {
                                 if (_selectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Zichtbaar && !Parameter.Vak.Bebouwd && Parameter.Neerslag >= _neerslagFilter && Parameter.Datum < _filterEind.AddDays(1) && Parameter.Datum.AddMinutes(_selectie.Minuten) > _filterBegin).Count() > 0)
                                 {
@@ -125,25 +124,24 @@ namespace ValneMex
                             HistogramGemeenteGebeurtenis _gemeenteGebeurtenis = _selectie.HistogramGemeenten.Where(Parameter => Parameter.Gemeente.Equals(_vak.Gemeente) && Parameter.Zichtbaar && Parameter.DatumBegin < _filterEind.AddDays(1) && Parameter.DatumEind > _filterBegin).FirstOrDefault();
                             if (_gemeenteGebeurtenis != null)
                             {
-                                if (_drieBebouwd && _drieBuitengebied)
+                                if (_bebouwd && _onbebouwd)
                                 {
                                     // Within an area event the end is exclusive for rainfall
-                                    // records, but line 122 counts reports up to one day after
-                                    // DatumEind. The two windows differ on purpose of the code as
-                                    // written.
+                                    // records, but the report count below runs up to one day
+                                    // after DatumEind. The two windows differ as written.
                                     if (_selectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _gemeenteGebeurtenis.DatumBegin && Parameter.Datum < _gemeenteGebeurtenis.DatumEind).Count() > 0)
                                     {
                                         _gebeurtenis = _selectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _gemeenteGebeurtenis.DatumBegin && Parameter.Datum < _gemeenteGebeurtenis.DatumEind).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
                                     }
                                 }
-                                else if (_drieBebouwd)
+                                else if (_bebouwd)
                                 {
                                     if (_selectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _gemeenteGebeurtenis.DatumBegin && Parameter.Datum < _gemeenteGebeurtenis.DatumEind && Parameter.Vak.Bebouwd).Count() > 0)
                                     {
                                         _gebeurtenis = _selectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _gemeenteGebeurtenis.DatumBegin && Parameter.Datum < _gemeenteGebeurtenis.DatumEind && Parameter.Vak.Bebouwd).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
                                     }
                                 }
-                                else if (_drieBuitengebied)
+                                else if (_onbebouwd)
                                 {
                                     if (_selectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _gemeenteGebeurtenis.DatumBegin && Parameter.Datum < _gemeenteGebeurtenis.DatumEind && !Parameter.Vak.Bebouwd).Count() > 0)
                                     {
@@ -170,21 +168,21 @@ namespace ValneMex
                                 for (int j = _histogramStart; j < values.Length; j++)
                                 {
                                     Histogram _overzicht = values[j] as Histogram;
-                                    if (_drieBebouwd && _drieBuitengebied)
+                                    if (_bebouwd && _onbebouwd)
                                     {
                                         if (_overzicht.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind).Count() > 0)
                                         {
                                             _gebeurtenis = _overzicht.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
                                         }
                                     }
-                                    else if (_drieBebouwd)
+                                    else if (_bebouwd)
                                     {
                                         if (_overzicht.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind && Parameter.Vak.Bebouwd).Count() > 0)
                                         {
                                             _gebeurtenis = _overzicht.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind && Parameter.Vak.Bebouwd).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
                                         }
                                     }
-                                    else if (_drieBuitengebied)
+                                    else if (_onbebouwd)
                                     {
                                         if (_overzicht.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind && !Parameter.Vak.Bebouwd).Count() > 0)
                                         {
