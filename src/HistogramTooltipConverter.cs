@@ -53,22 +53,22 @@ namespace ValneMex
             // marker string, followed by the Histogram objects used in mode 0; index 9 is never
             // read.
             ObservableCollection<HistogramGemeenteGebeurtenis> _overzichtGemeenten = new ObservableCollection<HistogramGemeenteGebeurtenis>();
-            Int32 _parameterIndex = 10;
-            for (int i = _parameterIndex; i < values.Length; i++)
+            Int32 _histogramStart = 10;
+            for (int i = _histogramStart; i < values.Length; i++)
             {
                 if (values[i].Equals("histogrammen"))
                 {
-                    // Without a marker _parameterIndex stays 10, and the mode 0 loop then reads
+                    // Without a marker _histogramStart stays 10, and the mode 0 loop then reads
                     // every municipality entry as a Histogram.
-                    _parameterIndex = i + 1;
+                    _histogramStart = i + 1;
                     break;
                 }
                 _overzichtGemeenten.Add(values[i] as HistogramGemeenteGebeurtenis);
             }
             HistogramGebeurtenis _gebeurtenis = null;
             Int32 _meldingenAantal = 0;
-            StackPanel _sp = new StackPanel();
-            _sp.Orientation = Orientation.Vertical;
+            StackPanel _tooltip = new StackPanel();
+            _tooltip.Orientation = Orientation.Vertical;
 
             if (_selectie != null)
             {
@@ -106,14 +106,14 @@ namespace ValneMex
                         }
                         if (_gebeurtenis != null)
                         {
-                            _sp.Children.Add(new TextBlock { Text = _vakTekst, FontWeight = FontWeights.SemiBold });
-                            _sp.Children.Add(new TextBlock { Text = _gebeurtenis.Datum.ToString("yyyyMMdd HH:mm"), FontWeight = FontWeights.SemiBold });
-                            _sp.Children.Add(new TextBlock { Text = _gebeurtenis.Neerslag.ToString("F", System.Globalization.CultureInfo.InvariantCulture) + " mm in " + _selectie.Code + " (T=" + Formules.HerhalingstijdBerekenen(_gebeurtenis.Neerslag, _selectie.Minuten).ToString() + " jaar)" });
+                            _tooltip.Children.Add(new TextBlock { Text = _vakTekst, FontWeight = FontWeights.SemiBold });
+                            _tooltip.Children.Add(new TextBlock { Text = _gebeurtenis.Datum.ToString("yyyyMMdd HH:mm"), FontWeight = FontWeights.SemiBold });
+                            _tooltip.Children.Add(new TextBlock { Text = _gebeurtenis.Neerslag.ToString("F", System.Globalization.CultureInfo.InvariantCulture) + " mm in " + _selectie.Code + " (T=" + Formules.HerhalingstijdBerekenen(_gebeurtenis.Neerslag, _selectie.Minuten).ToString() + " jaar)" });
 
                             // Reports are counted from the event start until one day after its
                             // end; e.g. a 60 minute event at 10:00 counts reports up to 11:00 the
                             // next day.
-                            _sp.Children.Add(new TextBlock { Text = _meldingen.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _gebeurtenis.Datum && Parameter.Datum < _gebeurtenis.Datum.AddMinutes(_selectie.Minuten).AddDays(1)).Count().ToString() + " twitter melding(en)" });
+                            _tooltip.Children.Add(new TextBlock { Text = _meldingen.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _gebeurtenis.Datum && Parameter.Datum < _gebeurtenis.Datum.AddMinutes(_selectie.Minuten).AddDays(1)).Count().ToString() + " twitter melding(en)" });
                         }
                         break;
                     case 1:
@@ -154,13 +154,13 @@ namespace ValneMex
                             // the cell name and the report count.
                             if (_gebeurtenis != null || _meldingenAantal > 0)
                             {
-                                _sp.Children.Add(new TextBlock { Text = _vakTekst, FontWeight = FontWeights.SemiBold });
+                                _tooltip.Children.Add(new TextBlock { Text = _vakTekst, FontWeight = FontWeights.SemiBold });
                                 if (_gebeurtenis != null)
                                 {
-                                    _sp.Children.Add(new TextBlock { Text = _gebeurtenis.Datum.ToString("yyyyMMdd HH:mm"), FontWeight = FontWeights.SemiBold });
-                                    _sp.Children.Add(new TextBlock { Text = _gebeurtenis.Neerslag.ToString("F", System.Globalization.CultureInfo.InvariantCulture) + " mm in " + _selectie.Code + " (T=" + Formules.HerhalingstijdBerekenen(_gebeurtenis.Neerslag, _selectie.Minuten).ToString() + " jaar)" });
+                                    _tooltip.Children.Add(new TextBlock { Text = _gebeurtenis.Datum.ToString("yyyyMMdd HH:mm"), FontWeight = FontWeights.SemiBold });
+                                    _tooltip.Children.Add(new TextBlock { Text = _gebeurtenis.Neerslag.ToString("F", System.Globalization.CultureInfo.InvariantCulture) + " mm in " + _selectie.Code + " (T=" + Formules.HerhalingstijdBerekenen(_gebeurtenis.Neerslag, _selectie.Minuten).ToString() + " jaar)" });
                                 }
-                                _sp.Children.Add(new TextBlock { Text = _meldingenAantal.ToString() + " twitter melding(en)" });
+                                _tooltip.Children.Add(new TextBlock { Text = _meldingenAantal.ToString() + " twitter melding(en)" });
                             }
                         }
                         break;
@@ -175,31 +175,31 @@ namespace ValneMex
 
                                 // One rain line is added per histogram, each with its own Code and
                                 // Minuten, so durations can be compared for the same period.
-                                for (int i = _parameterIndex; i < values.Length; i++)
+                                for (int i = _histogramStart; i < values.Length; i++)
                                 {
-                                    Histogram _hg = values[i] as Histogram;
+                                    Histogram _histogram = values[i] as Histogram;
                                     // Reset for each histogram so a hit from an earlier duration
                                     // is not shown again.
                                     _gebeurtenis = null;
                                     if (_bebouwd && _onbebouwd)
                                     {
-                                        if (_hg.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind).Count() > 0)
+                                        if (_histogram.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind).Count() > 0)
                                         {
-                                            _gebeurtenis = _hg.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
+                                            _gebeurtenis = _histogram.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
                                         }
                                     }
                                     else if (_bebouwd)
                                     {
-                                        if (_hg.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind && Parameter.Vak.Bebouwd).Count() > 0)
+                                        if (_histogram.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind && Parameter.Vak.Bebouwd).Count() > 0)
                                         {
-                                            _gebeurtenis = _hg.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind && Parameter.Vak.Bebouwd).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
+                                            _gebeurtenis = _histogram.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind && Parameter.Vak.Bebouwd).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
                                         }
                                     }
                                     else if (_onbebouwd)
                                     {
-                                        if (_hg.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind && !Parameter.Vak.Bebouwd).Count() > 0)
+                                        if (_histogram.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind && !Parameter.Vak.Bebouwd).Count() > 0)
                                         {
-                                            _gebeurtenis = _hg.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind && !Parameter.Vak.Bebouwd).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
+                                            _gebeurtenis = _histogram.HistogramOverzicht.Where(Parameter => Parameter.Vak.Equals(_vak) && Parameter.Datum >= _overzichtGebeurtenis.DatumBegin && Parameter.Datum < _overzichtGebeurtenis.DatumEind && !Parameter.Vak.Bebouwd).OrderByDescending(Parameter => Parameter.Neerslag).FirstOrDefault();
                                         }
                                     }
                                     if (_gebeurtenis != null || _meldingenAantal > 0)
@@ -207,17 +207,17 @@ namespace ValneMex
                                         // The header and date are written only once; the date by the
                                         // first histogram with a hit, so the date shown belongs to that
                                         // histogram's event.
-                                        if (_sp.Children.Count.Equals(0))
+                                        if (_tooltip.Children.Count.Equals(0))
                                         {
-                                            _sp.Children.Add(new TextBlock { Text = _vakTekst, FontWeight = FontWeights.SemiBold });
+                                            _tooltip.Children.Add(new TextBlock { Text = _vakTekst, FontWeight = FontWeights.SemiBold });
                                         }
-                                        if (_gebeurtenis != null && _sp.Children.Count.Equals(1))
+                                        if (_gebeurtenis != null && _tooltip.Children.Count.Equals(1))
                                         {
-                                            _sp.Children.Add(new TextBlock { Text = _gebeurtenis.Datum.ToString("yyyyMMdd HH:mm"), FontWeight = FontWeights.SemiBold });
+                                            _tooltip.Children.Add(new TextBlock { Text = _gebeurtenis.Datum.ToString("yyyyMMdd HH:mm"), FontWeight = FontWeights.SemiBold });
                                         }
                                         if (_gebeurtenis != null)
                                         {
-                                            _sp.Children.Add(new TextBlock { Text = _gebeurtenis.Neerslag.ToString("F", System.Globalization.CultureInfo.InvariantCulture) + " mm in " + _hg.Code + " (T=" + Formules.HerhalingstijdBerekenen(_gebeurtenis.Neerslag, _hg.Minuten).ToString() + " jaar)" });
+                                            _tooltip.Children.Add(new TextBlock { Text = _gebeurtenis.Neerslag.ToString("F", System.Globalization.CultureInfo.InvariantCulture) + " mm in " + _histogram.Code + " (T=" + Formules.HerhalingstijdBerekenen(_gebeurtenis.Neerslag, _histogram.Minuten).ToString() + " jaar)" });
                                         }
                                     }
                                 }
@@ -225,7 +225,7 @@ namespace ValneMex
                                 // the whole municipality event period.
                                 if (_meldingenAantal > 0)
                                 {
-                                    _sp.Children.Add(new TextBlock { Text = _meldingenAantal.ToString() + " twitter melding(en)" });
+                                    _tooltip.Children.Add(new TextBlock { Text = _meldingenAantal.ToString() + " twitter melding(en)" });
                                 }
                             }
                         }
@@ -234,7 +234,7 @@ namespace ValneMex
                         break;
                 }
             }
-            return _sp;
+            return _tooltip;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
