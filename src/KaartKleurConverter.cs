@@ -20,16 +20,16 @@ namespace ValneMex
             // The legend is chosen by view mode: values[2] for mode 0 and values[3] for mode 1, so
             // any other mode reads index 4 or higher.
             Legenda _legenda = values[2 + _weergave] as Legenda;
-            double _teken;
+            double _neerslagFilter;
             // In mode 0 this is the minimum precipitation and in mode 1 it selects the count
             // bucket.
-            Double.TryParse(values[4].ToString().Replace(',', '.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out _teken);
+            Double.TryParse(values[4].ToString().Replace(',', '.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out _neerslagFilter);
             Histogram _selectie = values[5] as Histogram;
             Boolean _inclusief;
             Boolean.TryParse(values[6].ToString(), out _inclusief);
 
             // Fully transparent white (alpha 00), so cells with no value take no visible colour.
-            SolidColorBrush _cb = (SolidColorBrush)(new BrushConverter().ConvertFrom("#00FFFFFF"));
+            SolidColorBrush _kleur = (SolidColorBrush)(new BrushConverter().ConvertFrom("#00FFFFFF"));
             // -1 stays below every non-negative legend threshold, so an unset value keeps the
             // transparent brush.
             double _neerslagWaarde = -1;
@@ -38,21 +38,21 @@ namespace ValneMex
             {
                 if (_inclusief)
                 {
-                    var result = _selectie.HistogramVakken.Where(Parameter => Parameter.Vak.Equals(_vak)).FirstOrDefault();
-                    if (result != null)
+                    var _gebeurtenis = _selectie.HistogramVakken.Where(Parameter => Parameter.Vak.Equals(_vak)).FirstOrDefault();
+                    if (_gebeurtenis != null)
                     {
                         switch (_weergave)
                         {
                             case 0:
-                                if (result.Neerslag >= _teken)
+                                if (_gebeurtenis.Neerslag >= _neerslagFilter)
                                 {
-                                    _neerslagWaarde = result.Neerslag;
+                                    _neerslagWaarde = _gebeurtenis.Neerslag;
                                 }
                                 break;
                             case 1:
                                 // Buckets step by 5; e.g. a value of 15 gives index (15-5)/5 = 2,
                                 // and values under 5 give a negative index.
-                                _neerslagWaarde = result.Aantal[(int)((_teken - 5) / 5d)];
+                                _neerslagWaarde = _gebeurtenis.Aantal[(int)((_neerslagFilter - 5) / 5d)];
                                 break;
                             default:
                                 break;
@@ -63,16 +63,15 @@ namespace ValneMex
                 // Every colour whose threshold is reached overwrites the brush, so the last
                 // matching entry in list order wins; legends must be sorted by ascending threshold
                 // for the highest band to show.
-                foreach (RadarKleur kleur in _legenda.Kleuren)
+                foreach (RadarKleur _kleurItem in _legenda.Kleuren)
                 {
-                    int wrd = kleur.Grenswaarde;
-                    if (_neerslagWaarde >= wrd)
+                    if (_neerslagWaarde >= _kleurItem.Grenswaarde)
                     {
-                        _cb = new SolidColorBrush(kleur.Kleur);
+                        _kleur = new SolidColorBrush(_kleurItem.Kleur);
                     }
                 }
             }
-            return _cb;
+            return _kleur;
         }
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
