@@ -65,11 +65,11 @@ namespace ValneMex
 
             if (pVerschilX > 0)
             {
-                Hoek = 90 - Math.Atan(Math.Abs(pVerschilY) / (double)Math.Abs(pVerschilX)) * (180 / Math.PI);
+                Hoek = 90 - Math.Atan(Math.Abs(pVerschilY) / Math.Abs(pVerschilX)) * (180 / Math.PI);
             }
             else 
             {
-                Hoek = 270 + Math.Atan(Math.Abs(pVerschilY) / (double)Math.Abs(pVerschilX)) * (180 / Math.PI);
+                Hoek = 270 + Math.Atan(Math.Abs(pVerschilY) / Math.Abs(pVerschilX)) * (180 / Math.PI);
             }
 
             return Hoek;
