@@ -6,7 +6,7 @@ namespace ValneMex
     /// <summary>
     /// The border colour and thickness that the settings panel elements share.
     /// </summary>
-    public class BrederSetClass
+    public class BorderSetClass
     {
         public Brush Rand { get; set; }
 
@@ -15,9 +15,9 @@ namespace ValneMex
         /// <summary>
         /// Each call gives a new set: a gray line one pixel wide.
         /// </summary>
-        public static BrederSetClass GetenBrederSetClass()
+        public static BorderSetClass GetBorderSetClass()
         {
-            return new BrederSetClass { Rand = Brushes.Gray, Dikte = new Thickness(1) };
+            return new BorderSetClass { Rand = Brushes.Gray, Dikte = new Thickness(1) };
         }
     }
 }

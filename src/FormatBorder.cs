@@ -3,12 +3,12 @@ using System.Windows.Controls;
 namespace ValneMex
 {
     /// <summary>
-    /// A Border that takes its colour and thickness from a BrederSetClass.
+    /// A Border that takes its colour and thickness from a BorderSetClass.
     /// </summary>
     public class FormatBorder : Border
     {
-        private BrederSetClass _borderSetClass;
-        public BrederSetClass BorderSetClass
+        private BorderSetClass _borderSetClass;
+        public BorderSetClass BorderSetClass
         {
             get { return _borderSetClass; }
             set

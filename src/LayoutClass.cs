@@ -30,7 +30,7 @@ namespace ValneMex
         /// </summary>
         public static StackPanel BrowserKnopStekLayout()
         {
-            var BorderSet = BrederSetClass.GetenBrederSetClass();
+            var BorderSet = BorderSetClass.GetBorderSetClass();
 
             StackPanel StekPanel = new StackPanel {
                 Margin = FormatMarge.Rand(5, 10, 0, 10),
@@ -98,7 +98,7 @@ namespace ValneMex
         /// </summary>
         public static StackPanel MapKnopStekLayout()
         {
-            var BorderSet = BrederSetClass.GetenBrederSetClass();
+            var BorderSet = BorderSetClass.GetBorderSetClass();
 
             StackPanel StekPanel = new StackPanel
             {
@@ -158,7 +158,7 @@ namespace ValneMex
         /// </summary>
         public static StackPanel SimulatieNaamMetKnopStekLayout()
         {
-            var BorderSet = BrederSetClass.GetenBrederSetClass();
+            var BorderSet = BorderSetClass.GetBorderSetClass();
 
             StackPanel StekPanel = new StackPanel
             {

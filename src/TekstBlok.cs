@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace ValneMex
 {
     /// <summary>
-    /// A label for the settings panel rows, outlined by a BrederSetClass.
+    /// A label for the settings panel rows, outlined by a BorderSetClass.
     /// </summary>
     public class TekstBlok : Label
     {
@@ -19,8 +19,8 @@ namespace ValneMex
             set { Content = value; }
         }
 
-        private BrederSetClass _borderSetClass;
-        public BrederSetClass BorderSetClass
+        private BorderSetClass _borderSetClass;
+        public BorderSetClass BorderSetClass
         {
             get { return _borderSetClass; }
             set

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace ValneMex
 {
     /// <summary>
-    /// The "Toepassen" button under a settings panel row, outlined by a BrederSetClass.
+    /// The "Toepassen" button under a settings panel row, outlined by a BorderSetClass.
     /// </summary>
     public class ToepassenKnop : Button
     {
@@ -12,8 +12,8 @@ namespace ValneMex
             Content = "Toepassen";
         }
 
-        private BrederSetClass _borderSetClass;
-        public BrederSetClass BorderSetClass
+        private BorderSetClass _borderSetClass;
+        public BorderSetClass BorderSetClass
         {
             get { return _borderSetClass; }
             set
