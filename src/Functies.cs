@@ -11,9 +11,9 @@ namespace ValneMex
         /// given colour, and a text that starts as Waarde and then shows the slider's whole-number
         /// position.
         /// </summary>
-        public static StackPanel KnopSchuifbalkStekLayout(string Tekst, string Waarde, Color Kleur, Border Rand, TextBox TekstVak)
+        public static StackPanel KnopSchuifbalkStackLayout(string Tekst, string Waarde, Color Kleur, Border Rand, TextBox TekstVak)
         {
-            StackPanel StekPanel = new StackPanel
+            StackPanel StackPanel = new StackPanel
             {
                 Margin = FormatMarge.Rand(10, 10, 5, 10),
                 Orientation = Orientation.Horizontal
@@ -30,11 +30,11 @@ namespace ValneMex
             Rand.Background = new SolidColorBrush(Kleur);
             Rand.Child = Schuifbalk;
 
-            StekPanel.Children.Add(new TextBlock { Text = Tekst, Margin = FormatMarge.Rand(0, 0, 10, 0), VerticalAlignment = VerticalAlignment.Center });
-            StekPanel.Children.Add(Rand);
-            StekPanel.Children.Add(WaardeTekstBlok);
+            StackPanel.Children.Add(new TextBlock { Text = Tekst, Margin = FormatMarge.Rand(0, 0, 10, 0), VerticalAlignment = VerticalAlignment.Center });
+            StackPanel.Children.Add(Rand);
+            StackPanel.Children.Add(WaardeTekstBlok);
 
-            return StekPanel;
+            return StackPanel;
         }
     }
 }

@@ -10,29 +10,29 @@ namespace ValneMex
     public static class LayoutClass
     {
         /// <summary>
-        /// Adds ToevoegenStekPanel itself to StekPanel, then moves each of its children over as
+        /// Adds ToevoegenStackPanel itself to StackPanel, then moves each of its children over as
         /// well. A child that still has a parent cannot be added in WPF, so each one is taken out
-        /// of ToevoegenStekPanel first; the loop runs over a copy of the list it changes.
+        /// of ToevoegenStackPanel first; the loop runs over a copy of the list it changes.
         /// </summary>
-        public static void StekToevoegen(StackPanel StekPanel, StackPanel ToevoegenStekPanel)
+        public static void StackToevoegen(StackPanel StackPanel, StackPanel ToevoegenStackPanel)
         {
-            StekPanel.Children.Add(ToevoegenStekPanel);
+            StackPanel.Children.Add(ToevoegenStackPanel);
 
-            foreach (System.Windows.UIElement LayoutStekPanel in ToevoegenStekPanel.Children.Cast<System.Windows.UIElement>().ToList())
+            foreach (System.Windows.UIElement Element in ToevoegenStackPanel.Children.Cast<System.Windows.UIElement>().ToList())
             {
-                ToevoegenStekPanel.Children.Remove(LayoutStekPanel);
-                StekPanel.Children.Add(LayoutStekPanel);
+                ToevoegenStackPanel.Children.Remove(Element);
+                StackPanel.Children.Add(Element);
             }
         }
 
         /// <summary>
         /// Builds the row for picking a browser executable path.
         /// </summary>
-        public static StackPanel BrowserKnopStekLayout()
+        public static StackPanel BrowserKnopStackLayout()
         {
             var BorderSet = BorderSetClass.GetBorderSetClass();
 
-            StackPanel StekPanel = new StackPanel {
+            StackPanel StackPanel = new StackPanel {
                 Margin = FormatMarge.Rand(5, 10, 0, 10),
                 Orientation = Orientation.Vertical,
             };
@@ -76,7 +76,7 @@ namespace ValneMex
 
             // Label, text box and browse button share one left-aligned DockPanel, so the last
             // child fills any remaining width.
-            StekPanel.Children.Add(new DockPanel
+            StackPanel.Children.Add(new DockPanel
             {
                 Margin = FormatMarge.Rand(10, 10, 5, 10),
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Left,
@@ -88,19 +88,19 @@ namespace ValneMex
                 }
             });
 
-            StekPanel.Children.Add(ToepassenKnop);
+            StackPanel.Children.Add(ToepassenKnop);
 
-            return StekPanel;
+            return StackPanel;
         }
 
         /// <summary>
         /// Builds the row for picking a folder; the structure mirrors the browser row.
         /// </summary>
-        public static StackPanel MapKnopStekLayout()
+        public static StackPanel MapKnopStackLayout()
         {
             var BorderSet = BorderSetClass.GetBorderSetClass();
 
-            StackPanel StekPanel = new StackPanel
+            StackPanel StackPanel = new StackPanel
             {
                 Margin = FormatMarge.Rand(5, 10, 0, 10),
                 Orientation = Orientation.Vertical,
@@ -135,7 +135,7 @@ namespace ValneMex
             };
 
 
-            StekPanel.Children.Add(new DockPanel
+            StackPanel.Children.Add(new DockPanel
             {
                 Margin = FormatMarge.Rand(10, 10, 5, 10),
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Left,
@@ -147,20 +147,20 @@ namespace ValneMex
                 }
             });
 
-            StekPanel.Children.Add(VensterMapToepassenKnop);
+            StackPanel.Children.Add(VensterMapToepassenKnop);
 
-            return StekPanel;
+            return StackPanel;
         }
 
         /// <summary>
         /// Builds the error folder row and adds a slider panel from Functies under the apply
         /// button.
         /// </summary>
-        public static StackPanel SimulatieNaamMetKnopStekLayout()
+        public static StackPanel SimulatieNaamMetKnopStackLayout()
         {
             var BorderSet = BorderSetClass.GetBorderSetClass();
 
-            StackPanel StekPanel = new StackPanel
+            StackPanel StackPanel = new StackPanel
             {
                 Margin = FormatMarge.Rand(5, 10, 0, 10),
                 Orientation = Orientation.Vertical,
@@ -174,8 +174,8 @@ namespace ValneMex
             // The text box is handed to the slider builder; the returned panel becomes the text
             // box's DataContext on the next line, so bindings on the box resolve against that
             // panel.
-            StackPanel SimulatieNaamSchuifbalkStekPanel = Functies.KnopSchuifbalkStekLayout("Naam simulatie:", "----", ColorHelper.GenereerWillekeurigeKleur(), SimulatieNaamSchuifbalkBorder, SimulatieNaamTextBox);
-            SimulatieNaamTextBox.DataContext = SimulatieNaamSchuifbalkStekPanel;
+            StackPanel SimulatieNaamSchuifbalkStackPanel = Functies.KnopSchuifbalkStackLayout("Naam simulatie:", "----", ColorHelper.GenereerWillekeurigeKleur(), SimulatieNaamSchuifbalkBorder, SimulatieNaamTextBox);
+            SimulatieNaamTextBox.DataContext = SimulatieNaamSchuifbalkStackPanel;
 
             ToepassenKnop SimulatieNaamToepassenKnop = new ToepassenKnop { BorderSetClass = BorderSet, Margin = FormatMarge.Rond(0) };
 
@@ -200,7 +200,7 @@ namespace ValneMex
                 }
             };
 
-            StekPanel.Children.Add(new DockPanel
+            StackPanel.Children.Add(new DockPanel
             {
                 Margin = FormatMarge.Rand(10, 10, 5, 10),
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Left,
@@ -212,12 +212,12 @@ namespace ValneMex
                 }
             });
 
-            StekPanel.Children.Add(SimulatieNaamToepassenKnop);
+            StackPanel.Children.Add(SimulatieNaamToepassenKnop);
 
             // The slider panel is added last, so it appears below the apply button.
-            StekPanel.Children.Add(SimulatieNaamSchuifbalkStekPanel);
+            StackPanel.Children.Add(SimulatieNaamSchuifbalkStackPanel);
 
-            return StekPanel;
+            return StackPanel;
         }
     }
 }
