@@ -542,29 +542,29 @@ namespace ValneMex
             {
                 _radarAs = value;
 
-                int Start = 5;
+                int Minuten = 5;
                 // Values 1, 2 and 3 map to 10, 15 and 60. Every other value, including 0 and
                 // negatives, maps to 5. The default _radarAsString of "5" therefore matches the
                 // default _radarAs of 0.
                 switch (value)
                 {
                     case 1:
-                        Start = 10;
+                        Minuten = 10;
                         break;
                     case 2:
-                        Start = 15;
+                        Minuten = 15;
                         break;
                     case 3:
-                        Start = 60;
+                        Minuten = 60;
                         break;
                     default:
-                        Start = 5;
+                        Minuten = 5;
                         break;
                 }
 
                 // This writes the backing field rather than going through RadarAsString, which is
                 // why both notifications below are raised explicitly.
-                _radarAsString = Start.ToString ();
+                _radarAsString = Minuten.ToString ();
 
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("RadarAs"));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("RadarAsString"));
