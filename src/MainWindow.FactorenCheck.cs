@@ -54,13 +54,13 @@ namespace ValneMex
         private void FactorenCheck(object sender, SelectionChangedEventArgs e)
         {
 
-            // With any filter other than UitvallersFOut, the NaOvernameMetIngeschatte data filter
-            // is replaced by raw data.
-            if (!ViewModel.RadarInstellingen.Filter.Equals(Filter.UitvallersFOut))
+            // With any tab other than Overzicht, the Factoren data filter is replaced by the
+            // rainfall view.
+            if (!ViewModel.RadarInstellingen.Filter.Equals(Filter.Overzicht))
             {
-                if (ViewModel.RadarInstellingen.DataFilter.Equals(DataFilter.NaOvernameMetIngeschatte))
+                if (ViewModel.RadarInstellingen.DataFilter.Equals(DataFilter.Factoren))
                 {
-                    ViewModel.RadarInstellingen.DataFilter = DataFilter.RuweData;
+                    ViewModel.RadarInstellingen.DataFilter = DataFilter.Neerslag;
                 }
             }
 

@@ -55,11 +55,11 @@ namespace ValneMex {
 		/// the factors.
 		/// </summary>
 		private static class Filter {
-			internal const int UitvallersFOut = 0;
+			internal const int Overzicht = 0;
 		}
 		private static class DataFilter {
-			internal const int RuweData = 0;
-			internal const int NaOvernameMetIngeschatte = 2;
+			internal const int Neerslag = 0;
+			internal const int Factoren = 2;
 		}
 
 		/// <summary>
