@@ -333,7 +333,7 @@ namespace ValneMex
             if (GebeurtenisSelectie.Zichtbaar)
             {
                 // Eerst alles deselecteren //
-                if (ViewModel.RadarInstellingen.Filter.Equals(0)) { ViewModel.RadarInstellingen.Aanpassing = !ViewModel.RadarInstellingen.Aanpassing; }
+                if (ViewModel.RadarInstellingen.Filter.Equals(Filter.Overzicht)) { ViewModel.RadarInstellingen.Aanpassing = !ViewModel.RadarInstellingen.Aanpassing; }
                 // The event table is cleared first so the single match below is the only visible
                 // row.
                 foreach (var Selecteren in ViewModel.RadarInstellingen.HistogramSelectie.HistogramGemeenten.Where(Parameter => Parameter.Zichtbaar)) { Selecteren.Zichtbaar = false; }

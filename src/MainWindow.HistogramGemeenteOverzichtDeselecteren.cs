@@ -21,7 +21,7 @@ namespace ValneMex
 
                 // Aanpassing flips only while Filter equals 0; under other filters only the
                 // collapse and chart clearing happen.
-                if (ViewModel.RadarInstellingen.Filter.Equals(0))
+                if (ViewModel.RadarInstellingen.Filter.Equals(Filter.Overzicht))
                 {
                     ViewModel.RadarInstellingen.Aanpassing = !ViewModel.RadarInstellingen.Aanpassing;
                 }
