@@ -192,7 +192,7 @@ namespace ValneMex {
 			string Bestand = Path.Combine (AppDomain.CurrentDomain.BaseDirectory, "datasets", "gemeenten.txt");
 			if (File.Exists (Bestand)) {
 				ProjectionInfo Wgs84 = KnownCoordinateSystems.Geographic.World.WGS1984;
-				ProjectionInfo Rd = ProjectionInfo.FromProj4String ("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+				ProjectionInfo Polar = ProjectionInfo.FromProj4String ("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
 				foreach (string Regel in File.ReadAllLines (Bestand)) {
 					string[] Data = Regel.Split (';');
 					int.TryParse (Data[4], out int X);
@@ -213,7 +213,7 @@ namespace ValneMex {
 					double[] SE = new double[] { Y + 1d, X * -1 - 3650d };
 					double[] NE = new double[] { Y, X * -1 - 3650d };
 					foreach (double[] Punt in new[] { Midden, NW, SW, SE, NE }) {
-						Reproject.ReprojectPoints (Punt, new double[1], Rd, Wgs84, 0, 1);
+						Reproject.ReprojectPoints (Punt, new double[1], Polar, Wgs84, 0, 1);
 					}
 
 					bool Bebouwd = Data[6].Equals ("1");
@@ -336,8 +336,8 @@ namespace ValneMex {
 		private void HistogramLaden (object sender, DoWorkEventArgs e) {
 			// Only municipalities that are Actief and not yet Geladen are picked, so an empty list
 			// or all loaded means no work.
-			foreach (Gemeente x in ViewModel.Gemeenten.Where (Parameter => Parameter.Actief && !Parameter.Geladen)) {
-				HistogramGemeenteLaden (x);
+			foreach (Gemeente Gemeente in ViewModel.Gemeenten.Where (Parameter => Parameter.Actief && !Parameter.Geladen)) {
+				HistogramGemeenteLaden (Gemeente);
 			}
 		}
 		#endregion
