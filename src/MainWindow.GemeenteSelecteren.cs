@@ -48,8 +48,8 @@ namespace ValneMex
                 {
                     // The test is open at both ends: a report exactly at the event's begin or end
                     // is not counted.
-                    Twitter = Convert.ToInt32(ViewModel.Meldingen.Where(Parameter => Parameter.Datum < OverzichtGebeurtenis.DatumEind &&
-                        OverzichtGebeurtenis.DatumBegin < Parameter.Datum).Count());
+                    Twitter = ViewModel.Meldingen.Where(Parameter => Parameter.Datum < OverzichtGebeurtenis.DatumEind &&
+                        OverzichtGebeurtenis.DatumBegin < Parameter.Datum).Count();
                 }
                 else
                 {
@@ -61,8 +61,8 @@ namespace ValneMex
 
                     if (OverzichtGebeurtenisGemeente != null)
                     {
-                        Twitter = Convert.ToInt32(ViewModel.Meldingen.Where(Parameter => Parameter.Datum < OverzichtGebeurtenisGemeente.DatumEind &&
-                            OverzichtGebeurtenisGemeente.DatumBegin < Parameter.Datum).Count());
+                        Twitter = ViewModel.Meldingen.Where(Parameter => Parameter.Datum < OverzichtGebeurtenisGemeente.DatumEind &&
+                            OverzichtGebeurtenisGemeente.DatumBegin < Parameter.Datum).Count();
                     }
                 }
 
@@ -77,17 +77,17 @@ namespace ValneMex
 
                 // OppervlakKort becomes the largest non-null value of BG1 to BG3. For example, BG1
                 // null, BG2 12 and BG3 8 give 12. If all three are null it stays null.
-                if (OverzichtGebeurtenis.BG1 != null) { OverzichtGebeurtenis.OppervlakKort = (double?)OverzichtGebeurtenis.BG1; }
-                if (OverzichtGebeurtenis.BG2 != null && (OverzichtGebeurtenis.OppervlakKort == null || OverzichtGebeurtenis.BG2 > OverzichtGebeurtenis.OppervlakKort)) { OverzichtGebeurtenis.OppervlakKort = (double?)OverzichtGebeurtenis.BG2; }
-                if (OverzichtGebeurtenis.BG3 != null && (OverzichtGebeurtenis.OppervlakKort == null || OverzichtGebeurtenis.BG3 > OverzichtGebeurtenis.OppervlakKort)) { OverzichtGebeurtenis.OppervlakKort = (double?)OverzichtGebeurtenis.BG3; }
+                if (OverzichtGebeurtenis.BG1 != null) { OverzichtGebeurtenis.OppervlakKort = OverzichtGebeurtenis.BG1; }
+                if (OverzichtGebeurtenis.BG2 != null && (OverzichtGebeurtenis.OppervlakKort == null || OverzichtGebeurtenis.BG2 > OverzichtGebeurtenis.OppervlakKort)) { OverzichtGebeurtenis.OppervlakKort = OverzichtGebeurtenis.BG2; }
+                if (OverzichtGebeurtenis.BG3 != null && (OverzichtGebeurtenis.OppervlakKort == null || OverzichtGebeurtenis.BG3 > OverzichtGebeurtenis.OppervlakKort)) { OverzichtGebeurtenis.OppervlakKort = OverzichtGebeurtenis.BG3; }
 
                 // OppervlakMidden is the largest non-null value of BG4 and BG5.
-                if (OverzichtGebeurtenis.BG4 != null) { OverzichtGebeurtenis.OppervlakMidden = (double?)OverzichtGebeurtenis.BG4; }
-                if (OverzichtGebeurtenis.BG5 != null && (OverzichtGebeurtenis.OppervlakMidden == null || OverzichtGebeurtenis.BG5 > OverzichtGebeurtenis.OppervlakMidden)) { OverzichtGebeurtenis.OppervlakMidden = (double?)OverzichtGebeurtenis.BG5; }
+                if (OverzichtGebeurtenis.BG4 != null) { OverzichtGebeurtenis.OppervlakMidden = OverzichtGebeurtenis.BG4; }
+                if (OverzichtGebeurtenis.BG5 != null && (OverzichtGebeurtenis.OppervlakMidden == null || OverzichtGebeurtenis.BG5 > OverzichtGebeurtenis.OppervlakMidden)) { OverzichtGebeurtenis.OppervlakMidden = OverzichtGebeurtenis.BG5; }
 
                 // OppervlakLang is the largest non-null value of BG6 and BG7.
-                if (OverzichtGebeurtenis.BG6 != null) { OverzichtGebeurtenis.OppervlakLang = (double?)OverzichtGebeurtenis.BG6; }
-                if (OverzichtGebeurtenis.BG7 != null && (OverzichtGebeurtenis.OppervlakLang == null || OverzichtGebeurtenis.BG7 > OverzichtGebeurtenis.OppervlakLang)) { OverzichtGebeurtenis.OppervlakLang = (double?)OverzichtGebeurtenis.BG7; }
+                if (OverzichtGebeurtenis.BG6 != null) { OverzichtGebeurtenis.OppervlakLang = OverzichtGebeurtenis.BG6; }
+                if (OverzichtGebeurtenis.BG7 != null && (OverzichtGebeurtenis.OppervlakLang == null || OverzichtGebeurtenis.BG7 > OverzichtGebeurtenis.OppervlakLang)) { OverzichtGebeurtenis.OppervlakLang = OverzichtGebeurtenis.BG7; }
 
                 // Het oppervlak delen door het aantal vakken van de gemeente of kern //
                 OverzichtGebeurtenis.OppervlakKort = OverzichtGebeurtenis.OppervlakKort / BebouwdOfKern;
