@@ -179,11 +179,11 @@ namespace ValneMex
             // at the end, or every later edit of the fields would be ignored.
             if(!RadarOverride)
             {
-                ProjectionInfo pStart = KnownCoordinateSystems.Geographic.World.WGS1984;
+                ProjectionInfo Wgs84 = KnownCoordinateSystems.Geographic.World.WGS1984;
                 // This is the Dutch RD grid, with a datum shift to WGS84 so the metres line up
                 // with GPS coordinates.
-                ProjectionInfo pRD = ProjectionInfo.FromProj4String("+proj=sterea +lat_0=52.15616055555555 +lon_0=5.38763888888889 +k=0.9999079 +x_0=155000 +y_0=463000 +ellps=bessel +towgs84=565.4171,50.3319,465.5524,-0.398957,0.343988,-1.87740,4.0725 +units=m +no_defs");
-                ProjectionInfo pDestPolar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+                ProjectionInfo RD = ProjectionInfo.FromProj4String("+proj=sterea +lat_0=52.15616055555555 +lon_0=5.38763888888889 +k=0.9999079 +x_0=155000 +y_0=463000 +ellps=bessel +towgs84=565.4171,50.3319,465.5524,-0.398957,0.343988,-1.87740,4.0725 +units=m +no_defs");
+                ProjectionInfo Polar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
                 double Latitude;
                 // If parsing fails the value is left at 0, so the conversions still run and show
                 // the result for 0.
@@ -194,9 +194,9 @@ namespace ValneMex
                 // array in place. That is why each target projection gets its own copy of the
                 // input.
                 double[] XYRD = { Longitude, Latitude };
-                Reproject.ReprojectPoints(XYRD, new double[1], pStart, pRD, 0, 1);
+                Reproject.ReprojectPoints(XYRD, new double[1], Wgs84, RD, 0, 1);
                 double[] XYPolar = { Longitude, Latitude };
-                Reproject.ReprojectPoints(XYPolar, new double[1], pStart, pDestPolar, 0, 1);
+                Reproject.ReprojectPoints(XYPolar, new double[1], Wgs84, Polar, 0, 1);
                 RadarOverride = true;
                 // RD coordinates are shown as whole metres.
                 ViewModel.RadarInstellingen.RDX = Convert.ToInt32(Math.Round(XYRD[0])).ToString();
@@ -220,17 +220,17 @@ namespace ValneMex
         {
             if(!RadarOverride)
             {
-                ProjectionInfo pStart = KnownCoordinateSystems.Geographic.World.WGS1984;
-                ProjectionInfo pRD = ProjectionInfo.FromProj4String("+proj=sterea +lat_0=52.15616055555555 +lon_0=5.38763888888889 +k=0.9999079 +x_0=155000 +y_0=463000 +ellps=bessel +towgs84=565.4171,50.3319,465.5524,-0.398957,0.343988,-1.87740,4.0725 +units=m +no_defs");
-                ProjectionInfo pDestPolar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+                ProjectionInfo Wgs84 = KnownCoordinateSystems.Geographic.World.WGS1984;
+                ProjectionInfo RD = ProjectionInfo.FromProj4String("+proj=sterea +lat_0=52.15616055555555 +lon_0=5.38763888888889 +k=0.9999079 +x_0=155000 +y_0=463000 +ellps=bessel +towgs84=565.4171,50.3319,465.5524,-0.398957,0.343988,-1.87740,4.0725 +units=m +no_defs");
+                ProjectionInfo Polar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
                 double X;
                 double.TryParse(ViewModel.RadarInstellingen.RDX, NumberStyles.Any, CultureInfo.InvariantCulture, out X);
                 double Y;
                 double.TryParse(ViewModel.RadarInstellingen.RDY, NumberStyles.Any, CultureInfo.InvariantCulture, out Y);
                 double[] XYStart = { X, Y };
-                Reproject.ReprojectPoints(XYStart, new double[1], pRD, pStart, 0, 1);
+                Reproject.ReprojectPoints(XYStart, new double[1], RD, Wgs84, 0, 1);
                 double[] XYPolar = { X, Y };
-                Reproject.ReprojectPoints(XYPolar, new double[1], pRD, pDestPolar, 0, 1);
+                Reproject.ReprojectPoints(XYPolar, new double[1], RD, Polar, 0, 1);
                 RadarOverride = true;
                 ViewModel.RadarInstellingen.Breedtegraad = XYStart[1].ToString(CultureInfo.InvariantCulture);
                 ViewModel.RadarInstellingen.Lengtegraad = XYStart[0].ToString(CultureInfo.InvariantCulture);
@@ -256,9 +256,9 @@ namespace ValneMex
 
             if(!RadarOverride)
             {
-                ProjectionInfo pStart = KnownCoordinateSystems.Geographic.World.WGS1984;
-                ProjectionInfo pRD = ProjectionInfo.FromProj4String("+proj=sterea +lat_0=52.15616055555555 +lon_0=5.38763888888889 +k=0.9999079 +x_0=155000 +y_0=463000 +ellps=bessel +towgs84=565.4171,50.3319,465.5524,-0.398957,0.343988,-1.87740,4.0725 +units=m +no_defs");
-                ProjectionInfo pDestPolar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+                ProjectionInfo Wgs84 = KnownCoordinateSystems.Geographic.World.WGS1984;
+                ProjectionInfo RD = ProjectionInfo.FromProj4String("+proj=sterea +lat_0=52.15616055555555 +lon_0=5.38763888888889 +k=0.9999079 +x_0=155000 +y_0=463000 +ellps=bessel +towgs84=565.4171,50.3319,465.5524,-0.398957,0.343988,-1.87740,4.0725 +units=m +no_defs");
+                ProjectionInfo Polar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
                 double X;
                 double.TryParse(ViewModel.RadarInstellingen.VakX, NumberStyles.Any, CultureInfo.InvariantCulture, out X);
                 double Y;
@@ -270,9 +270,9 @@ namespace ValneMex
                 // Points are passed as {x, y}. Here that is {column centre, row}, and
                 // ReprojectPoints overwrites the array with the result.
                 double[] XYStart = { Y + 0.5, X };
-                Reproject.ReprojectPoints(XYStart, new double[1], pDestPolar, pStart, 0, 1);
+                Reproject.ReprojectPoints(XYStart, new double[1], Polar, Wgs84, 0, 1);
                 double[] XYRD = { Y + 0.5, X };
-                Reproject.ReprojectPoints(XYRD, new double[1], pDestPolar, pRD, 0, 1);
+                Reproject.ReprojectPoints(XYRD, new double[1], Polar, RD, 0, 1);
                 RadarOverride = true;
                 ViewModel.RadarInstellingen.Breedtegraad = XYStart[1].ToString(CultureInfo.InvariantCulture);
                 ViewModel.RadarInstellingen.Lengtegraad = XYStart[0].ToString(CultureInfo.InvariantCulture);
@@ -329,29 +329,28 @@ namespace ValneMex
                 }
                 else
                 {
-                    ProjectionInfo pStart = new ProjectionInfo();
-                    pStart = KnownCoordinateSystems.Geographic.World.WGS1984;
-                    ProjectionInfo pDestPolar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+                    ProjectionInfo Wgs84 = KnownCoordinateSystems.Geographic.World.WGS1984;
+                    ProjectionInfo Polar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
                     // This is the same cell-centre conversion as in RadarWijzigenVak. Each corner
                     // lies half a unit away on both axes.
-                    double VakOntstaan = (VakX * -1) - 3650.5;
+                    double Noord = (VakX * -1) - 3650.5;
                     double Oost = VakY + 0.5;
-                    double NW1 = VakOntstaan - 0.5;
+                    double NW1 = Noord - 0.5;
                     double NW2 = Oost - 0.5;
-                    double SW1 = VakOntstaan - 0.5;
+                    double SW1 = Noord - 0.5;
                     double SW2 = Oost + 0.5;
-                    double SE1 = VakOntstaan + 0.5;
+                    double SE1 = Noord + 0.5;
                     double SE2 = Oost + 0.5;
-                    double NE1 = VakOntstaan + 0.5;
+                    double NE1 = Noord + 0.5;
                     double NE2 = Oost - 0.5;
                     double[] NWStart = { NW2, NW1 };
                     double[] SWStart = { SW2, SW1 };
                     double[] SEStart = { SE2, SE1 };
                     double[] NEStart = { NE2, NE1 };
-                    Reproject.ReprojectPoints(NWStart, new double[1], pDestPolar, pStart, 0, 1);
-                    Reproject.ReprojectPoints(SWStart, new double[1], pDestPolar, pStart, 0, 1);
-                    Reproject.ReprojectPoints(SEStart, new double[1], pDestPolar, pStart, 0, 1);
-                    Reproject.ReprojectPoints(NEStart, new double[1], pDestPolar, pStart, 0, 1);
+                    Reproject.ReprojectPoints(NWStart, new double[1], Polar, Wgs84, 0, 1);
+                    Reproject.ReprojectPoints(SWStart, new double[1], Polar, Wgs84, 0, 1);
+                    Reproject.ReprojectPoints(SEStart, new double[1], Polar, Wgs84, 0, 1);
+                    Reproject.ReprojectPoints(NEStart, new double[1], Polar, Wgs84, 0, 1);
                     LocationCollection Vierkant = new LocationCollection() { new Location() { Longitude = NWStart[0], Latitude = NWStart[1] }, new Location() { Longitude = SWStart[0], Latitude = SWStart[1] }, new Location() { Longitude = SEStart[0], Latitude = SEStart[1] }, new Location() { Longitude = NEStart[0], Latitude = NEStart[1] }, new Location() { Longitude = NWStart[0], Latitude = NWStart[1] } };
                     MapPolyline Vak = new MapPolyline()
                     {
@@ -378,8 +377,8 @@ namespace ValneMex
             }
             // The grid size is made odd so it has a single middle cell around the chosen position.
             // For example, 4 becomes 5, and the corrected value is written back to the field.
-            int Onpas = Raster % 2;
-            if(Onpas.Equals(0))
+            int Oneven = Raster % 2;
+            if(Oneven.Equals(0))
             {
                 Raster += 1;
                 ViewModel.RadarInstellingen.Raster = Raster.ToString();
@@ -408,9 +407,8 @@ namespace ValneMex
             }
             else
             {
-                Properties.Settings AantalMetingen = Properties.Settings.Default;
                 // Counts how many radar runs were started.
-                AantalMetingen.AantalMetingen += 1;
+                Properties.Settings.Default.AantalMetingen += 1;
                 int TijdsafstandMinuten = 5;
                 // DatumEind is an inclusive day, so the period runs to midnight after it. One day
                 // gives 1440 / 5 = 288 steps, so the slider runs from 0 to 287.
