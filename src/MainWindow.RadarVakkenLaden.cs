@@ -39,7 +39,7 @@ namespace ValneMex
             var wgs84 = KnownCoordinateSystems.Geographic.World.WGS1984;
             // Polar stereographic projection with the ellipsoid axes given in kilometres, so
             // projected coordinates come out in kilometres.
-            var rd = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+            var polar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
 
             // If parsing fails, the coordinate stays 0.
             double.TryParse(ViewModel.RadarInstellingen.Breedtegraad, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var breedtegraad);
@@ -49,7 +49,7 @@ namespace ValneMex
             lokatie[1] = breedtegraad;
             // lokatie is overwritten in place with the projected coordinates of the chosen
             // location.
-            Reproject.ReprojectPoints(lokatie, new double[1], wgs84, rd, 0, 1);
+            Reproject.ReprojectPoints(lokatie, new double[1], wgs84, polar, 0, 1);
 
             int.TryParse(ViewModel.RadarInstellingen.Raster, out var raster);
 
@@ -81,7 +81,7 @@ namespace ValneMex
                     var N1440 = new List<double>();
                     var N2880 = new List<double>();
                     var vakcode = x + "_" + y;
-                    var datavak = ViewModel.Gemeenten.Where(Parameter => Parameter.RadarVakken.Where(SubParameter => SubParameter.X.Equals(x) && SubParameter.Y.Equals(y)).Count() > 0).FirstOrDefault();
+                    var gemeente = ViewModel.Gemeenten.Where(Parameter => Parameter.RadarVakken.Where(SubParameter => SubParameter.X.Equals(x) && SubParameter.Y.Equals(y)).Count() > 0).FirstOrDefault();
 
                     var pad = string.Empty;
                     var response = string.Empty;
@@ -105,67 +105,67 @@ namespace ValneMex
 
                         // Cell centre in projected units, derived from x and y. The corners below
                         // lie 0.5 on either side, so a cell spans 1 unit across.
-                        var x1 = (double)x * -1 - 3650.5;
-                        var y1 = (double)y + 0.5;
-                        var x2 = x1 - 0.5;
-                        var y2 = y1 - 0.5;
-                        var x3 = x1 - 0.5;
-                        var y3 = y1 + 0.5;
-                        var x4 = x1 + 0.5;
-                        var y4 = y1 + 0.5;
-                        var x5 = x1 + 0.5;
-                        var y5 = y1 - 0.5;
+                        var middenX = x * -1 - 3650.5;
+                        var middenY = y + 0.5;
+                        var nwX = middenX - 0.5;
+                        var nwY = middenY - 0.5;
+                        var swX = middenX - 0.5;
+                        var swY = middenY + 0.5;
+                        var seX = middenX + 0.5;
+                        var seY = middenY + 0.5;
+                        var neX = middenX + 0.5;
+                        var neY = middenY - 0.5;
 
-                        var h1mnw = new double[2];
-                        var h2msw = new double[2];
-                        var h3mse = new double[2];
-                        var h4mne = new double[2];
+                        var hoekNW = new double[2];
+                        var hoekSW = new double[2];
+                        var hoekSE = new double[2];
+                        var hoekNE = new double[2];
                         // Index 0 receives the y-derived value and index 1 the x-derived value.
                         // After reprojection, [0] is read as longitude and [1] as latitude when
                         // drawing.
-                        h1mnw[0] = y2;
-                        h1mnw[1] = x2;
-                        h2msw[0] = y3;
-                        h2msw[1] = x3;
-                        h3mse[0] = y4;
-                        h3mse[1] = x4;
-                        h4mne[0] = y5;
-                        h4mne[1] = x5;
+                        hoekNW[0] = nwY;
+                        hoekNW[1] = nwX;
+                        hoekSW[0] = swY;
+                        hoekSW[1] = swX;
+                        hoekSE[0] = seY;
+                        hoekSE[1] = seX;
+                        hoekNE[0] = neY;
+                        hoekNE[1] = neX;
 
                         // Each corner is converted back to WGS84 on its own, so the squares are
                         // drawn as projected quadrilaterals.
-                        Reproject.ReprojectPoints(h1mnw, new double[1], rd, wgs84, 0, 1);
-                        Reproject.ReprojectPoints(h2msw, new double[1], rd, wgs84, 0, 1);
-                        Reproject.ReprojectPoints(h3mse, new double[1], rd, wgs84, 0, 1);
-                        Reproject.ReprojectPoints(h4mne, new double[1], rd, wgs84, 0, 1);
+                        Reproject.ReprojectPoints(hoekNW, new double[1], polar, wgs84, 0, 1);
+                        Reproject.ReprojectPoints(hoekSW, new double[1], polar, wgs84, 0, 1);
+                        Reproject.ReprojectPoints(hoekSE, new double[1], polar, wgs84, 0, 1);
+                        Reproject.ReprojectPoints(hoekNE, new double[1], polar, wgs84, 0, 1);
 
                         var waarden = response.Split(rasterdelers, StringSplitOptions.RemoveEmptyEntries);
 
                         // Values in each file are counted from the first slot of its month, so
                         // reading starts at the 1st of the month containing DatumBegin minus 2
-                        // days. Because dag starts on a month boundary, the check below always
+                        // days. Because tijdstip starts on a month boundary, the check below always
                         // reloads the file on the first pass.
-                        var dag = new DateTime(ViewModel.RadarInstellingen.DatumBegin.AddDays(-2).Year, ViewModel.RadarInstellingen.DatumBegin.AddDays(-2).Month, 1);
+                        var tijdstip = new DateTime(ViewModel.RadarInstellingen.DatumBegin.AddDays(-2).Year, ViewModel.RadarInstellingen.DatumBegin.AddDays(-2).Month, 1);
                         var waardeteller = 0;
-                        while (dag < ViewModel.RadarInstellingen.DatumEind.AddDays(1))
+                        while (tijdstip < ViewModel.RadarInstellingen.DatumEind.AddDays(1))
                         {
                             // The first 5-minute slot of a month is the only one whose time minus
                             // 5 minutes falls in another month, so this is where the next monthly
                             // file is loaded and the counter reset. For example, 1 March 00:00
                             // minus 5 minutes is 28 February 23:55.
-                            if (!dag.AddMinutes(-5).Month.Equals(dag.Month))
+                            if (!tijdstip.AddMinutes(-5).Month.Equals(tijdstip.Month))
                             {
                                 response = string.Empty;
                                 if (!string.IsNullOrWhiteSpace(ViewModel.Instellingen.LokaleDirectory))
                                 {
-                                    pad = Path.Combine(ViewModel.Instellingen.LokaleDirectory, ViewModel.Instellingen.Dataset.Code, dag.Year.ToString(), dag.Month.ToString(), vakcode + ".txt");
+                                    pad = Path.Combine(ViewModel.Instellingen.LokaleDirectory, ViewModel.Instellingen.Dataset.Code, tijdstip.Year.ToString(), tijdstip.Month.ToString(), vakcode + ".txt");
                                     if (File.Exists(pad)) response = File.ReadAllText(pad);
                                 }
                                 else
                                 {
-                                    pad = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "temp", ViewModel.Instellingen.Dataset.Code, dag.Year.ToString(), dag.Month.ToString(), vakcode + ".txt");
+                                    pad = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "temp", ViewModel.Instellingen.Dataset.Code, tijdstip.Year.ToString(), tijdstip.Month.ToString(), vakcode + ".txt");
                                     if (File.Exists(pad)) response = File.ReadAllText(pad);
-                                    else using (WebClient client = new WebClient()) response = client.DownloadString(ViewModel.Instellingen.Dataset.WebCode + "/" + dag.Year.ToString() + "/" + dag.Month.ToString() + "/" + vakcode + ".txt");
+                                    else using (WebClient client = new WebClient()) response = client.DownloadString(ViewModel.Instellingen.Dataset.WebCode + "/" + tijdstip.Year.ToString() + "/" + tijdstip.Month.ToString() + "/" + vakcode + ".txt");
                                 }
 
                                 waarden = response.Split(rasterdelers, StringSplitOptions.RemoveEmptyEntries);
@@ -183,15 +183,15 @@ namespace ValneMex
                             }
                             else waarde = 0d;
                             // A negative value stands for a run of |waarde| dry 5-minute slots.
-                            // Each slot advances dag and adds a zero, so -12 covers one hour.
+                            // Each slot advances tijdstip and adds a zero, so -12 covers one hour.
                             if (waarde < 0)
                             {
                                 for (var i = 0; i < Math.Abs(waarde); i++)
                                 {
                                     // Only slots in the range [DatumBegin − 2 days, DatumEind + 1
                                     // day) are stored. Earlier slots of the first month are read
-                                    // and skipped, but dag still advances.
-                                    if (dag >= ViewModel.RadarInstellingen.DatumBegin.AddDays(-2) && dag < ViewModel.RadarInstellingen.DatumEind.AddDays(1))
+                                    // and skipped, but tijdstip still advances.
+                                    if (tijdstip >= ViewModel.RadarInstellingen.DatumBegin.AddDays(-2) && tijdstip < ViewModel.RadarInstellingen.DatumEind.AddDays(1))
                                     {
                                         neerslagen.Add(0);
                                         N2880.Add(0);
@@ -205,12 +205,12 @@ namespace ValneMex
                                         N15.Add(0);
                                         N10.Add(0);
                                     }
-                                    dag = dag.AddMinutes(5);
+                                    tijdstip = tijdstip.AddMinutes(5);
                                 }
                             }
                             else
                             {
-                                if (dag >= ViewModel.RadarInstellingen.DatumBegin.AddDays(-2) && dag < ViewModel.RadarInstellingen.DatumEind.AddDays(1))
+                                if (tijdstip >= ViewModel.RadarInstellingen.DatumBegin.AddDays(-2) && tijdstip < ViewModel.RadarInstellingen.DatumEind.AddDays(1))
                                 {
                                     neerslagen.Add(waarde);
                                     N2880.Add(waarde);
@@ -281,9 +281,9 @@ namespace ValneMex
                                         if ((N10.Count - i - 1) > 0) N10[N10.Count - i - 1] += waarde;
                                     }
                                 }
-                                // Only non-negative values advance dag here; runs advance it
+                                // Only non-negative values advance tijdstip here; runs advance it
                                 // inside the loop above.
-                                dag = dag.AddMinutes(5);
+                                tijdstip = tijdstip.AddMinutes(5);
                             }
                             // Counts file entries, not slots, because one negative entry can cover
                             // many slots.
@@ -305,7 +305,7 @@ namespace ValneMex
                         N1440.RemoveRange(0, 2 * 12 * 24);
                         N2880.RemoveRange(0, 2 * 12 * 24);
 
-                        ViewModel.RadarInstellingen.RadarVakken.Add(new RadarVak { NW = h1mnw, SW = h2msw, SE = h3mse, NE = h4mne, X = x, Y = y, Neerslagen = neerslagen, N10 = N10, N15 = N15, N30 = N30, N60 = N60, N120 = N120, N180 = N180, N360 = N360, N720 = N720, N1440 = N1440, N2880 = N2880 });
+                        ViewModel.RadarInstellingen.RadarVakken.Add(new RadarVak { NW = hoekNW, SW = hoekSW, SE = hoekSE, NE = hoekNE, X = x, Y = y, Neerslagen = neerslagen, N10 = N10, N15 = N15, N30 = N30, N60 = N60, N120 = N120, N180 = N180, N360 = N360, N720 = N720, N1440 = N1440, N2880 = N2880 });
                     }
                     catch (WebException)
                     {
@@ -344,18 +344,18 @@ namespace ValneMex
             };
             RadarZoekLaag.Children.Add(masker);
 
-            foreach (var neerslagCategorie in ViewModel.RadarInstellingen.RadarVakken)
+            foreach (var radarVak in ViewModel.RadarInstellingen.RadarVakken)
             {
                 // Only cells with positive X and Y are drawn. This excludes the entries added on
                 // load failure.
-                if (neerslagCategorie.X > 0 && neerslagCategorie.Y > 0)
+                if (radarVak.X > 0 && radarVak.Y > 0)
                 {
                     var neerslagLaagPolygonCoordinaten = new LocationCollection
                     {
-                        new Location(){Longitude = neerslagCategorie.NW[0], Latitude = neerslagCategorie.NW[1] },
-                        new Location(){Longitude = neerslagCategorie.SW[0], Latitude = neerslagCategorie.SW[1] },
-                        new Location(){Longitude = neerslagCategorie.SE[0], Latitude = neerslagCategorie.SE[1] },
-                        new Location(){Longitude = neerslagCategorie.NE[0], Latitude = neerslagCategorie.NE[1] }
+                        new Location(){Longitude = radarVak.NW[0], Latitude = radarVak.NW[1] },
+                        new Location(){Longitude = radarVak.SW[0], Latitude = radarVak.SW[1] },
+                        new Location(){Longitude = radarVak.SE[0], Latitude = radarVak.SE[1] },
+                        new Location(){Longitude = radarVak.NE[0], Latitude = radarVak.NE[1] }
                     };
 
                     var neerslagLaagPolygon = new MapPolygonExtended
@@ -372,15 +372,15 @@ namespace ValneMex
                     neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Path = new PropertyPath("RadarInstellingen.Eenheid"), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
                     neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Path = new PropertyPath("RadarInstellingen.Tijdstip"), Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
                     neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Path = new PropertyPath("RadarInstellingen.NeerslagLegenda"), Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
-                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = neerslagCategorie, Path = new PropertyPath("Neerslagen")  });
-                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = neerslagCategorie, Path = new PropertyPath("N10") });
-                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = neerslagCategorie, Path = new PropertyPath("N15") });
-                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = neerslagCategorie, Path = new PropertyPath("N30") });
-                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = neerslagCategorie, Path = new PropertyPath("N60") });
-                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = neerslagCategorie, Path = new PropertyPath("N180") });
-                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = neerslagCategorie, Path = new PropertyPath("N360") });
-                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = neerslagCategorie, Path = new PropertyPath("N720") });
-                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = neerslagCategorie, Path = new PropertyPath("N1440") });
+                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = radarVak, Path = new PropertyPath("Neerslagen")  });
+                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = radarVak, Path = new PropertyPath("N10") });
+                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = radarVak, Path = new PropertyPath("N15") });
+                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = radarVak, Path = new PropertyPath("N30") });
+                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = radarVak, Path = new PropertyPath("N60") });
+                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = radarVak, Path = new PropertyPath("N180") });
+                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = radarVak, Path = new PropertyPath("N360") });
+                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = radarVak, Path = new PropertyPath("N720") });
+                    neerslagKleurenEigenschapCombinator.Bindings.Add(new Binding() { Source = radarVak, Path = new PropertyPath("N1440") });
                     BindingOperations.SetBinding(neerslagLaagPolygon, MapPolygonExtended.FillProperty, neerslagKleurenEigenschapCombinator);
 
                     // The opacity of every square follows the legend's setting.
@@ -412,9 +412,9 @@ namespace ValneMex
                 return;
             }
 
-            using (StreamWriter sw = File.AppendText(LogPad))
+            using (StreamWriter logbestand = File.AppendText(LogPad))
             {
-                sw.WriteLine("radarvakken laden compleet");
+                logbestand.WriteLine("radarvakken laden compleet");
             }
 
             if (ArgumentStart)
