@@ -53,14 +53,13 @@ namespace ValneMex
             // The pointer's WGS84 position is reprojected into the polar stereographic grid that
             // the radar cells are indexed in. ReprojectPoints overwrites xy in place, so
             // afterwards xy[0] and xy[1] hold grid x and y, not longitude and latitude.
-            DotSpatial.Projections.ProjectionInfo Wgs84 = new DotSpatial.Projections.ProjectionInfo();
-            Wgs84 = DotSpatial.Projections.KnownCoordinateSystems.Geographic.World.WGS1984;
-            DotSpatial.Projections.ProjectionInfo RD = DotSpatial.Projections.ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+            DotSpatial.Projections.ProjectionInfo Wgs84 = DotSpatial.Projections.KnownCoordinateSystems.Geographic.World.WGS1984;
+            DotSpatial.Projections.ProjectionInfo Polar = DotSpatial.Projections.ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
             Double[] xy = new Double[2];
             xy[0] = PointerLocation.Longitude;
             xy[1] = PointerLocation.Latitude;
             Double[] z = new Double[] { 0 };
-            DotSpatial.Projections.Reproject.ReprojectPoints(xy, z, Wgs84, RD, 0, 1);
+            DotSpatial.Projections.Reproject.ReprojectPoints(xy, z, Wgs84, Polar, 0, 1);
 
             // Cell indices come from the projected point. The grid's second coordinate is shifted
             // by 3650 and made positive, then floored. The first coordinate is only floored. These
@@ -244,9 +243,9 @@ namespace ValneMex
                 VakGemeente VakGemeente = new VakGemeente { Gemeente = Gemeente, Venster = this };
                 foreach (Histogram Histogram in ViewModel.RadarInstellingen.Histogrammen)
                 {
-                    foreach (HistogramGebeurtenis Eigenschap in Histogram.HistogramOverzicht.Where(Parameter => Parameter.AbsX.Equals(Gemeente.RDX)  || Parameter.AbsX.Equals(Gemeente.RDXOpt2) || Parameter.AbsX.Equals(Gemeente.RDXOpt3) || Parameter.AbsX.Equals(Gemeente.RDXOpt4)))
+                    foreach (HistogramGebeurtenis Gebeurtenis in Histogram.HistogramOverzicht.Where(Parameter => Parameter.AbsX.Equals(Gemeente.RDX)  || Parameter.AbsX.Equals(Gemeente.RDXOpt2) || Parameter.AbsX.Equals(Gemeente.RDXOpt3) || Parameter.AbsX.Equals(Gemeente.RDXOpt4)))
                     {
-                        GebeurtenissenGemeenten.Add(Eigenschap);
+                        GebeurtenissenGemeenten.Add(Gebeurtenis);
                     }
                 }
 
@@ -353,9 +352,9 @@ namespace ValneMex
                         // The first histogram band whose inclusive Min–Max range holds RealBron
                         // overrides the cell colour. The break stops at that band within each
                         // event, but a later matching event can still override it again.
-                        foreach (HistogramGebeurtenis Eigenschap in GebeurtenissenGemeenten.Where(Parameter => Parameter.AbsX.Equals(Gemeente.RDX) || Parameter.AbsX.Equals(Gemeente.RDXOpt2) || Parameter.AbsX.Equals(Gemeente.RDXOpt3) || Parameter.AbsX.Equals(Gemeente.RDXOpt4)))
+                        foreach (HistogramGebeurtenis Gebeurtenis in GebeurtenissenGemeenten.Where(Parameter => Parameter.AbsX.Equals(Gemeente.RDX) || Parameter.AbsX.Equals(Gemeente.RDXOpt2) || Parameter.AbsX.Equals(Gemeente.RDXOpt3) || Parameter.AbsX.Equals(Gemeente.RDXOpt4)))
                         {
-                            foreach (HistogramInstellingen Waarde in Eigenschap.HistogramWaarden.Where(Parameter => Vak.RealBron <= Parameter.MaxWaarde && Vak.RealBron >= Parameter.MinWaarde))
+                            foreach (HistogramInstellingen Waarde in Gebeurtenis.HistogramWaarden.Where(Parameter => Vak.RealBron <= Parameter.MaxWaarde && Vak.RealBron >= Parameter.MinWaarde))
                             {
                                 if (Waarde.Blus == 0)
                                 {
@@ -642,13 +641,12 @@ namespace ValneMex
                 ViewModel.RadarInstellingen.Breedtegraad = RadarZoekKaart.Center.Latitude.ToString(CultureInfo.InvariantCulture);
                 ViewModel.RadarInstellingen.Lengtegraad = RadarZoekKaart.Center.Longitude.ToString(CultureInfo.InvariantCulture);
 
-                DotSpatial.Projections.ProjectionInfo Wgs84 = new DotSpatial.Projections.ProjectionInfo();
-                Wgs84 = DotSpatial.Projections.KnownCoordinateSystems.Geographic.World.WGS1984;
-                // Two projections of the same centre. Rd gives the rounded RDX and RDY. Rdx is the
+                DotSpatial.Projections.ProjectionInfo Wgs84 = DotSpatial.Projections.KnownCoordinateSystems.Geographic.World.WGS1984;
+                // Two projections of the same centre. Rd gives the rounded RDX and RDY. Polar is the
                 // radar grid, turned into cell indices with the same 3650 shift and floor as in
                 // RadarDrag.
                 DotSpatial.Projections.ProjectionInfo Rd = DotSpatial.Projections.ProjectionInfo.FromProj4String("+proj=sterea +lat_0=52.15616055555555 +lon_0=5.38763888888889 +k=0.9999079 +x_0=155000 +y_0=463000 +ellps=bessel +towgs84=565.4171,50.3319,465.5524,-0.398957,0.343988,-1.87740,4.0725 +units=m +no_defs");
-                DotSpatial.Projections.ProjectionInfo Rdx = DotSpatial.Projections.ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+                DotSpatial.Projections.ProjectionInfo Polar = DotSpatial.Projections.ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
 
                 // If parsing fails the value stays 0, and the projections then run on that 0.
                 Double.TryParse(ViewModel.RadarInstellingen.Breedtegraad, NumberStyles.Any, CultureInfo.InvariantCulture, out Double LatZoom);
@@ -660,16 +658,16 @@ namespace ValneMex
                 Double[] z = new Double[] { 0 };
                 DotSpatial.Projections.Reproject.ReprojectPoints(xy, z, Wgs84, Rd, 0, 1);
 
-                Double[] xyRd = new Double[2];
-                xyRd[0] = LngZoom;
-                xyRd[1] = LatZoom;
-                Double[] zRd = new Double[] { 0 };
-                DotSpatial.Projections.Reproject.ReprojectPoints(xyRd, zRd, Wgs84, Rdx, 0, 1);
+                Double[] xyPolar = new Double[2];
+                xyPolar[0] = LngZoom;
+                xyPolar[1] = LatZoom;
+                Double[] zPolar = new Double[] { 0 };
+                DotSpatial.Projections.Reproject.ReprojectPoints(xyPolar, zPolar, Wgs84, Polar, 0, 1);
 
                 ViewModel.RadarInstellingen.RDX = ((Int32)Math.Round(xy[0])).ToString();
                 ViewModel.RadarInstellingen.RDY = ((Int32)Math.Round(xy[1])).ToString();
-                ViewModel.RadarInstellingen.VakX = ((Int32)Math.Floor(Math.Abs(xyRd[1] + 3650))).ToString();
-                ViewModel.RadarInstellingen.VakY = ((Int32)Math.Floor(xyRd[0])).ToString();
+                ViewModel.RadarInstellingen.VakX = ((Int32)Math.Floor(Math.Abs(xyPolar[1] + 3650))).ToString();
+                ViewModel.RadarInstellingen.VakY = ((Int32)Math.Floor(xyPolar[0])).ToString();
 
                 RadarOverride = false;
             }
