@@ -121,9 +121,8 @@ namespace ValneMex
                                         Herhalingstijd = Formules.HerhalingstijdBerekenen(Neerslag, Histogram.Minuten),
                                     };
 
-                                    // HistogramGebeurtenis does not override Equals in the code
-                                    // shown, so this only catches the same instance; new objects
-                                    // never match.
+                                    // HistogramGebeurtenis does not override Equals, so this only
+                                    // catches the same instance; new objects never match.
                                     if (!GebeurtenisOverzicht.Contains(Gebeurtenis))
                                     {
                                         GebeurtenisOverzicht.Add(Gebeurtenis);
