@@ -23,11 +23,9 @@ namespace ValneMex
         /// <param name="Bestand"></param>
         void ImporteerBui(string Bestand)
         {
-            Excel.Application xlApp = new Excel.Application();
-            xlApp.Visible = false;
-            xlApp.DisplayAlerts = false;
-
-            ExcelApplicatie = xlApp;
+            ExcelApplicatie = new Excel.Application();
+            ExcelApplicatie.Visible = false;
+            ExcelApplicatie.DisplayAlerts = false;
 
             ///Maak benodige directories
             var TempDirectory = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "temp");
@@ -58,26 +56,26 @@ namespace ValneMex
 
             if (Path.GetExtension(Bestand).Equals(".csv", StringComparison.OrdinalIgnoreCase))
             {
-                using (FileStream fs = File.OpenRead(Bestand))
+                using (FileStream Stroom = File.OpenRead(Bestand))
                 {
-                    using (var rdr = new StreamReader(fs))
+                    using (var Lezer = new StreamReader(Stroom))
                     {
                         // Eerste regel overslaan
-                        rdr.ReadLine();
+                        Lezer.ReadLine();
 
                         // Header layout is fixed: location, module name, module type, longitude
                         // and latitude each come from the second field of their own line, in this
                         // order.
-                        string Locatie = rdr.ReadLine().Split(';')[1];
-                        string ModuleNaam = rdr.ReadLine().Split(';')[1];
-                        string ModuleType = rdr.ReadLine().Split(';')[1];
-                        double.TryParse(rdr.ReadLine().Split(';')[1].Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out Lengtegraad);
-                        double.TryParse(rdr.ReadLine().Split(';')[1].Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out Breedtegraad);
+                        string Locatie = Lezer.ReadLine().Split(';')[1];
+                        string ModuleNaam = Lezer.ReadLine().Split(';')[1];
+                        string ModuleType = Lezer.ReadLine().Split(';')[1];
+                        double.TryParse(Lezer.ReadLine().Split(';')[1].Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out Lengtegraad);
+                        double.TryParse(Lezer.ReadLine().Split(';')[1].Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out Breedtegraad);
 
                         // The two lines skipped here come before the data rows.
-                        rdr.ReadLine();
+                        Lezer.ReadLine();
 
-                        rdr.ReadLine();
+                        Lezer.ReadLine();
 
                         NieuweBui = new Bui()
                         {
@@ -89,14 +87,14 @@ namespace ValneMex
                         };
 
                         bool regenvalGemeten = false;
-                        while (!rdr.EndOfStream)
+                        while (!Lezer.EndOfStream)
                         {
                             var Datum = new DateTime();
-                            var LocalDatum = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
-                            var Line = rdr.ReadLine().Split(';');
-                            if (DateTime.TryParseExact(Line[0], "yyyyMMdd", CultureInfo.CurrentCulture, DateTimeStyles.None, out Datum))
+                            var Tijdzone = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
+                            var Velden = Lezer.ReadLine().Split(';');
+                            if (DateTime.TryParseExact(Velden[0], "yyyyMMdd", CultureInfo.CurrentCulture, DateTimeStyles.None, out Datum))
                             {
-                                if (double.TryParse(Line[2].Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture,
+                                if (double.TryParse(Velden[2].Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture,
                                         out var Neerslag))
                                 {
                                     // Rows before the first nonzero rainfall are skipped; once
@@ -111,13 +109,13 @@ namespace ValneMex
                                         // The time column is expected as "H:mm"; a missing colon
                                         // makes the index throw, while unparsable parts fall back
                                         // to zero.
-                                        int.TryParse(Line[1].Split(':')[0], NumberStyles.Any, CultureInfo.InvariantCulture, out var Uur);
-                                        int.TryParse(Line[1].Split(':')[1], NumberStyles.Any, CultureInfo.InvariantCulture, out var Minuut);
+                                        int.TryParse(Velden[1].Split(':')[0], NumberStyles.Any, CultureInfo.InvariantCulture, out var Uur);
+                                        int.TryParse(Velden[1].Split(':')[1], NumberStyles.Any, CultureInfo.InvariantCulture, out var Minuut);
                                         Datum = Datum.AddHours(Uur);
                                         Datum = Datum.AddMinutes(Minuut);
                                         Regenmeterwaarden.Add(new RegenmeterWaarde()
                                         {
-                                            Datum = TimeZoneInfo.ConvertTimeToUtc(Datum, LocalDatum),
+                                            Datum = TimeZoneInfo.ConvertTimeToUtc(Datum, Tijdzone),
                                             Neerslag = Neerslag * 10000,
                                         });
                                     }
@@ -131,7 +129,7 @@ namespace ValneMex
             {
                 Werkboek = ExcelApplicatie.Workbooks.Open(Bestand);
                 Sheet = Werkboek.Worksheets[1];
-                var xlRange = Sheet.UsedRange;
+                var Selectie = Sheet.UsedRange;
 
                 //Bepalen waarden spreadsheet.
                 NieuweBui = new Bui()
@@ -142,8 +140,8 @@ namespace ValneMex
                 };
 
                 var Rij = 0;
-                var AantalRijen = xlRange.Rows.Count;
-                foreach (Excel.Range Regel in xlRange.Rows)
+                var AantalRijen = Selectie.Rows.Count;
+                foreach (Excel.Range Regel in Selectie.Rows)
                 {
                     // The first two used rows are headers; data begins on the third.
                     if (Rij > 1)
@@ -154,7 +152,7 @@ namespace ValneMex
                         VoortgangsDialoog.SetProgress((double)(Rij - 2) / (AantalRijen - 2));
                         double DatumWaarde = 0;
                         double Neerslag = 0;
-                        var LocalDatum = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
+                        var Tijdzone = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
                         if (double.TryParse((string)Regel.Cells[1, 2].Value2?.ToString(CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out DatumWaarde)
                             && double.TryParse((string)Regel.Cells[1, 3].Value2?.ToString(CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out Neerslag))
                         {
@@ -162,7 +160,7 @@ namespace ValneMex
                             DateTime Datum = DateTime.FromOADate(DatumWaarde);
                             Regenmeterwaarden.Add(new RegenmeterWaarde()
                             {
-                                Datum = TimeZoneInfo.ConvertTimeToUtc(Datum, LocalDatum),
+                                Datum = TimeZoneInfo.ConvertTimeToUtc(Datum, Tijdzone),
                                 Neerslag = Neerslag * 10000,
                             });
                         }
@@ -185,8 +183,7 @@ namespace ValneMex
             {
                 // Each reading covers the span until the next reading's time, so its rainfall is
                 // treated as falling across that whole gap.
-                var Interval = new Itenso.TimePeriod.TimeRange(Regenmeterwaarden[i].Datum, Regenmeterwaarden[i + 1].Datum);
-                Regenmeterwaarden[i].DatumRange = Interval;
+                Regenmeterwaarden[i].DatumRange = new Itenso.TimePeriod.TimeRange(Regenmeterwaarden[i].Datum, Regenmeterwaarden[i + 1].Datum);
             }
 
             // The last reading has no successor, so it is given a fixed five-minute span; with no
@@ -327,14 +324,14 @@ namespace ValneMex
             //Bepalen alle vakken
             var aantalvakken = 11;
 
-            var i2 = 0;
-            for (var X2 = (int)NieuweBui.Vak.X - ((aantalvakken - 1) / 2); X2 <= (int)NieuweBui.Vak.X + ((aantalvakken - 1) / 2); X2++)
+            var Teller = 0;
+            for (var VakX = (int)NieuweBui.Vak.X - ((aantalvakken - 1) / 2); VakX <= (int)NieuweBui.Vak.X + ((aantalvakken - 1) / 2); VakX++)
             {
-                for (var Y2 = (int)NieuweBui.Vak.Y - ((aantalvakken - 1) / 2); Y2 <= (int)NieuweBui.Vak.Y + ((aantalvakken - 1) / 2); Y2++)
+                for (var VakY = (int)NieuweBui.Vak.Y - ((aantalvakken - 1) / 2); VakY <= (int)NieuweBui.Vak.Y + ((aantalvakken - 1) / 2); VakY++)
                 {
-                    VoortgangsDialoog.SetProgress((double)i2 / (aantalvakken * aantalvakken));
+                    VoortgangsDialoog.SetProgress((double)Teller / (aantalvakken * aantalvakken));
                     //Downloaden radarvak
-                    var BestandGemeente = X2.ToString() + "_" + Y2.ToString();
+                    var VakBestand = VakX.ToString() + "_" + VakY.ToString();
                     foreach (var Periode in Periodes)
                     {
                         var Verdeling = Periode.Split(';');
@@ -350,12 +347,12 @@ namespace ValneMex
                         {
                             // Files that already exist are skipped, so a rerun only fetches what
                             // is missing.
-                            if (!File.Exists(Path.Combine(BuiDirectory, Verdeling[0], Verdeling[1], BestandGemeente + ".txt")))
+                            if (!File.Exists(Path.Combine(BuiDirectory, Verdeling[0], Verdeling[1], VakBestand + ".txt")))
                             {
                                 using (var client = new WebClient { Proxy = null })
                                 {
-                                    client.DownloadFile(ViewModel.Instellingen.Dataset.WebCode + "/" + Verdeling[0] + "/" + Verdeling[1] + "/" + BestandGemeente + ".txt",
-                                        Path.Combine(BuiDirectory, Verdeling[0], Verdeling[1], BestandGemeente + ".txt"));
+                                    client.DownloadFile(ViewModel.Instellingen.Dataset.WebCode + "/" + Verdeling[0] + "/" + Verdeling[1] + "/" + VakBestand + ".txt",
+                                        Path.Combine(BuiDirectory, Verdeling[0], Verdeling[1], VakBestand + ".txt"));
                                 }
                             }
                         }
@@ -364,7 +361,7 @@ namespace ValneMex
 
                         }
                     }
-                    i2++;
+                    Teller++;
                 }
             }
         }
