@@ -44,7 +44,7 @@ namespace ValneMex
 	        Sheet = Werkboek.Sheets[1];
 	        Range Selectie = Sheet.UsedRange;
 	        int i = 0;
-	        int t = Selectie.Rows.Count+0;
+	        int AantalRijen = Selectie.Rows.Count;
 
 	        double Lengtegraad, Breedtegraad;
 	        // Coordinates and module details are read from row 2, so that row must also be a data
@@ -60,7 +60,7 @@ namespace ValneMex
 
 	        foreach (Range Rij in Selectie.Rows)
 	        {
-                VoortgangsDialoog.SetProgress((i * 1d) / (t * 1d));
+                VoortgangsDialoog.SetProgress((i * 1d) / (AantalRijen * 1d));
 
 
 
@@ -89,15 +89,14 @@ namespace ValneMex
             // rows are in chronological order.
             for (int j = 0; j < this.ViewModel.RadarInstellingen.RegenmeterWaardenBron.Count - 1; j++)
 	        {
-	            TimeRange TempRange = new TimeRange(this.ViewModel.RadarInstellingen.RegenmeterWaardenBron[j].Datum,
+	            this.ViewModel.RadarInstellingen.RegenmeterWaardenBron[j].DatumRange = new TimeRange(this.ViewModel.RadarInstellingen.RegenmeterWaardenBron[j].Datum,
 	                this.ViewModel.RadarInstellingen.RegenmeterWaardenBron[j + 1].Datum);
-	            this.ViewModel.RadarInstellingen.RegenmeterWaardenBron[j].DatumRange = TempRange;
 	        };
 
-	        RegenmeterWaarde LastOrDefault = this.ViewModel.RadarInstellingen.RegenmeterWaardenBron.LastOrDefault();
+	        RegenmeterWaarde LaatsteWaarde = this.ViewModel.RadarInstellingen.RegenmeterWaardenBron.LastOrDefault();
 	        // The last reading has no successor, so it gets a fixed 5-minute span. Without a span
 	        // it would be skipped by the overlap test below. This throws if no row was parsed.
-	        LastOrDefault.DatumRange = new TimeRange(this.ViewModel.RadarInstellingen.RegenmeterWaardenBron.LastOrDefault().Datum, this.ViewModel.RadarInstellingen.RegenmeterWaardenBron.LastOrDefault().Datum.AddMinutes(5));
+	        LaatsteWaarde.DatumRange = new TimeRange(this.ViewModel.RadarInstellingen.RegenmeterWaardenBron.LastOrDefault().Datum, this.ViewModel.RadarInstellingen.RegenmeterWaardenBron.LastOrDefault().Datum.AddMinutes(5));
 
 	        // The number of intervals comes from the first radar cell that has precipitation data.
 	        // Interval j covers DatumBegin + 5j to 5(j+1) minutes, so j = 2 covers minutes 10 to
@@ -132,7 +131,7 @@ namespace ValneMex
                 Marshal.ReleaseComObject(Werkboek);
                 Werkboek = null;
             }
-            catch (Exception Exception_)
+            catch (Exception)
             {
             }
 
@@ -143,7 +142,7 @@ namespace ValneMex
                 ExcelApplicatie = null;
 
             }
-            catch (Exception Exception_)
+            catch (Exception)
             {
             }
 
