@@ -154,14 +154,14 @@ namespace ValneMex
                     // drawn under the window, which are scaled to half the window width. With
                     // ActualWidth 1170, 632 × (1170 / 2 / 585) adds 632 px before Factor is
                     // applied.
-                    RenderTargetBitmap RTB = new RenderTargetBitmap((int)Width * Factor, (int)(Height + 632 * (ActualWidth / 2.0 / 585.0)) * Factor, 96 * Factor, 96 * Factor, PixelFormats.Pbgra32);
+                    RenderTargetBitmap Bitmap = new RenderTargetBitmap((int)Width * Factor, (int)(Height + 632 * (ActualWidth / 2.0 / 585.0)) * Factor, 96 * Factor, 96 * Factor, PixelFormats.Pbgra32);
                     double X = 0, Y = 0;
                     ViewModel.RadarInstellingen.DataFilter = 3;
                     // ApplicationIdle lets the binding changes from the DataFilter assignment
                     // above finish layout before the window is rendered into the bitmap.
                     Dispatcher.Invoke(new Action(() =>
                     {                        
-                        RTB.Render(this);
+                        Bitmap.Render(this);
                     }), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
                     // The two panels are drawn below the window image, starting at the window's
                     // rendered height.
@@ -173,13 +173,13 @@ namespace ValneMex
                         // Verhouding scales the panel so its width becomes half the window width,
                         // and its height keeps the same aspect ratio.
                         double Verhouding = ActualWidth / 2 / RadarLocatie.ActualWidth;
-                        using (DrawingContext DC = DrawingVisual.RenderOpen())
+                        using (DrawingContext Context = DrawingVisual.RenderOpen())
                         {
-                            VisualBrush VB = new VisualBrush(RadarLocatie);
+                            VisualBrush Kwast = new VisualBrush(RadarLocatie);
                             Size VisualSize = new Size(RadarLocatie.ActualWidth * Verhouding, RadarLocatie.ActualHeight * Verhouding);
-                            DC.DrawRectangle(VB, null, new Rect(new Point(X, Y), VisualSize));
+                            Context.DrawRectangle(Kwast, null, new Rect(new Point(X, Y), VisualSize));
                         }
-                        RTB.Render(DrawingVisual);
+                        Bitmap.Render(DrawingVisual);
                     }), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
                     // The second panel starts where the first one ends, half a window width to the
                     // right.
@@ -189,20 +189,20 @@ namespace ValneMex
                     {
                         DrawingVisual DrawingVisual = new DrawingVisual();
                         double Verhouding = ActualWidth / 2 / Herhalingstijd.ActualWidth;
-                        using (DrawingContext DC = DrawingVisual.RenderOpen())
+                        using (DrawingContext Context = DrawingVisual.RenderOpen())
                         {
-                            VisualBrush VB = new VisualBrush(Herhalingstijd);
+                            VisualBrush Kwast = new VisualBrush(Herhalingstijd);
                             Size VisualSize = new Size(Herhalingstijd.ActualWidth * Verhouding, Herhalingstijd.ActualHeight * Verhouding);
-                            DC.DrawRectangle(VB, null, new Rect(new Point(X, Y), VisualSize));
+                            Context.DrawRectangle(Kwast, null, new Rect(new Point(X, Y), VisualSize));
                         }
-                        RTB.Render(DrawingVisual);
+                        Bitmap.Render(DrawingVisual);
                     }), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
                     // Opslaan ---
                     PngBitmapEncoder Encoder = new PngBitmapEncoder();
-                    Encoder.Frames.Add(BitmapFrame.Create(RTB));
-                    using (var Fileptr = System.IO.File.Create(Bestand))
+                    Encoder.Frames.Add(BitmapFrame.Create(Bitmap));
+                    using (var Stroom = System.IO.File.Create(Bestand))
                     {
-                        Encoder.Save(Fileptr);
+                        Encoder.Save(Stroom);
                     }
                 }                
             }            
@@ -239,13 +239,13 @@ namespace ValneMex
             }
             // Width and Height are the window's set size, not ActualWidth or ActualHeight. Factor
             // multiplies both pixels and DPI.
-            RenderTargetBitmap RTB = new RenderTargetBitmap((int)Width * Factor, (int)Height * Factor, 96 * Factor, 96 * Factor, PixelFormats.Pbgra32);
-            RTB.Render(this);
+            RenderTargetBitmap Bitmap = new RenderTargetBitmap((int)Width * Factor, (int)Height * Factor, 96 * Factor, 96 * Factor, PixelFormats.Pbgra32);
+            Bitmap.Render(this);
             PngBitmapEncoder Encoder = new PngBitmapEncoder();
-            Encoder.Frames.Add(BitmapFrame.Create(RTB));
-            using (var Fileptr = System.IO.File.Create(Bestand))
+            Encoder.Frames.Add(BitmapFrame.Create(Bitmap));
+            using (var Stroom = System.IO.File.Create(Bestand))
             {
-                Encoder.Save(Fileptr);
+                Encoder.Save(Stroom);
             }
         }
 
@@ -448,36 +448,36 @@ namespace ValneMex
                             XmlDeclaration XmlVerklaring = Xml.CreateXmlDeclaration("1.0", "UTF-8", null);
                             XmlElement XmlRoot = Xml.DocumentElement;
                             Xml.InsertBefore(XmlVerklaring, XmlRoot);
-                            XmlElement XmlElementElement = Xml.CreateElement("bui");
-                            XmlAttribute XmlNaam = Xml.CreateAttribute("locatie");
-                            XmlNaam.Value = Bui.Locatie;
-                            XmlElementElement.Attributes.Append(XmlNaam);
+                            XmlElement XmlBui = Xml.CreateElement("bui");
+                            XmlAttribute XmlLocatie = Xml.CreateAttribute("locatie");
+                            XmlLocatie.Value = Bui.Locatie;
+                            XmlBui.Attributes.Append(XmlLocatie);
                             XmlAttribute XmlModuleNaam = Xml.CreateAttribute("modulenaam");
                             XmlModuleNaam.Value = Bui.ModuleNaam;
-                            XmlElementElement.Attributes.Append(XmlModuleNaam);
+                            XmlBui.Attributes.Append(XmlModuleNaam);
                             XmlAttribute XmlModuleType = Xml.CreateAttribute("moduletype");
                             XmlModuleType.Value = Bui.ModuleType;
-                            XmlElementElement.Attributes.Append(XmlModuleType);                           
+                            XmlBui.Attributes.Append(XmlModuleType);                           
                             // The invariant culture puts a decimal point in the coordinates, so
                             // the query is valid on a Dutch locale.
                             string Url = @"https://open-meteo.com/en/docs/historical-weather-api?start_date=" + Bui.DatumBegin.ToString("yyyy-MM-dd") + "&end_date=" + Bui.DatumEind.ToString("yyyy-MM-dd") + @"#latitude=" + Bui.Vak.Breedtegraad.ToString(CultureInfo.InvariantCulture) + "&longitude=" + Bui.Vak.Lengtegraad.ToString(CultureInfo.InvariantCulture) + @"&hourly=rain";
                             XmlAttribute XmlBronUrl = Xml.CreateAttribute("bronurl");
                             XmlBronUrl.Value = Url;
-                            XmlElementElement.Attributes.Append(XmlBronUrl);                                    
+                            XmlBui.Attributes.Append(XmlBronUrl);                                    
                             XmlAttribute XmlX = Xml.CreateAttribute("x");
                             // X and Y are cast to int so the attribute holds whole numbers, which
                             // the int.TryParse calls on reading expect.
                             XmlX.Value = ((int)Bui.Vak.X).ToString();
-                            XmlElementElement.Attributes.Append(XmlX);
+                            XmlBui.Attributes.Append(XmlX);
                             XmlAttribute XmlY = Xml.CreateAttribute("y");
                             XmlY.Value = ((int)Bui.Vak.Y).ToString();
-                            XmlElementElement.Attributes.Append(XmlY);
+                            XmlBui.Attributes.Append(XmlY);
                             XmlAttribute XmlBreedtegraad = Xml.CreateAttribute("breedtegraad");
                             XmlBreedtegraad.Value = Bui.Vak.Breedtegraad.ToString(CultureInfo.InvariantCulture);
-                            XmlElementElement.Attributes.Append(XmlBreedtegraad);
+                            XmlBui.Attributes.Append(XmlBreedtegraad);
                             XmlAttribute XmlLengtegraad = Xml.CreateAttribute("lengtegraad");
                             XmlLengtegraad.Value = Bui.Vak.Lengtegraad.ToString(CultureInfo.InvariantCulture);
-                            XmlElementElement.Attributes.Append(XmlLengtegraad);
+                            XmlBui.Attributes.Append(XmlLengtegraad);
                             ExcelBestand ExcelBestand = new ExcelBestand(ViewModel.Gemeenten, ViewModel.Instellingen.ProjectenDirectory);
                             List<DateDatapunt> LijstDatapunten = ExcelBestand.VVDB_DatumsOphalen(Sheet);
                             foreach (DateDatapunt Datapunt in LijstDatapunten)
@@ -491,9 +491,9 @@ namespace ValneMex
                                 // this value with the invariant culture.
                                 XmlWaarde.Value = Bui.DatapuntNeerslag[Datapunt].Replace(",", ".");
                                 XmlNeerslag.Attributes.Append(XmlWaarde);
-                                XmlElementElement.AppendChild(XmlNeerslag);
+                                XmlBui.AppendChild(XmlNeerslag);
                             }
-                            Xml.AppendChild(XmlElementElement);
+                            Xml.AppendChild(XmlBui);
                             // Showers with the same cell and the same start minute map to the same
                             // file name, and the later one overwrites the earlier.
                             Xml.Save(Path.Combine(Map, Bui.Vak.X.ToString() + "_" + Bui.Vak.Y.ToString() + "_" + Bui.DatumBegin.ToString("yyyyMMddHHmm") + ".valnemex"));
@@ -504,13 +504,13 @@ namespace ValneMex
                             // its header. When the cell has no weather station, "-1" is written
                             // instead.
                             schema = schema.Replace("0,0,{Lengtegraad},{Breedtegraad},CBS,0", Bui.Vak.X.ToString() + "," + Bui.Vak.Y.ToString() + "," + Bui.Vak.Lengtegraad.ToString(CultureInfo.InvariantCulture) + "," + Bui.Vak.Breedtegraad.ToString(CultureInfo.InvariantCulture) + ",CBS,0," + (string.IsNullOrWhiteSpace(Bui.Vak.Weerstation) ? "-1" : Bui.Vak.Weerstation));
-                            var headstring = @"LOCATION,DATETIME,GRID:120 x 120 x 1 x 1,5,0";
+                            var KopregelSjabloon = @"LOCATION,DATETIME,GRID:120 x 120 x 1 x 1,5,0";
                             LocationRect MapBoundingRectangle = BuienKaart.BoundingRectangle;
-                            int Azimut = (int)ViewModel.ExtraInstellingen.BuienWeergaveGrootteSpinner.Value;
+                            int Rastergrootte = (int)ViewModel.ExtraInstellingen.BuienWeergaveGrootteSpinner.Value;
                             var deltastr = "0,0,0,0,255";
                             // The grid size in the header is taken from the display-size spinner.
                             // A spinner value of 40 gives "GRID:40 x 40 x 1 x 1".
-                            var newstring = headstring.Replace("DATETIME", Bui.DatumBegin.ToString("yyyy-MM-dd HH:mm:ss")).Replace("GRID:120 x 120 x 1 x 1", "GRID:" + Azimut + " x " + Azimut + " x 1 x 1");
+                            var Kopregel = KopregelSjabloon.Replace("DATETIME", Bui.DatumBegin.ToString("yyyy-MM-dd HH:mm:ss")).Replace("GRID:120 x 120 x 1 x 1", "GRID:" + Rastergrootte + " x " + Rastergrootte + " x 1 x 1");
                             string Tekst = "LOCATION,DATETIME,GRID:0 x 0 x 1 x 1,5,0" + "\r\n";
                             int Loops = 0;
                             double ExtraTijd = 0;
@@ -532,7 +532,7 @@ namespace ValneMex
                                         // (360/94)², about 14.67. A gap of 0.1 degree gives about
                                         // 0.0068. Both numbers are written with a decimal point so
                                         // the grid header reads the same on any culture.
-                                        newstring = newstring.Replace("0 x 0 x 1 x 1", ((MapBoundingRectangle.Center.Longitude - MapBoundingRectangle.Width / 2.0 - Convert.ToDouble(Datapunt.Lenbreedtegraad[0], NumberFormatInfo.InvariantInfo)) / ((360.0 / 94) / 1000 / (5.0 / 1000)) / (360.0 / 94)).ToString(CultureInfo.InvariantCulture).Replace(",", ".") + " x " + ((MapBoundingRectangle.Center.Latitude - MapBoundingRectangle.Height / 2.0 - Convert.ToDouble(Datapunt.Lenbreedtegraad[1], NumberFormatInfo.InvariantInfo)) / ((360.0 / 94) / 1000 / (5.0 / 1000)) / (360.0 / 94)).ToString(CultureInfo.InvariantCulture).Replace(",", ".") + " x 1 x 1");
+                                        Kopregel = Kopregel.Replace("0 x 0 x 1 x 1", ((MapBoundingRectangle.Center.Longitude - MapBoundingRectangle.Width / 2.0 - Convert.ToDouble(Datapunt.Lenbreedtegraad[0], NumberFormatInfo.InvariantInfo)) / ((360.0 / 94) / 1000 / (5.0 / 1000)) / (360.0 / 94)).ToString(CultureInfo.InvariantCulture).Replace(",", ".") + " x " + ((MapBoundingRectangle.Center.Latitude - MapBoundingRectangle.Height / 2.0 - Convert.ToDouble(Datapunt.Lenbreedtegraad[1], NumberFormatInfo.InvariantInfo)) / ((360.0 / 94) / 1000 / (5.0 / 1000)) / (360.0 / 94)).ToString(CultureInfo.InvariantCulture).Replace(",", ".") + " x 1 x 1");
                                         // This is integer arithmetic: 360 / 94 is 3, and 3 / 1000
                                         // is 0, so ExtraTijd is 0. The hour shift applied to
                                         // DATETIME below is then zero whatever the value of Loops.
@@ -540,12 +540,13 @@ namespace ValneMex
                                     }
                                 }
                                 // Loop ---
-                                string Regel = newstring.Replace("LOCATION", Datapunt.PlaatsLandCode).Replace("DATETIME", Datapunt.DatumBegin.AddHours(-(ExtraTijd * (Loops + 1))).ToString("yyyy-MM-dd HH:mm:ss"));
+                                string Regel = Kopregel.Replace("LOCATION", Datapunt.PlaatsLandCode).Replace("DATETIME", Datapunt.DatumBegin.AddHours(-(ExtraTijd * (Loops + 1))).ToString("yyyy-MM-dd HH:mm:ss"));
                                 Tekst += Regel.Replace("unknown", "2023") + "\r\n" + deltastr.Replace("\r\n", "") + "," + Datapunt.Regenwaarde + ",";
-                                // Each record holds Azimut × Azimut cells. The rain value fills
-                                // the first cell and this loop pads the rest with zeros. For
-                                // example, Azimut 3 gives the value plus 8 zeros, so 9 cells.
-                                for (int Index = (Azimut * Azimut) - 1; Index > 0; Index -= 1)
+                                // Each record holds Rastergrootte × Rastergrootte cells. The rain
+                                // value fills the first cell and this loop pads the rest with
+                                // zeros. For example, Rastergrootte 3 gives the value plus 8 zeros,
+                                // so 9 cells.
+                                for (int Index = (Rastergrootte * Rastergrootte) - 1; Index > 0; Index -= 1)
                                 {
                                     Tekst += "0,";
                                 }
