@@ -61,18 +61,18 @@ namespace ValneMex
                     Element.Width = 25;
 
                     // Ellipse binden
-                    Binding B1 = new Binding();
+                    Binding OpacityBinding = new Binding();
                     // With no Source given, the path is resolved through the element's
                     // DataContext, which is inherited from the map.
-                    B1.Path = new PropertyPath("RadarInstellingen.NeerslagLegenda.Opacity");
-                    B1.Mode = BindingMode.OneWay;
-                    B1.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
+                    OpacityBinding.Path = new PropertyPath("RadarInstellingen.NeerslagLegenda.Opacity");
+                    OpacityBinding.Mode = BindingMode.OneWay;
+                    OpacityBinding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
 
-                    MultiBinding B2 = new MultiBinding();
-                    B2.Converter = new BuiKleurConverter();
-                    B2.Mode = BindingMode.OneWay;
-                    B2.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
-                    B2.Bindings.Add(new Binding()
+                    MultiBinding KleurBinding = new MultiBinding();
+                    KleurBinding.Converter = new BuiKleurConverter();
+                    KleurBinding.Mode = BindingMode.OneWay;
+                    KleurBinding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
+                    KleurBinding.Bindings.Add(new Binding()
                     {
                         Path = new PropertyPath("RadarInstellingen.NeerslagLegenda"),
                         Mode = BindingMode.OneWay,
@@ -80,13 +80,13 @@ namespace ValneMex
                     });
                     // This binding has a direct Source, so it passes a fixed snapshot of Neerslag.
                     // The colour changes with the legend but not with later changes to the event.
-                    B2.Bindings.Add(new Binding()
+                    KleurBinding.Bindings.Add(new Binding()
                     {
                         Source = Bui.Neerslag
                     });
 
-                    Element.SetBinding(Ellipse.FillProperty, B2);
-                    Element.SetBinding(Ellipse.OpacityProperty, B1);
+                    Element.SetBinding(Ellipse.FillProperty, KleurBinding);
+                    Element.SetBinding(Ellipse.OpacityProperty, OpacityBinding);
 
                     // The handler captures this iteration's Bui, so each marker selects its own
                     // event.
@@ -97,15 +97,15 @@ namespace ValneMex
                     if (!string.IsNullOrWhiteSpace(Bui.Vak.Kern))
                         Tooltip += " (" + Bui.Vak.Kern + ")";
 
-                    StackPanel TooltipSP = new StackPanel();
-                    TooltipSP.Orientation = Orientation.Vertical;
-                    TooltipSP.Children.Add(new TextBlock() { Text = Bui.Vak.XY, FontWeight = FontWeights.SemiBold });
-                    TooltipSP.Children.Add(new TextBlock() { Text = Tooltip });
-                    TooltipSP.Children.Add(new TextBlock() { });
-                    TooltipSP.Children.Add(new TextBlock() { Text = Bui.DatumBegin.ToString("yyyyMMdd HH:mm"), FontWeight = FontWeights.SemiBold });
-                    TooltipSP.Children.Add(new TextBlock() { Text = Bui.Neerslag.ToString("F", CultureInfo.InvariantCulture) + " mm in " + Bui.Duur.ToString() + " uur" });
+                    StackPanel TooltipPaneel = new StackPanel();
+                    TooltipPaneel.Orientation = Orientation.Vertical;
+                    TooltipPaneel.Children.Add(new TextBlock() { Text = Bui.Vak.XY, FontWeight = FontWeights.SemiBold });
+                    TooltipPaneel.Children.Add(new TextBlock() { Text = Tooltip });
+                    TooltipPaneel.Children.Add(new TextBlock() { });
+                    TooltipPaneel.Children.Add(new TextBlock() { Text = Bui.DatumBegin.ToString("yyyyMMdd HH:mm"), FontWeight = FontWeights.SemiBold });
+                    TooltipPaneel.Children.Add(new TextBlock() { Text = Bui.Neerslag.ToString("F", CultureInfo.InvariantCulture) + " mm in " + Bui.Duur.ToString() + " uur" });
 
-                    Element.ToolTip = TooltipSP;
+                    Element.ToolTip = TooltipPaneel;
 
                     // MapLayer toevoegen
                     BuienLaag.AddChild(Element, Bui.Location);
@@ -148,42 +148,42 @@ namespace ValneMex
                     };
 
                     // Polygon binden
-                    Binding B1 = new Binding();
-                    B1.Path = new PropertyPath("RadarInstellingen.NeerslagLegenda.Opacity");
-                    B1.Mode = BindingMode.OneWay;
-                    B1.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
+                    Binding OpacityBinding = new Binding();
+                    OpacityBinding.Path = new PropertyPath("RadarInstellingen.NeerslagLegenda.Opacity");
+                    OpacityBinding.Mode = BindingMode.OneWay;
+                    OpacityBinding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
 
-                    MultiBinding B2 = new MultiBinding();
-                    B2.Converter = new BuiKleurConverter();
-                    B2.Mode = BindingMode.OneWay;
-                    B2.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
-                    B2.Bindings.Add(new Binding()
+                    MultiBinding KleurBinding = new MultiBinding();
+                    KleurBinding.Converter = new BuiKleurConverter();
+                    KleurBinding.Mode = BindingMode.OneWay;
+                    KleurBinding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
+                    KleurBinding.Bindings.Add(new Binding()
                     {
                         Path = new PropertyPath("RadarInstellingen.NeerslagLegenda"),
                         Mode = BindingMode.OneWay,
                         UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                     });
-                    B2.Bindings.Add(new Binding()
+                    KleurBinding.Bindings.Add(new Binding()
                     {
                         Source = Zoekopdracht.Neerslag
                     });
 
-                    Element.SetBinding(MapPolygonExtended.FillProperty, B2);
-                    Element.SetBinding(System.Windows.Shapes.Shape.OpacityProperty, B1);
+                    Element.SetBinding(MapPolygonExtended.FillProperty, KleurBinding);
+                    Element.SetBinding(System.Windows.Shapes.Shape.OpacityProperty, OpacityBinding);
 
                     Element.MouseLeftButtonDown += (sender, e) => NetatmoZoekopdrachtSelecteren(Zoekopdracht, e);
 
-                    StackPanel TooltipSP = new StackPanel();
-                    TooltipSP.Orientation = Orientation.Vertical;
-                    TooltipSP.Children.Add(new TextBlock() { Text = Zoekopdracht.Omschrijving, FontWeight = FontWeights.SemiBold });
-                    TooltipSP.Children.Add(new TextBlock() { });
-                    TooltipSP.Children.Add(new TextBlock() { Text = Zoekopdracht.Datum.ToString("yyyyMMdd"), FontWeight = FontWeights.SemiBold });
-                    TooltipSP.Children.Add(new TextBlock() { Text = Zoekopdracht.Neerslag.ToString("F", CultureInfo.InvariantCulture) + " mm in " + Zoekopdracht.Duur.ToString() + " uur" });
+                    StackPanel TooltipPaneel = new StackPanel();
+                    TooltipPaneel.Orientation = Orientation.Vertical;
+                    TooltipPaneel.Children.Add(new TextBlock() { Text = Zoekopdracht.Omschrijving, FontWeight = FontWeights.SemiBold });
+                    TooltipPaneel.Children.Add(new TextBlock() { });
+                    TooltipPaneel.Children.Add(new TextBlock() { Text = Zoekopdracht.Datum.ToString("yyyyMMdd"), FontWeight = FontWeights.SemiBold });
+                    TooltipPaneel.Children.Add(new TextBlock() { Text = Zoekopdracht.Neerslag.ToString("F", CultureInfo.InvariantCulture) + " mm in " + Zoekopdracht.Duur.ToString() + " uur" });
                     // M60 is shown as millimetres in 60 minutes, next to the total for the whole
                     // duration.
-                    TooltipSP.Children.Add(new TextBlock() { Text = Zoekopdracht.M60.ToString("F", CultureInfo.InvariantCulture) + " mm in 60 minuten"});
+                    TooltipPaneel.Children.Add(new TextBlock() { Text = Zoekopdracht.M60.ToString("F", CultureInfo.InvariantCulture) + " mm in 60 minuten"});
 
-                    Element.ToolTip = TooltipSP;
+                    Element.ToolTip = TooltipPaneel;
 
                     // MapLayer toevoegen
                     this.ZoekopdrachtenLaag.Children.Add(Element);
@@ -248,7 +248,7 @@ namespace ValneMex
             // The export folder is created when missing. The file name holds the cell and the date
             // range, so exporting the same selection again overwrites the earlier file.
             string Pad = System.IO.Path.Combine(this.ViewModel.Instellingen.ProjectenDirectory, "regenmeter");
-            string File = System.IO.Path.Combine(Pad, this.ViewModel.RadarInstellingen.VakX + "_" + this.ViewModel.RadarInstellingen.VakY + " " + this.ViewModel.RadarInstellingen.DatumBegin.ToString("yyyyMMdd") + "-" + this.ViewModel.RadarInstellingen.DatumEind.ToString("yyyyMMdd") + ".xlsx");
+            string Bestand = System.IO.Path.Combine(Pad, this.ViewModel.RadarInstellingen.VakX + "_" + this.ViewModel.RadarInstellingen.VakY + " " + this.ViewModel.RadarInstellingen.DatumBegin.ToString("yyyyMMdd") + "-" + this.ViewModel.RadarInstellingen.DatumEind.ToString("yyyyMMdd") + ".xlsx");
 
             // Check if directory exists
             if (!System.IO.Directory.Exists(Pad))
@@ -311,7 +311,7 @@ namespace ValneMex
             // quits Excel and reports the failure.
             try
             {
-                Werkboek.SaveAs(File,
+                Werkboek.SaveAs(Bestand,
                     Type.Missing,
                     Type.Missing,
                     Type.Missing,
@@ -481,22 +481,22 @@ namespace ValneMex
                 writer.WriteEndDocument();
 
                 // Loggen
-                using (StreamWriter LoggenSW = File.AppendText(this.LogPad))
+                using (StreamWriter LogSchrijver = File.AppendText(this.LogPad))
                 {
-                    LoggenSW.WriteLine("regenmeter opslaan (maanden: " + String.Join(",", Maanden.ToArray()) + ")");
-                    LoggenSW.WriteLine("regenmeter opslaan (coordinaten: " + NieuweBui.Breedtegraad + "," + NieuweBui.Lengtegraad + ")");
-                    LoggenSW.WriteLine("regenmeter opslaan (vakken: " + NieuweBui.Vak.X.ToString() + "," + NieuweBui.Vak.Y.ToString() + ")");
+                    LogSchrijver.WriteLine("regenmeter opslaan (maanden: " + String.Join(",", Maanden.ToArray()) + ")");
+                    LogSchrijver.WriteLine("regenmeter opslaan (coordinaten: " + NieuweBui.Breedtegraad + "," + NieuweBui.Lengtegraad + ")");
+                    LogSchrijver.WriteLine("regenmeter opslaan (vakken: " + NieuweBui.Vak.X.ToString() + "," + NieuweBui.Vak.Y.ToString() + ")");
                 }
 
                 // Regenvakken downloaden
-                int omschrijving = 11;
-                // The download covers a square of cells centred on the event's cell, (omschrijving
+                int AantalVakken = 11;
+                // The download covers a square of cells centred on the event's cell, (AantalVakken
                 // - 1) / 2 = 5 cells to each side. For Vak.X = 100 and Vak.Y = 200 that is x
                 // 95..105 and y 195..205, 11 × 11 = 121 cells, fetched once for every month in
                 // Maanden.
-                for (int x = (int)NieuweBui.Vak.X - (omschrijving - 1) / 2; x <= (int)NieuweBui.Vak.X + (omschrijving - 1) / 2; x++)
+                for (int x = (int)NieuweBui.Vak.X - (AantalVakken - 1) / 2; x <= (int)NieuweBui.Vak.X + (AantalVakken - 1) / 2; x++)
                 {
-                    for (int y = (int)NieuweBui.Vak.Y - (omschrijving - 1) / 2; y <= (int)NieuweBui.Vak.Y + (omschrijving - 1) / 2; y++)
+                    for (int y = (int)NieuweBui.Vak.Y - (AantalVakken - 1) / 2; y <= (int)NieuweBui.Vak.Y + (AantalVakken - 1) / 2; y++)
                     {
                         string FileName = x.ToString() + "_" + y.ToString();
 
