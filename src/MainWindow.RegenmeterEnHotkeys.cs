@@ -558,7 +558,7 @@ namespace ValneMex
                         DateTime DatumTijd = this.ViewModel.RadarInstellingen.DatumBegin;
 
                         double Tijddiff = 0;
-                        double neercum = 0;
+                        double XPositie = 0;
                         foreach (double Neerslag in this.ViewModel.RadarInstellingen.RadarVakken[index].Neerslagen)
                         {
                             Buffer += Neerslag;
@@ -592,7 +592,7 @@ namespace ValneMex
                                         SnapsToDevicePixels = true
                                     };
 
-                                    Canvas.SetLeft(rechthoek, neercum);
+                                    Canvas.SetLeft(rechthoek, XPositie);
                                     Canvas.SetBottom(rechthoek, 0);
 
                                     RadarVerloopCanvas.Children.Add(rechthoek);
@@ -601,7 +601,7 @@ namespace ValneMex
                                 }
                                 // The x position advances even when no bar is drawn, so later bars
                                 // stay at their correct time.
-                                neercum = neercum + (Tijddiff * Breedte / (((this.ViewModel.RadarInstellingen.DatumEind.AddDays(1)) - this.ViewModel.RadarInstellingen.DatumBegin).TotalMinutes / 5));
+                                XPositie = XPositie + (Tijddiff * Breedte / (((this.ViewModel.RadarInstellingen.DatumEind.AddDays(1)) - this.ViewModel.RadarInstellingen.DatumBegin).TotalMinutes / 5));
                                 Tijddiff = 0;
                             }
                         }
@@ -623,7 +623,7 @@ namespace ValneMex
                                 SnapsToDevicePixels = true
                             };
 
-                            Canvas.SetLeft(rechthoek, neercum);
+                            Canvas.SetLeft(rechthoek, XPositie);
                             Canvas.SetBottom(rechthoek, 0);
 
                             RadarVerloopCanvas.Children.Add(rechthoek);
@@ -768,10 +768,10 @@ namespace ValneMex
 
                 // A new legend starts as a copy of the "default" colours. New RadarKleur objects
                 // are made so that editing it leaves the default unchanged.
-                var legenda = Legendas.Where(Parameter => Parameter.Naam.Equals("default")).FirstOrDefault();
-                if (legenda != null)
+                var StandaardLegenda = Legendas.Where(Parameter => Parameter.Naam.Equals("default")).FirstOrDefault();
+                if (StandaardLegenda != null)
                 {
-                    foreach (var radarkleur in legenda.Kleuren)
+                    foreach (var radarkleur in StandaardLegenda.Kleuren)
                     {
                         Legenda.Kleuren.Add(new RadarKleur() { Grenswaarde = radarkleur.Grenswaarde, Kleur = radarkleur.Kleur });
                     }
