@@ -22,37 +22,37 @@ namespace ValneMex
         /// <summary>
         /// Berekent de afstand tussen twee coördinaten
         /// </summary>
-        public double Afstand(string _lat1, string _long1, string _lat2, string _long2)
+        public double Afstand(string Breedtegraad1, string Lengtegraad1, string Breedtegraad2, string Lengtegraad2)
         {
             // Omzetten string naar double voor coördinaten
-            double.TryParse(_lat1, NumberStyles.Any, CultureInfo.InvariantCulture, out double Latitude1);
+            double.TryParse(Breedtegraad1, NumberStyles.Any, CultureInfo.InvariantCulture, out double Breedte1);
             // A value that fails to parse leaves the coordinate at 0, so a bad string silently
             // measures from 0,0 instead of failing.
-            double.TryParse(_long1, NumberStyles.Any, CultureInfo.InvariantCulture, out double Longitude1);
-            double.TryParse(_lat2, NumberStyles.Any, CultureInfo.InvariantCulture, out double Latitude2);
-            double.TryParse(_long2, NumberStyles.Any, CultureInfo.InvariantCulture, out double Longitude2);
+            double.TryParse(Lengtegraad1, NumberStyles.Any, CultureInfo.InvariantCulture, out double Lengte1);
+            double.TryParse(Breedtegraad2, NumberStyles.Any, CultureInfo.InvariantCulture, out double Breedte2);
+            double.TryParse(Lengtegraad2, NumberStyles.Any, CultureInfo.InvariantCulture, out double Lengte2);
 
             // Onderstaande code is afkomstig van
             // https://stackoverflow.com/questions/10198985/calculating-the-distance-between-2-latitudes-and-longitudes-that-are-saved-in-a
 
-            double sLatitudeRadians = (Latitude2 - Latitude1) / 180 * Math.PI;
-            double sLongtitudeRadians = (Longitude2 - Longitude1) / 180 * Math.PI;
-            // Haversine term: a lies between 0 and 1 for valid input, and Atan2 of sqrt(a) and
-            // sqrt(1 - a) gives the central angle in radians without the precision loss that Acos
+            double VerschilBreedte = (Breedte2 - Breedte1) / 180 * Math.PI;
+            double VerschilLengte = (Lengte2 - Lengte1) / 180 * Math.PI;
+            // Haversine term: it lies between 0 and 1 for valid input, and Atan2 of sqrt(Haversine)
+            // and sqrt(1 - Haversine) gives the central angle in radians without the precision loss that Acos
             // has for short distances.
-            double a = (Math.Sin(sLatitudeRadians / 2) * Math.Sin(sLatitudeRadians / 2)) + Math.Cos(Latitude1 / 180 * Math.PI) * Math.Cos(Latitude2 / 180 * Math.PI) * (Math.Sin(sLongtitudeRadians / 2) * Math.Sin(sLongtitudeRadians / 2));
-            double angle = 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
-            double e_radius = 6378135; // equatorial
-            double p_radius = 6356750; // polar
+            double Haversine = (Math.Sin(VerschilBreedte / 2) * Math.Sin(VerschilBreedte / 2)) + Math.Cos(Breedte1 / 180 * Math.PI) * Math.Cos(Breedte2 / 180 * Math.PI) * (Math.Sin(VerschilLengte / 2) * Math.Sin(VerschilLengte / 2));
+            double Hoek = 2 * Math.Atan2(Math.Sqrt(Haversine), Math.Sqrt(1 - Haversine));
+            double EquatorStraal = 6378135; // equatorial
+            double PoolStraal = 6356750; // polar
 
             // The earth radius is taken at the first latitude only, as the square root of
             // ((a*a*cos)^2 + (b*b*sin)^2) / ((a*cos)^2 + (b*sin)^2); at the equator this gives a,
             // about 6378135 m, at 52 degrees about 6365 km, and the result is that radius times
             // the angle in metres. Example: one degree of latitude along the equator gives about
             // 111.3 km.
-            double numerator = Math.Pow((e_radius * e_radius * Math.Cos(Latitude1 / 180 * Math.PI)), 2) + Math.Pow((p_radius * p_radius * Math.Sin(Latitude1 / 180 * Math.PI)), 2);
-            double denominator = Math.Pow((e_radius * Math.Cos(Latitude1 / 180 * Math.PI)), 2) + Math.Pow((p_radius * Math.Sin(Latitude1 / 180 * Math.PI)), 2);
-            return (Math.Sqrt(numerator / denominator) * angle);
+            double Teller = Math.Pow((EquatorStraal * EquatorStraal * Math.Cos(Breedte1 / 180 * Math.PI)), 2) + Math.Pow((PoolStraal * PoolStraal * Math.Sin(Breedte1 / 180 * Math.PI)), 2);
+            double Noemer = Math.Pow((EquatorStraal * Math.Cos(Breedte1 / 180 * Math.PI)), 2) + Math.Pow((PoolStraal * Math.Sin(Breedte1 / 180 * Math.PI)), 2);
+            return (Math.Sqrt(Teller / Noemer) * Hoek);
         }
 
         /// <summary>
@@ -186,24 +186,24 @@ namespace ValneMex
                             UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                         });
 
-                        MultiBinding _BuiStrokeBinding = new MultiBinding()
+                        MultiBinding _BuiStrokeArrayBinding = new MultiBinding()
                         {
                             Converter = new BuiStrokeArrayConverter(),
                             Mode = BindingMode.OneWay,
                             UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                         };
-                        _BuiStrokeBinding.Bindings.Add(new Binding()
+                        _BuiStrokeArrayBinding.Bindings.Add(new Binding()
                         {
                             Source = NetatmoStation
                         });
-                        _BuiStrokeBinding.Bindings.Add(new Binding()
+                        _BuiStrokeArrayBinding.Bindings.Add(new Binding()
                         {
                             Source = NetatmoTabel,
                             Path = new PropertyPath("SelectedItem"),
                             Mode = BindingMode.TwoWay,
                             UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                         });
-                        _BuiStrokeBinding.Bindings.Add(new Binding()
+                        _BuiStrokeArrayBinding.Bindings.Add(new Binding()
                         {
                             Source = NetatmoStation,
                             Path = new PropertyPath("Downloaden"),
@@ -212,44 +212,44 @@ namespace ValneMex
                         });
 
                         Marker.SetBinding(Ellipse.FillProperty, _BuiFillBinding);
-                        Marker.SetBinding(Ellipse.StrokeDashArrayProperty, _BuiStrokeBinding);
+                        Marker.SetBinding(Ellipse.StrokeDashArrayProperty, _BuiStrokeArrayBinding);
                     }
                     else
                     {
                         Marker.StrokeThickness = 2;
                     }
 
-                    MultiBinding _BuiStrokeBinding2 = new MultiBinding()
+                    MultiBinding _BuiStrokeBinding = new MultiBinding()
                     {
                         Converter = new BuiStrokeConverter(),
                         Mode = BindingMode.OneWay,
                         UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                     };
-                    _BuiStrokeBinding2.Bindings.Add(new Binding()
+                    _BuiStrokeBinding.Bindings.Add(new Binding()
                     {
                         Source = NetatmoStation
                     });
-                    _BuiStrokeBinding2.Bindings.Add(new Binding()
+                    _BuiStrokeBinding.Bindings.Add(new Binding()
                     {
                         Source = NetatmoTabel,
                         Path = new PropertyPath("SelectedItem"),
                         Mode = BindingMode.TwoWay,
                         UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                     });
-                    _BuiStrokeBinding2.Bindings.Add(new Binding()
+                    _BuiStrokeBinding.Bindings.Add(new Binding()
                     {
                         Source = NetatmoStation,
                         Path = new PropertyPath("Downloaden"),
                         Mode = BindingMode.TwoWay,
                         UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                     });
-                    _BuiStrokeBinding2.Bindings.Add(new Binding()
+                    _BuiStrokeBinding.Bindings.Add(new Binding()
                     {
                         Path = new PropertyPath("RadarInstellingen.NeerslagLegenda"),
                         Mode = BindingMode.OneWay,
                         UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                     });
-                    Marker.SetBinding(Ellipse.StrokeProperty, _BuiStrokeBinding2);
+                    Marker.SetBinding(Ellipse.StrokeProperty, _BuiStrokeBinding);
                     Marker.SetBinding(OpacityProperty, _BuiOpacityBinding);
 
                     // Coördinaten klaarzetten
@@ -331,10 +331,10 @@ namespace ValneMex
             string Pad = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo");
 
             // Datum tijd omzetten
-            TimeZoneInfo cstZone = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
+            TimeZoneInfo Tijdzone = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
             // The chosen date is taken as Dutch local time; the UTC value is not used further in
             // this method.
-            DateTime Tijd = TimeZoneInfo.ConvertTimeToUtc(ViewModel.NetatmoInstellingen.Datum, cstZone);
+            DateTime Tijd = TimeZoneInfo.ConvertTimeToUtc(ViewModel.NetatmoInstellingen.Datum, Tijdzone);
 
             int i = 0;
             // The description typed by the user becomes part of the file name, so characters that
@@ -351,32 +351,32 @@ namespace ValneMex
             _Workbook.Worksheets.Add(After: _Workbook.Sheets[_Workbook.Sheets.Count]).Name = "Worksheet";
             _Workbook.Worksheets[1].Delete();
 
-            Excel.Worksheet ws = _Workbook.Worksheets[1];
-            ws.Cells[1, 1] = "ID";
-            ws.Cells[1, 2] = "vak";
-            ws.Cells[1, 3] = "gemeente";
-            ws.Cells[1, 4] = "kern";
-            ws.Cells[1, 5] = "lengtegraad";
-            ws.Cells[1, 6] = "breedtegraad";
-            ws.Cells[1, 7] = "meting";
-            ws.Cells[1, 8] = "radar";
-            ws.Cells[1, 9] = "factor";
-            ws.Cells[1, 10] = "5min";
-            ws.Cells[1, 11] = "15min";
-            ws.Cells[1, 12] = "30min";
-            ws.Cells[1, 13] = "60min";
-            ws.Cells[1, 14] = "120min";
-            ws.Cells[1, 15] = "180min";
+            Excel.Worksheet Werkblad = _Workbook.Worksheets[1];
+            Werkblad.Cells[1, 1] = "ID";
+            Werkblad.Cells[1, 2] = "vak";
+            Werkblad.Cells[1, 3] = "gemeente";
+            Werkblad.Cells[1, 4] = "kern";
+            Werkblad.Cells[1, 5] = "lengtegraad";
+            Werkblad.Cells[1, 6] = "breedtegraad";
+            Werkblad.Cells[1, 7] = "meting";
+            Werkblad.Cells[1, 8] = "radar";
+            Werkblad.Cells[1, 9] = "factor";
+            Werkblad.Cells[1, 10] = "5min";
+            Werkblad.Cells[1, 11] = "15min";
+            Werkblad.Cells[1, 12] = "30min";
+            Werkblad.Cells[1, 13] = "60min";
+            Werkblad.Cells[1, 14] = "120min";
+            Werkblad.Cells[1, 15] = "180min";
             // Row 2 holds the units, so station data starts at row 3.
-            ws.Cells[2, 7] = "mm";
-            ws.Cells[2, 8] = "mm";
-            ws.Cells[2, 9] = "-";
-            ws.Cells[2, 10] = "mm";
-            ws.Cells[2, 11] = "mm";
-            ws.Cells[2, 12] = "mm";
-            ws.Cells[2, 13] = "mm";
-            ws.Cells[2, 14] = "mm";
-            ws.Cells[2, 15] = "mm";
+            Werkblad.Cells[2, 7] = "mm";
+            Werkblad.Cells[2, 8] = "mm";
+            Werkblad.Cells[2, 9] = "-";
+            Werkblad.Cells[2, 10] = "mm";
+            Werkblad.Cells[2, 11] = "mm";
+            Werkblad.Cells[2, 12] = "mm";
+            Werkblad.Cells[2, 13] = "mm";
+            Werkblad.Cells[2, 14] = "mm";
+            Werkblad.Cells[2, 15] = "mm";
 
             int Teller = 0;
             int Max = ViewModel.NetatmoStations.Count();
@@ -386,14 +386,14 @@ namespace ValneMex
                 VoortgangsDialoog.SetProgress((double)Teller / Max);
 
                 // Zoek vak erbij en rond af op 5x5
-                DotSpatial.Projections.ProjectionInfo pStart = new DotSpatial.Projections.ProjectionInfo();
+                DotSpatial.Projections.ProjectionInfo Wereld = new DotSpatial.Projections.ProjectionInfo();
                 // The new ProjectionInfo on the previous line is replaced straight away; only
                 // WGS84 is used as the source.
-                pStart = DotSpatial.Projections.KnownCoordinateSystems.Geographic.World.WGS1984;
+                Wereld = DotSpatial.Projections.KnownCoordinateSystems.Geographic.World.WGS1984;
                 // Polar stereographic projection centred on the north pole with true scale at 60
                 // degrees, using an ellipsoid in kilometres, so the output coordinates are in
                 // kilometres rather than metres.
-                DotSpatial.Projections.ProjectionInfo pESRIEnd = DotSpatial.Projections.ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+                DotSpatial.Projections.ProjectionInfo Radar = DotSpatial.Projections.ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
                 double Breedtegraad, Lengtegraad;
                 double.TryParse(NetatmoStation.Breedtegraad, NumberStyles.Any, CultureInfo.InvariantCulture, out Breedtegraad);
                 double.TryParse(NetatmoStation.Lengtegraad, NumberStyles.Any, CultureInfo.InvariantCulture, out Lengtegraad);
@@ -403,7 +403,7 @@ namespace ValneMex
                 // ReprojectPoints works in place on an interleaved x,y array, so Coordinaten holds
                 // the projected x in [0] and y in [1] afterwards; the single zero is the z value
                 // for the one point.
-                DotSpatial.Projections.Reproject.ReprojectPoints(Coordinaten, new double[1] { 0 }, pStart, pESRIEnd, 0, 1);
+                DotSpatial.Projections.Reproject.ReprojectPoints(Coordinaten, new double[1] { 0 }, Wereld, Radar, 0, 1);
 
                 // Dit gaat om de offset van de radarwaarden en het controleren van de waarden
                 double X = (int)Math.Floor(Math.Abs(Coordinaten[1] + 3650));
@@ -428,33 +428,33 @@ namespace ValneMex
                     }).FirstOrDefault();
                     if (RadarVak != null)
                     {
-                        ws.Cells[3 + i, 2] = RadarVak.XY;
-                        ws.Cells[3 + i, 3] = Gemeente.Omschrijving;
-                        ws.Cells[3 + i, 4] = RadarVak.Kern;
+                        Werkblad.Cells[3 + i, 2] = RadarVak.XY;
+                        Werkblad.Cells[3 + i, 3] = Gemeente.Omschrijving;
+                        Werkblad.Cells[3 + i, 4] = RadarVak.Kern;
                     }
                 }
 
-                ws.Cells[3 + i, 1] = NetatmoStation.ID;
-                ws.Cells[3 + i, 5] = NetatmoStation.Lengtegraad;
-                ws.Cells[3 + i, 6] = NetatmoStation.Breedtegraad;
-                ws.Cells[3 + i, 7] = NetatmoStation.Neerslag.ToString(CultureInfo.InvariantCulture);
+                Werkblad.Cells[3 + i, 1] = NetatmoStation.ID;
+                Werkblad.Cells[3 + i, 5] = NetatmoStation.Lengtegraad;
+                Werkblad.Cells[3 + i, 6] = NetatmoStation.Breedtegraad;
+                Werkblad.Cells[3 + i, 7] = NetatmoStation.Neerslag.ToString(CultureInfo.InvariantCulture);
                 if (NetatmoStation.RadarNeerslag.HasValue)
                 {
                     // Radar rainfall is optional; the cell stays empty when no value is present.
-                    ws.Cells[3 + i, 8] = NetatmoStation.RadarNeerslag.Value.ToString(CultureInfo.InvariantCulture);
+                    Werkblad.Cells[3 + i, 8] = NetatmoStation.RadarNeerslag.Value.ToString(CultureInfo.InvariantCulture);
                 }
-                ws.Cells[3 + i, 9] = NetatmoStation.BedekkingFactor;
-                ws.Cells[3 + i, 10] = NetatmoStation.M5.ToString(CultureInfo.InvariantCulture);
-                ws.Cells[3 + i, 11] = NetatmoStation.M15.ToString(CultureInfo.InvariantCulture);
-                ws.Cells[3 + i, 12] = NetatmoStation.M30.ToString(CultureInfo.InvariantCulture);
-                ws.Cells[3 + i, 13] = NetatmoStation.M60.ToString(CultureInfo.InvariantCulture);
-                ws.Cells[3 + i, 14] = NetatmoStation.M120.ToString(CultureInfo.InvariantCulture);
-                ws.Cells[3 + i, 15] = NetatmoStation.M180.ToString(CultureInfo.InvariantCulture);
+                Werkblad.Cells[3 + i, 9] = NetatmoStation.BedekkingFactor;
+                Werkblad.Cells[3 + i, 10] = NetatmoStation.M5.ToString(CultureInfo.InvariantCulture);
+                Werkblad.Cells[3 + i, 11] = NetatmoStation.M15.ToString(CultureInfo.InvariantCulture);
+                Werkblad.Cells[3 + i, 12] = NetatmoStation.M30.ToString(CultureInfo.InvariantCulture);
+                Werkblad.Cells[3 + i, 13] = NetatmoStation.M60.ToString(CultureInfo.InvariantCulture);
+                Werkblad.Cells[3 + i, 14] = NetatmoStation.M120.ToString(CultureInfo.InvariantCulture);
+                Werkblad.Cells[3 + i, 15] = NetatmoStation.M180.ToString(CultureInfo.InvariantCulture);
 
                 i++;
                 Teller++;
             }
-            ws = null;
+            Werkblad = null;
 
             // A save or close failure is kept until Excel has been closed, and then thrown so the
             // completion handler reports it.
