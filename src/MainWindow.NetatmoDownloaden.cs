@@ -35,7 +35,7 @@ namespace ValneMex
             }
 
             //Stel de tijdzone in
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
+            TimeZoneInfo Tijdzone = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
 
             int Teller = 0;
             String Bestand = Path.Combine(VoorwaardenDirectory, this.ViewModel.NetatmoInstellingen.Datum.ToString("yyyyMMdd") + "_" + Voorwaarden, "overzicht.xlsx");
@@ -68,11 +68,11 @@ namespace ValneMex
             {
                 if (Station.BronWaarden.Count > 0)
                 {
-                    long HistogramTicks = Station.BronWaarden.FirstOrDefault().Datum.Ticks;
+                    long Ticks = Station.BronWaarden.FirstOrDefault().Datum.Ticks;
                     // Rounds down to a multiple of five minutes counted from DateTime.MinValue,
                     // which lines up with whole clock five-minute marks. Example: 10:07:30 becomes
                     // 10:05:00.
-                    long Rounded = HistogramTicks - (HistogramTicks % TimeSpan.FromMinutes(5).Ticks);
+                    long Rounded = Ticks - (Ticks % TimeSpan.FromMinutes(5).Ticks);
                     DateTime RoundedTimeStamp = new DateTime(Rounded, Station.BronWaarden.FirstOrDefault().Datum.Kind);
 
                     if (RoundedTimeStamp < Start)
@@ -87,7 +87,7 @@ namespace ValneMex
             // own overview column 2 + Teller, from column B onward.
             foreach (NetatmoStation Station in this.ViewModel.NetatmoStations.Where(Parameter => Parameter.Downloaden))
             {
-                VoortgangsDialoog.SetProgress((double)count / (double)total);
+                VoortgangsDialoog.SetProgress((double)count / total);
                 OverzichtSheet.Cells[6, 2 + Teller] = Station.ID;
 
                 // Colons in station IDs are not valid in Windows file names, so they are replaced.
@@ -111,50 +111,50 @@ namespace ValneMex
                 this.Sheet.Cells[3, 2] = "Tijdzone : Europe/Amsterdam";
                 this.Sheet.Cells[3, 3] = "Rain";
 
-                int row = 4;
-                int waarde = 0;
+                int Rij = 4;
+                int AantalWaarden = 0;
                 foreach (RegenmeterWaarde Waarde in Station.BronWaarden)
                 {
 
-                    Sheet.Cells[row, 1] = ToUnixTime(Waarde.Datum);
+                    Sheet.Cells[Rij, 1] = ToUnixTime(Waarde.Datum);
                     // Text format is set before the value so the local timestamp stays exactly as
                     // formatted.
-                    Sheet.Cells[row, 2].NumberFormat = "@";
+                    Sheet.Cells[Rij, 2].NumberFormat = "@";
                     // Readings are taken as UTC. Column A holds the Unix time and column B the
                     // Amsterdam local time, with daylight saving applied by the time zone.
-                    Sheet.Cells[row, 2] = TimeZoneInfo.ConvertTimeFromUtc(Waarde.Datum, tzi).ToString("yyyy/MM/dd HH:mm:ss");
+                    Sheet.Cells[Rij, 2] = TimeZoneInfo.ConvertTimeFromUtc(Waarde.Datum, Tijdzone).ToString("yyyy/MM/dd HH:mm:ss");
                     
-                    Sheet.Cells[row, 3] = Waarde.Neerslag.ToString(System.Globalization.CultureInfo.InvariantCulture);
-                    row++;
-                    waarde++;
+                    Sheet.Cells[Rij, 3] = Waarde.Neerslag.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    Rij++;
+                    AantalWaarden++;
                 }
 
                 //Onderzoek de datum
                 if (Station.BronWaarden.Count > 0)
                 {
-                    long HistogramTicks = Station.BronWaarden.FirstOrDefault().Datum.Ticks;
-                    long Rounded = HistogramTicks - (HistogramTicks % TimeSpan.FromMinutes(5).Ticks);
+                    long Ticks = Station.BronWaarden.FirstOrDefault().Datum.Ticks;
+                    long Rounded = Ticks - (Ticks % TimeSpan.FromMinutes(5).Ticks);
                     DateTime RoundedTimeStamp = new DateTime(Rounded, Station.BronWaarden.FirstOrDefault().Datum.Kind);
 
                     //Bepaal de projectiecoordinaat
-                    ProjectionInfo Internationaal = new ProjectionInfo();
-                    Internationaal = KnownCoordinateSystems.Geographic.World.WGS1984;
-                    ProjectionInfo ProjectieLambert1972 = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+                    ProjectionInfo Wereld = new ProjectionInfo();
+                    Wereld = KnownCoordinateSystems.Geographic.World.WGS1984;
+                    ProjectionInfo Radar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
                     double Breedtegraad;
                     double Lengtegraad;
                     // A coordinate that fails to parse is left at 0, so the station is projected
                     // from 0,0 and usually matches no cell.
                     double.TryParse(Station.Breedtegraad, System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out Breedtegraad);
                     double.TryParse(Station.Lengtegraad, System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out Lengtegraad);
-                    double[] xyA = new double[2] { Lengtegraad, Breedtegraad };
-                    double[] zA = new double[1];
-                    Reproject.ReprojectPoints(xyA, zA, Internationaal, ProjectieLambert1972, 0, 1);
+                    double[] XY = new double[2] { Lengtegraad, Breedtegraad };
+                    double[] Z = new double[1];
+                    Reproject.ReprojectPoints(XY, Z, Wereld, Radar, 0, 1);
                     // Turns the stereographic result, which is in kilometres since a and b are
                     // given in km, into whole radar cell indices. The row index comes from the y
                     // value shifted by 3650 and made positive, and the column index from x. Both
                     // must match the X and Y of the RadarVak entries exactly.
-                    double X = (int)Math.Floor(Math.Abs(xyA[1] + 3650));
-                    double Y = (int)Math.Floor(xyA[0]);
+                    double X = (int)Math.Floor(Math.Abs(XY[1] + 3650));
+                    double Y = (int)Math.Floor(XY[0]);
 
                     //Zie of het vak qua locatie voorkomt in een gemeente
                     Gemeente SelectieGemeente = this.ViewModel.Gemeenten.Where(Parameter => Parameter.RadarVakken.Where(SubParameter => SubParameter.X.Equals(X) && SubParameter.Y.Equals(Y)).Count() > 0).FirstOrDefault();
@@ -181,15 +181,15 @@ namespace ValneMex
                         // The overview row comes from the offset of this slot from Start, the
                         // earliest rounded first reading over all selected stations, so every
                         // station writes the same time into the same row. Example: Start 10:00 and
-                        // slot 10:25 give Minutes 5 and row 12.
-                        int Minutes = (int)(Duration.TotalMinutes / 5);
+                        // slot 10:25 give Stap 5 and row 12.
+                        int Stap = (int)(Duration.TotalMinutes / 5);
                         DateTime EndTimeStamp = RoundedTimeStamp.AddMinutes(5);
 
                         //Maak een array aan
                         TimeRange RadarRange = new TimeRange(RoundedTimeStamp, EndTimeStamp);
 
                         //Maak het getal aan
-                        double Duur = 0;
+                        double IntervalNeerslag = 0;
 
                         IEnumerable<RegenmeterWaarde> Waarden = Station.BronWaarden.Where(Parameter => Parameter.DatumRange.OverlapsWith(RadarRange));
 
@@ -200,14 +200,14 @@ namespace ValneMex
                             // reading of 1.2 over a ten-minute range that overlaps this slot for
                             // three minutes adds 1.2 * 180 / 600 = 0.36. A reading with a
                             // zero-length range divides by zero here.
-                            Duur += Waarde.Neerslag * Waarde.DatumRange.GetIntersection(RadarRange).Duration.TotalSeconds / Waarde.DatumRange.Duration.TotalSeconds;
+                            IntervalNeerslag += Waarde.Neerslag * Waarde.DatumRange.GetIntersection(RadarRange).Duration.TotalSeconds / Waarde.DatumRange.Duration.TotalSeconds;
                         }
 
                         // Text format keeps Excel from turning the local time string into a date
                         // value. It has to be set before the value is assigned.
-                        OverzichtSheet.Cells[7 + Minutes, 1].NumberFormat = "@";
-                        OverzichtSheet.Cells[7 + Minutes, 1] = TimeZoneInfo.ConvertTimeFromUtc(RoundedTimeStamp, tzi).ToString("yyyy/MM/dd HH:mm:ss");
-                        OverzichtSheet.Cells[7 + Minutes, 2 + Teller] = Duur;
+                        OverzichtSheet.Cells[7 + Stap, 1].NumberFormat = "@";
+                        OverzichtSheet.Cells[7 + Stap, 1] = TimeZoneInfo.ConvertTimeFromUtc(RoundedTimeStamp, Tijdzone).ToString("yyyy/MM/dd HH:mm:ss");
+                        OverzichtSheet.Cells[7 + Stap, 2 + Teller] = IntervalNeerslag;
 
                         RoundedTimeStamp = EndTimeStamp;
                     }
@@ -327,17 +327,17 @@ namespace ValneMex
                 TimeRange RadarRange = new TimeRange(Begindatum, Einddatum);
 
                 //Maak het getal aan
-                double Duur = 0;
+                double IntervalNeerslag = 0;
 
                 IEnumerable<RegenmeterWaarde> Waarden = Station.BronWaarden.Where(Parameter => Parameter.DatumRange.OverlapsWith(RadarRange));
 
                 foreach (RegenmeterWaarde Waarde in Waarden)
                 {
-                    Duur += Waarde.Neerslag * Waarde.DatumRange.GetIntersection(RadarRange).Duration.TotalSeconds / Waarde.DatumRange.Duration.TotalSeconds;
+                    IntervalNeerslag += Waarde.Neerslag * Waarde.DatumRange.GetIntersection(RadarRange).Duration.TotalSeconds / Waarde.DatumRange.Duration.TotalSeconds;
                 }
 
                 // Each slot total is stored multiplied by 10000.
-                this.ViewModel.RadarInstellingen.RegenmeterWaarden.Add(new RegenmeterWaarde() { Datum = Begindatum, Neerslag = Duur * (1000 * 10) });
+                this.ViewModel.RadarInstellingen.RegenmeterWaarden.Add(new RegenmeterWaarde() { Datum = Begindatum, Neerslag = IntervalNeerslag * (1000 * 10) });
             }
 
             this.Menu.SelectedItem = Radarmetingen;
