@@ -141,9 +141,9 @@ namespace ValneMex
 
 									// A station is added only once by ID, even if it has several
 									// rain modules or was found in an earlier search.
-									int ID = ViewModel.NetatmoStations.Where(Parameter => Parameter.ID.Equals(NetatmoStation.ID)).Count();
+									int Bestaand = ViewModel.NetatmoStations.Where(Parameter => Parameter.ID.Equals(NetatmoStation.ID)).Count();
 
-									if (ID.Equals(0))
+									if (Bestaand.Equals(0))
 									{
 										Dispatcher.Invoke(() =>
 										{
@@ -157,13 +157,13 @@ namespace ValneMex
 
 					int.TryParse(ViewModel.Instellingen.NetatmoStations, out int Aantal);
 
-					bool NetatmoAantal = false;
+					bool MaximumBereikt = false;
 
 					// More stations than the maximum only leads to a message at the end. The extra
 					// stations stay in the list without being marked for the table.
 					if (ViewModel.NetatmoStations.Count > Aantal)
 					{
-						NetatmoAantal = true;
+						MaximumBereikt = true;
 					}
 
 					// Reliable stations come first (true sorts above false when descending), then
@@ -174,7 +174,7 @@ namespace ValneMex
 						NetatmoStation.Tabel = true;
 
 						ProjectionInfo Wgs84 = KnownCoordinateSystems.Geographic.World.WGS1984;
-						ProjectionInfo Rd = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+						ProjectionInfo Radar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
 
 						double.TryParse(NetatmoStation.Breedtegraad, NumberStyles.Any, CultureInfo.InvariantCulture, out double Latitude);
 						double.TryParse(NetatmoStation.Lengtegraad, NumberStyles.Any, CultureInfo.InvariantCulture, out double Longitude);
@@ -182,7 +182,7 @@ namespace ValneMex
 						double[] XY = new double[] { Longitude, Latitude };
 						double[] Z = new double[1];
 
-						Reproject.ReprojectPoints(XY, Z, Wgs84, Rd, 0, 1);
+						Reproject.ReprojectPoints(XY, Z, Wgs84, Radar, 0, 1);
 
 						// X comes from the second projected coordinate, offset by 3650 and made
 						// positive. Y comes from the first. Both are floored to whole grid cells
@@ -411,9 +411,9 @@ namespace ValneMex
 
 								foreach (JToken Value in Measure["value"].Children())
 								{
-									DateTime DateTime = FromUnixTime(BeginTijd + (Tijdstap * Nummering));
+									DateTime Tijdstip = FromUnixTime(BeginTijd + (Tijdstap * Nummering));
 
-									if (DateTime <= ViewModel.NetatmoInstellingen.Datum.AddHours(ViewModel.NetatmoInstellingen.Duur))
+									if (Tijdstip <= ViewModel.NetatmoInstellingen.Datum.AddHours(ViewModel.NetatmoInstellingen.Duur))
 									{
 										double.TryParse((string)Value[0], NumberStyles.Any, CultureInfo.InvariantCulture, out double Neerslag);
 
@@ -425,11 +425,11 @@ namespace ValneMex
 
 										// Readings from the 15 minutes before the period only
 										// count in the split below, not in the total.
-										if (DateTime >= ViewModel.NetatmoInstellingen.Datum)
+										if (Tijdstip >= ViewModel.NetatmoInstellingen.Datum)
 										{
 											Station.Neerslag = Station.Neerslag + Neerslag;
 										}
-										Station.BronWaarden.Add(new RegenmeterWaarde() { Datum = DateTime, Neerslag = Neerslag });
+										Station.BronWaarden.Add(new RegenmeterWaarde() { Datum = Tijdstip, Neerslag = Neerslag });
 
 										Nummering++;
 									}
@@ -439,11 +439,11 @@ namespace ValneMex
 
 						// Each value's range runs until the next value's timestamp, so irregular
 						// spacing is kept in the proportional split.
-						for (int Nummer2 = 0; Nummer2 < Station.BronWaarden.Count - 1; Nummer2++)
+						for (int i = 0; i < Station.BronWaarden.Count - 1; i++)
 						{
-							TimeRange DatumRange = new TimeRange(Station.BronWaarden[Nummer2].Datum, Station.BronWaarden[Nummer2 + 1].Datum);
+							TimeRange DatumRange = new TimeRange(Station.BronWaarden[i].Datum, Station.BronWaarden[i + 1].Datum);
 
-							Station.BronWaarden[Nummer2].DatumRange = DatumRange;
+							Station.BronWaarden[i].DatumRange = DatumRange;
 						}
 
 						if (Station.BronWaarden.Count > 0)
@@ -478,22 +478,22 @@ namespace ValneMex
 								DateTime DatumNext = Datum.AddMinutes(5);
 								TimeRange RadarRange = new TimeRange(Datum, DatumNext);
 
-								double NeerslagFactor = 0;
+								double IntervalNeerslag = 0;
 
 								foreach (RegenmeterWaarde BronWaarde in Station.BronWaarden.Where(Parameter => Parameter.DatumRange.OverlapsWith(RadarRange)))
 								{
 									// A reading is split over the 5-minute radar intervals by time
 									// overlap. For example, 1.2 over a 10-minute range that
 									// overlaps 5 minutes of this interval adds 0.6.
-									NeerslagFactor = NeerslagFactor + ((BronWaarde.Neerslag * BronWaarde.DatumRange.GetIntersection(RadarRange).Duration.TotalSeconds) / BronWaarde.DatumRange.Duration.TotalSeconds);
+									IntervalNeerslag = IntervalNeerslag + ((BronWaarde.Neerslag * BronWaarde.DatumRange.GetIntersection(RadarRange).Duration.TotalSeconds) / BronWaarde.DatumRange.Duration.TotalSeconds);
 								}
 
-								if (NeerslagFactor > Station.M5)
+								if (IntervalNeerslag > Station.M5)
 								{
-									Station.M5 = NeerslagFactor;
+									Station.M5 = IntervalNeerslag;
 								}
 
-								double M15 = NeerslagFactor;
+								double VensterSom = IntervalNeerslag;
 
 								// The window sums build on each other. Current plus 2 earlier
 								// intervals is 3 × 5 = 15 min; adding 3 more gives 30 min, 6 more
@@ -501,58 +501,58 @@ namespace ValneMex
 								// intervals). The sum is never restarted between windows.
 								for (int X = 1; X < 3; X++)
 								{
-									M15 = M15 + StationNeerslagen[Index - X];
+									VensterSom = VensterSom + StationNeerslagen[Index - X];
 								}
 
-								if (M15 > Station.M15)
+								if (VensterSom > Station.M15)
 								{
-									Station.M15 = M15;
+									Station.M15 = VensterSom;
 								}
 
 								for (int X = 3; X < 6; X++)
 								{
-									M15 = M15 + StationNeerslagen[Index - X];
+									VensterSom = VensterSom + StationNeerslagen[Index - X];
 								}
 
-								if (M15 > Station.M30)
+								if (VensterSom > Station.M30)
 								{
-									Station.M30 = M15;
+									Station.M30 = VensterSom;
 								}
 
 								for (int X = 6; X < 12; X++)
 								{
-									M15 = M15 + StationNeerslagen[Index - X];
+									VensterSom = VensterSom + StationNeerslagen[Index - X];
 								}
 
-								if (M15 > Station.M60)
+								if (VensterSom > Station.M60)
 								{
-									Station.M60 = M15;
+									Station.M60 = VensterSom;
 								}
 
 								for (int X = 12; X < 24; X++)
 								{
-									M15 = M15 + StationNeerslagen[Index - X];
+									VensterSom = VensterSom + StationNeerslagen[Index - X];
 								}
 
-								if (M15 > Station.M120)
+								if (VensterSom > Station.M120)
 								{
-									Station.M120 = M15;
+									Station.M120 = VensterSom;
 								}
 
 								for (int X = 24; X < 36; X++)
 								{
-									M15 = M15 + StationNeerslagen[Index - X];
+									VensterSom = VensterSom + StationNeerslagen[Index - X];
 								}
 
-								if (M15 > Station.M180)
+								if (VensterSom > Station.M180)
 								{
-									Station.M180 = M15;
+									Station.M180 = VensterSom;
 								}
 
-								Station.Waarden.Add(new RegenmeterWaarde() { Datum = Datum, Neerslag = NeerslagFactor });
+								Station.Waarden.Add(new RegenmeterWaarde() { Datum = Datum, Neerslag = IntervalNeerslag });
 								Datum = DatumNext;
 
-								StationNeerslagen.Add(NeerslagFactor);
+								StationNeerslagen.Add(IntervalNeerslag);
 
 								Index++;
 							}
@@ -567,7 +567,7 @@ namespace ValneMex
 								// 20000. Differences summing to 4000 are halved to 2000, giving (1
 								// − 0.1) × 100 = 90. With both totals zero the factor stays
 								// unknown (-1).
-								double SomRadarNeerslag = (RadarNeerslagen.Sum() + StationNeerslagen.Sum() * 10000) / 2;
+								double GemiddeldeNeerslag = (RadarNeerslagen.Sum() + StationNeerslagen.Sum() * 10000) / 2;
 
 								double VerschilRadarNeerslag = 0;
 
@@ -582,7 +582,7 @@ namespace ValneMex
 
 								VerschilRadarNeerslag = VerschilRadarNeerslag / 2;
 
-								Station.BedekkingFactor = SomRadarNeerslag > 0 ? (int)((1 - (VerschilRadarNeerslag / SomRadarNeerslag)) * 100) : -1;
+								Station.BedekkingFactor = GemiddeldeNeerslag > 0 ? (int)((1 - (VerschilRadarNeerslag / GemiddeldeNeerslag)) * 100) : -1;
 							}
 						}
 					}
@@ -602,7 +602,7 @@ namespace ValneMex
 						NetatmoTabel.ItemsSource = new ObservableCollection<NetatmoStation>(ViewModel.NetatmoStations.Where(Parameter => Parameter.Tabel));
 					});
 
-					if (NetatmoAantal)
+					if (MaximumBereikt)
 					{
 						NetatmoError = "Maximum aantal stations bereikt.";
 					}
