@@ -203,7 +203,7 @@ namespace ValneMex
                             if ((ExportParameters[1].Equals((int)Render.RenderAnalyse.AlleRasters) && string.IsNullOrWhiteSpace(gebeurtenis.Kern)) ||
                                         (ExportParameters[1].Equals((int)Render.RenderAnalyse.GemeentenKernen) || ExportParameters[1].Equals((int)Render.RenderAnalyse.Kernen) && !string.IsNullOrWhiteSpace(gebeurtenis.Kern)))
                             {
-                                int kop = 0;
+                                int oppervlak = 0;
                                 Sheet.Cells[rij[sheetNo], 1] = geexporteerd;
                                 // The leading apostrophe makes Excel store the text as-is instead
                                 // of converting it to a number or date.
@@ -216,15 +216,15 @@ namespace ValneMex
                                     // radar cells without a core, and column 7 gets the count of
                                     // non-built-up cells; for a core it is the count of cells in
                                     // that core.
-                                    kop = gemeente.RadarVakken.Where(item => string.IsNullOrWhiteSpace(item.Kern)).Count();
+                                    oppervlak = gemeente.RadarVakken.Where(item => string.IsNullOrWhiteSpace(item.Kern)).Count();
                                     Sheet.Cells[rij[sheetNo], 7] = gemeente.RadarVakken.Where(item => !item.Bebouwd).Count();
                                 }
                                 else
                                 {
                                     Sheet.Cells[rij[sheetNo], 5] = "GM" + gebeurtenis.KernCBS;
-                                    kop = gemeente.RadarVakken.Where(item => item.Kern.Equals(gebeurtenis.Kern)).Count();
+                                    oppervlak = gemeente.RadarVakken.Where(item => item.Kern.Equals(gebeurtenis.Kern)).Count();
                                 }
-                                Sheet.Cells[rij[sheetNo], 6] = kop;
+                                Sheet.Cells[rij[sheetNo], 6] = oppervlak;
                                 Sheet.Cells[rij[sheetNo], 8] = "'" + gebeurtenis.DatumBeginNeerslag.ToString("yyyyMMdd HH:mm");
                                 Sheet.Cells[rij[sheetNo], 9] = "'" + gebeurtenis.DuurStringNeerslag;
                                 if (gebeurtenis.Twitter.HasValue)
@@ -370,24 +370,24 @@ namespace ValneMex
                 {
                     gemeentenSheet.Cells[1, 3 + n] = ">" + 10 * (n + 1) + " mm";
                 }
-                int t = 0;
+                int teller = 0;
                 foreach (var gemeente in ViewModel.Gemeenten.Where(item => item.Exporteren))
                 {
                     if (!gemeente.Geladen)
                     {
                         HistogramGemeenteLaden(gemeente);
                     }
-                    int v = 1;
-                    // v restarts at 1 per municipality so "#" numbers events within the
-                    // municipality, while t counts on over all municipalities and only drives
+                    int nummer = 1;
+                    // nummer restarts at 1 per municipality so "#" numbers events within the
+                    // municipality, while teller counts on over all municipalities and only drives
                     // progress.
                     int[] overMaxArray = new int[12];
                     double maxNeerslag = 0;
                     foreach (HistogramGebeurtenis gebeurtenis in ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht.Where(item => item.Vak.GemeenteCBS.Equals(gemeente.CBS)))
                     {
                         VoortgangsDialoog.SetMessage($"Bezig met het exporteren naar Excel.{Environment.NewLine}{Environment.NewLine}Huidige gemeente: {gemeente.Omschrijving}");
-                        VoortgangsDialoog.SetProgress((double)t / (double)ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht.Count);
-                        Sheet.Cells[i, 1] = v;
+                        VoortgangsDialoog.SetProgress((double)teller / ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht.Count);
+                        Sheet.Cells[i, 1] = nummer;
                         Sheet.Cells[i, 2] = "'" + gebeurtenis.Vak.Gemeente;
                         Sheet.Cells[i, 3] = "'" + gebeurtenis.Datum.ToString("yyyyMMdd HH:mm");
                         Sheet.Cells[i, 4] = gebeurtenis.Neerslag;
@@ -416,8 +416,8 @@ namespace ValneMex
                             }
                         }
                         i++;
-                        t++;
-                        v++;
+                        teller++;
+                        nummer++;
                     }
                     if (!gemeente.Actief)
                     {
