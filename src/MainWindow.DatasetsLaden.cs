@@ -50,7 +50,7 @@ namespace ValneMex
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(Werkboek);
                     Werkboek = null;
                 }
-                catch (Exception ex) { }
+                catch (Exception) { }
 
                 try
                 {
@@ -58,7 +58,7 @@ namespace ValneMex
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(ExcelApplicatie);
                     ExcelApplicatie = null;
                 }
-                catch (Exception ex) { }
+                catch (Exception) { }
 
                 // Running collect and finalize twice makes the runtime free the remaining COM
                 // wrappers, so Excel can actually exit.
@@ -151,10 +151,10 @@ namespace ValneMex
                 Aantal += 1;
             }
             
-            ProjectionInfo bns_globals = KnownCoordinateSystems.Geographic.World.WGS1984;
+            ProjectionInfo Wereld = KnownCoordinateSystems.Geographic.World.WGS1984;
             // Polar stereographic projection with axes in kilometres, so one grid cell is one unit
             // and Math.Floor below snaps the point to a cell corner.
-            ProjectionInfo bns_locals = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
+            ProjectionInfo Radar = ProjectionInfo.FromProj4String("+proj=stere +lat_0=90 +lon_0=0.0 +lat_ts=60.0 +a=6378.137 +b=6356.752 +x_0=0 +y_0=0");
             double Breedtegraad;
             // Coordinates are parsed with the invariant culture, so a decimal point is expected
             // whatever the system locale is. A failed parse leaves the value at 0.
@@ -162,17 +162,17 @@ namespace ValneMex
             double Lengtegraad;
             double.TryParse(ViewModel.RadarInstellingen.Lengtegraad, NumberStyles.Any, CultureInfo.InvariantCulture, out Lengtegraad);
 
-            double[] bns_point_xy = new double[]
+            double[] Punt = new double[]
             {
                 Lengtegraad,
                 Breedtegraad
             };
 
-            double[] bns_heights = new double[1];
+            double[] Hoogte = new double[1];
 
             // The point is reprojected in place: after this call, index 0 and 1 hold projected x
             // and y instead of longitude and latitude.
-            Reproject.ReprojectPoints(bns_point_xy, bns_heights, bns_globals, bns_locals, 0, 1);
+            Reproject.ReprojectPoints(Punt, Hoogte, Wereld, Radar, 0, 1);
 
             // The selected cell is the centre of the grid, e.g. index 2 of 0..4 when Aantal is 5.
             ViewModel.RadarInstellingen.SelectieX = (Aantal - 1) / 2;
@@ -180,53 +180,53 @@ namespace ValneMex
 
             // NW
 
-            double[] bns_point_xy_nw_nw = new double[]
+            double[] HoekNW = new double[]
             {
-                Math.Floor(bns_point_xy[0]) - (Aantal - 1) / 2,
-                ((Math.Floor(Math.Abs(bns_point_xy[1] + 3650)) - (Aantal - 1) / 2) * -1) - 3650
+                Math.Floor(Punt[0]) - (Aantal - 1) / 2,
+                ((Math.Floor(Math.Abs(Punt[1] + 3650)) - (Aantal - 1) / 2) * -1) - 3650
             };
 
-            double[] bns_heights_nw_nw = new double[1];
+            double[] HoogteNW = new double[1];
 
             // Each corner is projected back from the local grid to WGS84, so it can be placed on
             // the map as a Location.
-            Reproject.ReprojectPoints(bns_point_xy_nw_nw, bns_heights_nw_nw, bns_locals, bns_globals, 0, 1);
+            Reproject.ReprojectPoints(HoekNW, HoogteNW, Radar, Wereld, 0, 1);
 
             // NE
 
-            double[] bns_point_xy_ne_nw = new double[]
+            double[] HoekNE = new double[]
             {
-                Math.Floor(bns_point_xy[0]) + (Aantal - 1) / 2 + 1,
-                ((Math.Floor(Math.Abs(bns_point_xy[1] + 3650)) - (Aantal - 1) / 2) * -1) - 3650
+                Math.Floor(Punt[0]) + (Aantal - 1) / 2 + 1,
+                ((Math.Floor(Math.Abs(Punt[1] + 3650)) - (Aantal - 1) / 2) * -1) - 3650
             };
 
-            double[] bns_heights_ne_nw = new double[1];
+            double[] HoogteNE = new double[1];
 
-            Reproject.ReprojectPoints(bns_point_xy_ne_nw, bns_heights_ne_nw, bns_locals, bns_globals, 0, 1);
+            Reproject.ReprojectPoints(HoekNE, HoogteNE, Radar, Wereld, 0, 1);
 
             // ZW
 
-            double[] bns_point_xy_nw_zw = new double[]
+            double[] HoekZW = new double[]
             {
-                Math.Floor(bns_point_xy[0]) - (Aantal - 1) / 2,
-                ((Math.Floor(Math.Abs(bns_point_xy[1] + 3650)) + (Aantal - 1) / 2 + 1) * -1) - 3650
+                Math.Floor(Punt[0]) - (Aantal - 1) / 2,
+                ((Math.Floor(Math.Abs(Punt[1] + 3650)) + (Aantal - 1) / 2 + 1) * -1) - 3650
             };
 
-            double[] bns_heights_nw_zw = new double[1];
+            double[] HoogteZW = new double[1];
 
-            Reproject.ReprojectPoints(bns_point_xy_nw_zw, bns_heights_nw_zw, bns_locals, bns_globals, 0, 1);
+            Reproject.ReprojectPoints(HoekZW, HoogteZW, Radar, Wereld, 0, 1);
 
             // ZE
 
-            double[] bns_point_xy_ne_zw = new double[]
+            double[] HoekZE = new double[]
             {
-                Math.Floor(bns_point_xy[0]) + (Aantal - 1) / 2 + 1,
-                ((Math.Floor(Math.Abs(bns_point_xy[1] + 3650)) + (Aantal - 1) / 2 + 1) * -1) - 3650
+                Math.Floor(Punt[0]) + (Aantal - 1) / 2 + 1,
+                ((Math.Floor(Math.Abs(Punt[1] + 3650)) + (Aantal - 1) / 2 + 1) * -1) - 3650
             };
 
-            double[] bns_heights_ne_zw = new double[1];
+            double[] HoogteZE = new double[1];
 
-            Reproject.ReprojectPoints(bns_point_xy_ne_zw, bns_heights_ne_zw, bns_locals, bns_globals, 0, 1);
+            Reproject.ReprojectPoints(HoekZE, HoogteZE, Radar, Wereld, 0, 1);
 
             // Both collections are cleared first, because they are bound to the map shapes and
             // would otherwise grow with every lock.
@@ -234,24 +234,22 @@ namespace ValneMex
             ViewModel.RadarInstellingen.Masker.Clear();
 
             List<Location> Vierkant = new List<Location>();
-            Vierkant.Add(new Location { Longitude = bns_point_xy_nw_nw[0], Latitude = bns_point_xy_nw_nw[1] });
-            Vierkant.Add(new Location { Longitude = bns_point_xy_ne_nw[0], Latitude = bns_point_xy_ne_nw[1] });
-            Vierkant.Add(new Location { Longitude = bns_point_xy_ne_zw[0], Latitude = bns_point_xy_ne_zw[1] });
-            Vierkant.Add(new Location { Longitude = bns_point_xy_nw_zw[0], Latitude = bns_point_xy_nw_zw[1] });
+            Vierkant.Add(new Location { Longitude = HoekNW[0], Latitude = HoekNW[1] });
+            Vierkant.Add(new Location { Longitude = HoekNE[0], Latitude = HoekNE[1] });
+            Vierkant.Add(new Location { Longitude = HoekZE[0], Latitude = HoekZE[1] });
+            Vierkant.Add(new Location { Longitude = HoekZW[0], Latitude = HoekZW[1] });
 
-            ViewModel.RadarInstellingen.Hoeken.Add(new Location { Longitude = bns_point_xy_nw_nw[0], Latitude = bns_point_xy_nw_nw[1] });
-            ViewModel.RadarInstellingen.Hoeken.Add(new Location { Longitude = bns_point_xy_ne_nw[0], Latitude = bns_point_xy_ne_nw[1] });
-            ViewModel.RadarInstellingen.Hoeken.Add(new Location { Longitude = bns_point_xy_ne_zw[0], Latitude = bns_point_xy_ne_zw[1] });
-            ViewModel.RadarInstellingen.Hoeken.Add(new Location { Longitude = bns_point_xy_nw_zw[0], Latitude = bns_point_xy_nw_zw[1] });
+            ViewModel.RadarInstellingen.Hoeken.Add(new Location { Longitude = HoekNW[0], Latitude = HoekNW[1] });
+            ViewModel.RadarInstellingen.Hoeken.Add(new Location { Longitude = HoekNE[0], Latitude = HoekNE[1] });
+            ViewModel.RadarInstellingen.Hoeken.Add(new Location { Longitude = HoekZE[0], Latitude = HoekZE[1] });
+            ViewModel.RadarInstellingen.Hoeken.Add(new Location { Longitude = HoekZW[0], Latitude = HoekZW[1] });
             // The first corner is repeated to close the ring, because a MapPolyline, unlike a
             // polygon, does not close on its own.
-            ViewModel.RadarInstellingen.Hoeken.Add(new Location { Longitude = bns_point_xy_nw_nw[0], Latitude = bns_point_xy_nw_nw[1] });
-
-            LocationRect rect = new LocationRect(Vierkant);
+            ViewModel.RadarInstellingen.Hoeken.Add(new Location { Longitude = HoekNW[0], Latitude = HoekNW[1] });
 
             // The view is set before reading BoundingRectangle, so the mask below is built from
             // the zoomed-to extent.
-            RadarZoekKaart.SetView(rect);
+            RadarZoekKaart.SetView(new LocationRect(Vierkant));
 
             // The mask is the view rectangle with the grid square cut out. It traces the outer
             // corners, then the square in reverse order, then returns along the seam from the
@@ -262,12 +260,12 @@ namespace ValneMex
             ViewModel.RadarInstellingen.Masker.Add(RadarZoekKaart.BoundingRectangle.Southeast);
             ViewModel.RadarInstellingen.Masker.Add(RadarZoekKaart.BoundingRectangle.Northeast);
 
-            ViewModel.RadarInstellingen.Masker.Add(new Location { Longitude = bns_point_xy_nw_zw[0], Latitude = bns_point_xy_nw_zw[1] });
-            ViewModel.RadarInstellingen.Masker.Add(new Location { Longitude = bns_point_xy_ne_zw[0], Latitude = bns_point_xy_ne_zw[1] });
-            ViewModel.RadarInstellingen.Masker.Add(new Location { Longitude = bns_point_xy_ne_nw[0], Latitude = bns_point_xy_ne_nw[1] });
-            ViewModel.RadarInstellingen.Masker.Add(new Location { Longitude = bns_point_xy_nw_nw[0], Latitude = bns_point_xy_nw_nw[1] });
+            ViewModel.RadarInstellingen.Masker.Add(new Location { Longitude = HoekZW[0], Latitude = HoekZW[1] });
+            ViewModel.RadarInstellingen.Masker.Add(new Location { Longitude = HoekZE[0], Latitude = HoekZE[1] });
+            ViewModel.RadarInstellingen.Masker.Add(new Location { Longitude = HoekNE[0], Latitude = HoekNE[1] });
+            ViewModel.RadarInstellingen.Masker.Add(new Location { Longitude = HoekNW[0], Latitude = HoekNW[1] });
 
-            ViewModel.RadarInstellingen.Masker.Add(new Location { Longitude = bns_point_xy_nw_zw[0], Latitude = bns_point_xy_nw_zw[1] });
+            ViewModel.RadarInstellingen.Masker.Add(new Location { Longitude = HoekZW[0], Latitude = HoekZW[1] });
             ViewModel.RadarInstellingen.Masker.Add(RadarZoekKaart.BoundingRectangle.Northeast);
 
             // Marks the grid as locked. Unlocking happens elsewhere, for example after a dataset
@@ -277,19 +275,19 @@ namespace ValneMex
             // Earlier outlines and masks are removed, so only the current lock is drawn.
             RadarZoekLaag.Children.Clear();
 
-            MapPolyline Vierkant3 = new MapPolyline();
-            Vierkant3.Locations = ViewModel.RadarInstellingen.Hoeken;
-            Vierkant3.Stroke = System.Windows.Media.Brushes.Black;
-            Vierkant3.StrokeThickness = 2;
+            MapPolyline Omtrek = new MapPolyline();
+            Omtrek.Locations = ViewModel.RadarInstellingen.Hoeken;
+            Omtrek.Stroke = System.Windows.Media.Brushes.Black;
+            Omtrek.StrokeThickness = 2;
 
-            RadarZoekLaag.Children.Add(Vierkant3);
+            RadarZoekLaag.Children.Add(Omtrek);
 
-            MapPolygon Vierkant2 = new MapPolygon();
-            Vierkant2.Locations = ViewModel.RadarInstellingen.Masker;
-            Vierkant2.Fill = System.Windows.Media.Brushes.Black;
-            Vierkant2.Opacity = 0.25;
+            MapPolygon MaskerVlak = new MapPolygon();
+            MaskerVlak.Locations = ViewModel.RadarInstellingen.Masker;
+            MaskerVlak.Fill = System.Windows.Media.Brushes.Black;
+            MaskerVlak.Opacity = 0.25;
 
-            RadarZoekLaag.Children.Add(Vierkant2);
+            RadarZoekLaag.Children.Add(MaskerVlak);
         }
 
         private void TellingenKaartZoom(object sender, EventArgs e)
@@ -305,7 +303,7 @@ namespace ValneMex
                             new Location(SubParameter.NE[1], SubParameter.NE[0])
                         }))).Count() > 0)
                     .OrderBy(Parameter => Parameter.Omschrijving));
-            ObservableCollection<HistogramGebeurtenis> t = new ObservableCollection<HistogramGebeurtenis>();
+            ObservableCollection<HistogramGebeurtenis> GefilterdeGebeurtenissen = new ObservableCollection<HistogramGebeurtenis>();
             // Only active municipalities contribute events. The Bebouwd and Onbebouwd flags select
             // all cells, only built-up cells, or only open cells. With neither flag set, no events
             // are added.
@@ -316,19 +314,19 @@ namespace ValneMex
                     // An event is kept when its interval [Datum, Datum + Minuten] overlaps the
                     // filter period. FilterEind plus one day makes the end date inclusive for the
                     // whole day.
-                    t = new ObservableCollection<HistogramGebeurtenis>(t.Concat(ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Gemeente.Equals(Gemeente.Omschrijving) && Parameter.Neerslag > ViewModel.RadarInstellingen.NeerslagFilter && Parameter.Datum < ViewModel.RadarInstellingen.FilterEind.AddDays(1) && Parameter.Datum.AddMinutes(ViewModel.RadarInstellingen.HistogramSelectie.Minuten) > ViewModel.RadarInstellingen.FilterBegin)));
+                    GefilterdeGebeurtenissen = new ObservableCollection<HistogramGebeurtenis>(GefilterdeGebeurtenissen.Concat(ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Gemeente.Equals(Gemeente.Omschrijving) && Parameter.Neerslag > ViewModel.RadarInstellingen.NeerslagFilter && Parameter.Datum < ViewModel.RadarInstellingen.FilterEind.AddDays(1) && Parameter.Datum.AddMinutes(ViewModel.RadarInstellingen.HistogramSelectie.Minuten) > ViewModel.RadarInstellingen.FilterBegin)));
                 }
                 else if (ViewModel.RadarInstellingen.Bebouwd)
                 {
-                    t = new ObservableCollection<HistogramGebeurtenis>(t.Concat(ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Gemeente.Equals(Gemeente.Omschrijving) && Parameter.Neerslag > ViewModel.RadarInstellingen.NeerslagFilter && Parameter.Vak.Bebouwd && Parameter.Datum < ViewModel.RadarInstellingen.FilterEind.AddDays(1) && Parameter.Datum.AddMinutes(ViewModel.RadarInstellingen.HistogramSelectie.Minuten) > ViewModel.RadarInstellingen.FilterBegin)));
+                    GefilterdeGebeurtenissen = new ObservableCollection<HistogramGebeurtenis>(GefilterdeGebeurtenissen.Concat(ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Gemeente.Equals(Gemeente.Omschrijving) && Parameter.Neerslag > ViewModel.RadarInstellingen.NeerslagFilter && Parameter.Vak.Bebouwd && Parameter.Datum < ViewModel.RadarInstellingen.FilterEind.AddDays(1) && Parameter.Datum.AddMinutes(ViewModel.RadarInstellingen.HistogramSelectie.Minuten) > ViewModel.RadarInstellingen.FilterBegin)));
                 }
                 else if (ViewModel.RadarInstellingen.Onbebouwd)
                 {
-                    t = new ObservableCollection<HistogramGebeurtenis>(t.Concat(ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Gemeente.Equals(Gemeente.Omschrijving) && Parameter.Neerslag > ViewModel.RadarInstellingen.NeerslagFilter && !Parameter.Vak.Bebouwd && Parameter.Datum < ViewModel.RadarInstellingen.FilterEind.AddDays(1) && Parameter.Datum.AddMinutes(ViewModel.RadarInstellingen.HistogramSelectie.Minuten) > ViewModel.RadarInstellingen.FilterBegin)));
+                    GefilterdeGebeurtenissen = new ObservableCollection<HistogramGebeurtenis>(GefilterdeGebeurtenissen.Concat(ViewModel.RadarInstellingen.HistogramSelectie.HistogramOverzicht.Where(Parameter => Parameter.Vak.Gemeente.Equals(Gemeente.Omschrijving) && Parameter.Neerslag > ViewModel.RadarInstellingen.NeerslagFilter && !Parameter.Vak.Bebouwd && Parameter.Datum < ViewModel.RadarInstellingen.FilterEind.AddDays(1) && Parameter.Datum.AddMinutes(ViewModel.RadarInstellingen.HistogramSelectie.Minuten) > ViewModel.RadarInstellingen.FilterBegin)));
                 }
             }
             // Only events whose cell lies more than 90% inside the visible map are shown.
-            HistogramTabel.ItemsSource = new ObservableCollection<HistogramGebeurtenis>(t.Where(Parameter => VakOverlapBerekenen(new LocationRect(new List<Location>
+            HistogramTabel.ItemsSource = new ObservableCollection<HistogramGebeurtenis>(GefilterdeGebeurtenissen.Where(Parameter => VakOverlapBerekenen(new LocationRect(new List<Location>
                     {
                         new Location(Parameter.Vak.NW[1], Parameter.Vak.NW[0]),
                         new Location(Parameter.Vak.SW[1], Parameter.Vak.SW[0]),
