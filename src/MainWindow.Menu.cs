@@ -45,12 +45,12 @@ namespace ValneMex
         /// </summary>
         private void SelecteerProjectenDirectory(object sender, RoutedEventArgs e)
         {
-            var VenterDialoog = new System.Windows.Forms.FolderBrowserDialog();
-            if(VenterDialoog.ShowDialog().Equals(System.Windows.Forms.DialogResult.OK))
+            var MapDialoog = new System.Windows.Forms.FolderBrowserDialog();
+            if(MapDialoog.ShowDialog().Equals(System.Windows.Forms.DialogResult.OK))
             {
-                Properties.Settings.Default.ProjectenDirectory = VenterDialoog.SelectedPath;
+                Properties.Settings.Default.ProjectenDirectory = MapDialoog.SelectedPath;
                 Properties.Settings.Default.Save();
-                ViewModel.Instellingen.ProjectenDirectory = VenterDialoog.SelectedPath;
+                ViewModel.Instellingen.ProjectenDirectory = MapDialoog.SelectedPath;
                 // A running project is reopened against the newly chosen directory; while nothing
                 // is open, only the setting changes.
                 if(Open)
@@ -74,12 +74,12 @@ namespace ValneMex
                     // settings update are marshalled back through the Dispatcher.
                     Dispatcher.Invoke(() =>
                     {
-                        var VenterDialoog = new System.Windows.Forms.FolderBrowserDialog();
-                        if(VenterDialoog.ShowDialog().Equals(System.Windows.Forms.DialogResult.OK))
+                        var MapDialoog = new System.Windows.Forms.FolderBrowserDialog();
+                        if(MapDialoog.ShowDialog().Equals(System.Windows.Forms.DialogResult.OK))
                         {
-                            Properties.Settings.Default.LokaleDirectory = VenterDialoog.SelectedPath;
+                            Properties.Settings.Default.LokaleDirectory = MapDialoog.SelectedPath;
                             Properties.Settings.Default.Save();
-                            ViewModel.Instellingen.LokaleDirectory = VenterDialoog.SelectedPath;
+                            ViewModel.Instellingen.LokaleDirectory = MapDialoog.SelectedPath;
                         }
                     });
                 }
@@ -100,7 +100,7 @@ namespace ValneMex
             // Acts only when the event comes from the main Menu tab control itself;
             // SelectionChanged bubbles up from nested selectors such as DataGrids, which would
             // otherwise reopen the flyout.
-            if (e.Source.GetType().Equals(typeof(MetroAnimatedSingleRowTabControl)) && ((MetroAnimatedSingleRowTabControl)e.Source).Equals(Menu) && Menu.SelectedItem != null && Menu.SelectedItem.Equals(Netatmo) && ViewModel.Instellingen.NetatmoOpen == false)
+            if (e.Source.GetType().Equals(typeof(MetroAnimatedSingleRowTabControl)) && e.Source.Equals(Menu) && Menu.SelectedItem != null && Menu.SelectedItem.Equals(Netatmo) && ViewModel.Instellingen.NetatmoOpen == false)
             {
                 ToggleFlyout(0);
                 // The dialog task is not awaited, so this handler returns while the message stays
