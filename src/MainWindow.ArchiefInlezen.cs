@@ -56,7 +56,7 @@ namespace ValneMex
 
             // Map and view model must be read on the UI thread, because this method runs on a task
             // continuation from the input dialog.
-            Dispatcher.Invoke((Action)(() =>
+            Dispatcher.Invoke(() =>
             {
                 NieuweZoekopdracht = new NetatmoZoekopdracht
                 {
@@ -74,7 +74,7 @@ namespace ValneMex
                     Neerslag = ViewModel.NetatmoStations.Select(Parameter => Parameter.Neerslag).DefaultIfEmpty().Max(),
                     M60 = ViewModel.NetatmoStations.Select(Parameter => Parameter.M60).DefaultIfEmpty().Max(),
                 };
-            }));
+            });
 
             // Name is description_date.xml. The same description and date overwrite the earlier
             // file. Characters in the description that are not allowed in file names make Create
@@ -104,7 +104,7 @@ namespace ValneMex
                 Xml.WriteEndElement();
                 Xml.WriteEndDocument();
 
-                Dispatcher.Invoke((Action)(() =>
+                Dispatcher.Invoke(() =>
                 {
                     ViewModel.NetatmoZoekopdrachten.Add(NieuweZoekopdracht);
 
@@ -115,7 +115,7 @@ namespace ValneMex
                     // the archive map. The full set stays in the view model.
                     ZoekopdrachtenTabel.ItemsSource = new ObservableCollection<NetatmoZoekopdracht>(ViewModel.NetatmoZoekopdrachten.Where(Parameter => ZoekopdrachtenKaart.BoundingRectangle.Intersects(new LocationRect(new List<Location> { Parameter.Location }))));
                     NetatmoZoekopdrachtenTekenen();
-                }));
+                });
 
                 Process.Start(new ProcessStartInfo(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo")) { UseShellExecute = true });
             }
@@ -282,9 +282,7 @@ namespace ValneMex
                             // Finds the first Gemeente that holds cell (X,Y), then that cell
                             // within it. If no Gemeente has it, FirstOrDefault gives null and
                             // .RadarVakken throws, and the catch below skips the file.
-                            RadarVak Vak = ViewModel.Gemeenten.Where(Parameter => Parameter.RadarVakken.Count(SubParameter => SubParameter.X.Equals(X) && SubParameter.Y.Equals(Y)) > 0).FirstOrDefault().RadarVakken.Where(Parameter => Parameter.X.Equals(X) && Parameter.Y.Equals(Y)).FirstOrDefault();
-
-                            Gebeurtenis.Vak = Vak;
+                            Gebeurtenis.Vak = ViewModel.Gemeenten.Where(Parameter => Parameter.RadarVakken.Count(SubParameter => SubParameter.X.Equals(X) && SubParameter.Y.Equals(Y)) > 0).FirstOrDefault().RadarVakken.Where(Parameter => Parameter.X.Equals(X) && Parameter.Y.Equals(Y)).FirstOrDefault();
 
                             DateTime DatumBegin = new DateTime();
                             DateTime DatumEind = new DateTime();
@@ -295,11 +293,11 @@ namespace ValneMex
                             Gebeurtenis.DatumBegin = DatumBegin;
                             Gebeurtenis.DatumEind = DatumEind;
 
-                            double.TryParse(Node.Attributes["neerslag"].Value, NumberStyles.Any, CultureInfo.InvariantCulture, out double NeerslagEen);
+                            double.TryParse(Node.Attributes["neerslag"].Value, NumberStyles.Any, CultureInfo.InvariantCulture, out double NeerslagSom);
 
                             // Same 10000 factor as RadarOpslaan, which writes the undivided sum to
                             // "neerslag".
-                            Gebeurtenis.Neerslag = NeerslagEen / 10000;
+                            Gebeurtenis.Neerslag = NeerslagSom / 10000;
                             // Rounded hours between begin and the end of the end day, the same
                             // AddDays(1) as RadarOpslaan. A failed date parse leaves
                             // DateTime.MinValue, which can give a very large or negative value.
@@ -445,7 +443,7 @@ namespace ValneMex
                 XmlWriter.WriteAttributeString("x", ((int)RadarGebeurtenis.Vak.X).ToString());
                 XmlWriter.WriteAttributeString("y", ((int)RadarGebeurtenis.Vak.Y).ToString());
 
-                double NeerslagTandem = 0;
+                double NeerslagSom = 0;
 
                 foreach (double Neerslag in ViewModel.RadarInstellingen.RadarVakken[Index].Neerslagen)
                 {
@@ -459,18 +457,18 @@ namespace ValneMex
                         Maanden.Add(TempDatum.Year + ";" + TempDatum.Month);
                     }
 
-                    NeerslagTandem += Neerslag;
+                    NeerslagSom += Neerslag;
                 }
 
                 // The file keeps the raw sum, and this divides by 10000 for display.
                 // RadarGebeurtenissenInlezen uses the same factor, so the two must change
                 // together.
-                RadarGebeurtenis.Neerslag = NeerslagTandem / 10000;
+                RadarGebeurtenis.Neerslag = NeerslagSom / 10000;
                 // The AddDays(1) counts the end day as a whole day, so one start date with the
                 // same end date gives 24 hours. RadarGebeurtenissenInlezen adds the same day.
                 RadarGebeurtenis.Duur = (RadarGebeurtenis.DatumEind.AddDays(1) - RadarGebeurtenis.DatumBegin).TotalHours;
 
-                XmlWriter.WriteAttributeString("neerslag", NeerslagTandem.ToString(CultureInfo.InvariantCulture));
+                XmlWriter.WriteAttributeString("neerslag", NeerslagSom.ToString(CultureInfo.InvariantCulture));
 
                 // The collection is bound to the UI, so it is changed on the dispatcher thread.
                 Dispatcher.Invoke(() =>
@@ -481,11 +479,11 @@ namespace ValneMex
                 XmlWriter.WriteEndElement();
                 XmlWriter.WriteEndDocument();
 
-                using (StreamWriter File = System.IO.File.AppendText(LogPad))
+                using (StreamWriter Logbestand = System.IO.File.AppendText(LogPad))
                 {
-                    File.WriteLine("radar opslaan (maanden: " + string.Join(",", Maanden.ToArray()) + ")");
-                    File.WriteLine("radar opslaan (coordinaten: " + RadarGebeurtenis.Vak.Breedtegraad.ToString(CultureInfo.InvariantCulture) + "," + RadarGebeurtenis.Vak.Lengtegraad.ToString(CultureInfo.InvariantCulture) + ")");
-                    File.WriteLine("radar opslaan (vakken: " + RadarGebeurtenis.Vak.X + "," + RadarGebeurtenis.Vak.Y + ")");
+                    Logbestand.WriteLine("radar opslaan (maanden: " + string.Join(",", Maanden.ToArray()) + ")");
+                    Logbestand.WriteLine("radar opslaan (coordinaten: " + RadarGebeurtenis.Vak.Breedtegraad.ToString(CultureInfo.InvariantCulture) + "," + RadarGebeurtenis.Vak.Lengtegraad.ToString(CultureInfo.InvariantCulture) + ")");
+                    Logbestand.WriteLine("radar opslaan (vakken: " + RadarGebeurtenis.Vak.X + "," + RadarGebeurtenis.Vak.Y + ")");
                 }
 
                 // DE BESTANDEN UIT HET ARCHIEF DOWNLOADEN
