@@ -24,21 +24,21 @@ namespace ValneMex
         /// </summary>
         private void NetatmoDownloaden(object sender, DoWorkEventArgs e)
         {
-            String Voorwaarden = e.Argument as String;
+            String Omschrijving = e.Argument as String;
 
-            String VoorwaardenDirectory = Path.Combine(this.ViewModel.Instellingen.ProjectenDirectory, "netatmo");
-            // One output folder per date and condition string. The per-station files and
+            String NetatmoMap = Path.Combine(this.ViewModel.Instellingen.ProjectenDirectory, "netatmo");
+            // One output folder per date and description. The per-station files and
             // overview.xlsx all go into it.
-            if (!Directory.Exists(Path.Combine(VoorwaardenDirectory, this.ViewModel.NetatmoInstellingen.Datum.ToString("yyyyMMdd") + "_" + Voorwaarden)))
+            if (!Directory.Exists(Path.Combine(NetatmoMap, this.ViewModel.NetatmoInstellingen.Datum.ToString("yyyyMMdd") + "_" + Omschrijving)))
             {
-                Directory.CreateDirectory(Path.Combine(VoorwaardenDirectory, this.ViewModel.NetatmoInstellingen.Datum.ToString("yyyyMMdd") + "_" + Voorwaarden));
+                Directory.CreateDirectory(Path.Combine(NetatmoMap, this.ViewModel.NetatmoInstellingen.Datum.ToString("yyyyMMdd") + "_" + Omschrijving));
             }
 
             //Stel de tijdzone in
             TimeZoneInfo Tijdzone = TimeZoneInfo.FindSystemTimeZoneById("W. Europe Standard Time");
 
             int Teller = 0;
-            String Bestand = Path.Combine(VoorwaardenDirectory, this.ViewModel.NetatmoInstellingen.Datum.ToString("yyyyMMdd") + "_" + Voorwaarden, "overzicht.xlsx");
+            String Bestand = Path.Combine(NetatmoMap, this.ViewModel.NetatmoInstellingen.Datum.ToString("yyyyMMdd") + "_" + Omschrijving, "overzicht.xlsx");
 
             // Starts Excel through its COM class ID. It stays hidden with alerts off so that
             // SaveAs overwrites existing files without asking, because this runs on a background
@@ -91,7 +91,7 @@ namespace ValneMex
                 OverzichtSheet.Cells[6, 2 + Teller] = Station.ID;
 
                 // Colons in station IDs are not valid in Windows file names, so they are replaced.
-                String Path = System.IO.Path.Combine(VoorwaardenDirectory, this.ViewModel.NetatmoInstellingen.Datum.ToString("yyyyMMdd") + "_" + Voorwaarden, Station.ID.Replace(":", "-") + ".xlsx");
+                String Path = System.IO.Path.Combine(NetatmoMap, this.ViewModel.NetatmoInstellingen.Datum.ToString("yyyyMMdd") + "_" + Omschrijving, Station.ID.Replace(":", "-") + ".xlsx");
                 this.Werkboek = ExcelApplicatie.Workbooks.Add(Type.Missing);
                 this.Werkboek.Worksheets.Add(After: this.Werkboek.Sheets[this.Werkboek.Sheets.Count]).Name = "Worksheet";
                 this.Werkboek.Worksheets[1].Delete();
@@ -266,7 +266,7 @@ namespace ValneMex
             }
 
             //Return meta data
-            e.Result = Voorwaarden;
+            e.Result = Omschrijving;
         }
 
         /// <summary>
