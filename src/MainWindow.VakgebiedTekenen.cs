@@ -1,11 +1,3 @@
-#pragma warning disable CS8602
-#pragma warning disable CS8600
-#pragma warning disable CS8603
-#pragma warning disable CS8625
-#pragma warning disable CS8604
-#pragma warning disable CS0649
-#nullable disable
-
 #region Using Directives
 
 using Microsoft.Maps.MapControl.WPF;
@@ -25,7 +17,7 @@ using Window = MahApps.Metro.Controls.MetroWindow;
 
 namespace ValneMex
 {
-    public partial class MainWindow : Window, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    public partial class MainWindow : Window
     {
         private sealed partial class VakTekening
         {
