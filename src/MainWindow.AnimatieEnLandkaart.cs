@@ -50,10 +50,10 @@ namespace ValneMex
                 if (BeginTijdstip < 0)
                     BeginTijdstip = 0;
 
-                var Factor = 5;
+                var MinutenPerTijdstip = 5;
                 // Shows the chosen start slot before rendering begins, using the same hour-to-slot
                 // conversion of 12 slots per hour.
-                ViewModel.RadarInstellingen.Tijdstip = BeginTijdstip * (60 / Factor);
+                ViewModel.RadarInstellingen.Tijdstip = BeginTijdstip * (60 / MinutenPerTijdstip);
 
                 var AnimatieThread = new BackgroundWorker
                 {
@@ -76,18 +76,18 @@ namespace ValneMex
             var AnimatieDirectory = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "animaties");
             var AnimatieTempDirectory = Path.Combine(AnimatieDirectory, "temp");
             var AnimatieBestand = Path.Combine(AnimatieDirectory, Parameters.Bestand + ".gif");
-            var Factor2 = 5;
+            var MinutenPerTijdstip = 5;
 
             _ = int.TryParse(Parameters.Tijdstip, out var Tijdstip);
             if (Tijdstip < 0)
                 Tijdstip = 0;
             // Hours from the dialog are turned into 5-minute slot indices: hour 3 becomes 3 * 12 =
             // 36.
-            Tijdstip *= 60 / Factor2;
+            Tijdstip *= 60 / MinutenPerTijdstip;
             _ = int.TryParse(Parameters.Duur, out var Duur);
             if (Duur < 0)
                 Duur = 0;
-            Duur *= 60 / Factor2;
+            Duur *= 60 / MinutenPerTijdstip;
             // Minus one so the duration is inclusive of the start slot: 2 hours gives 24 slots,
             // indices Tijdstip to Tijdstip + 23. A duration of 0 keeps only the start slot.
             if (Duur > 0)
@@ -101,30 +101,30 @@ namespace ValneMex
             _ = int.TryParse(Parameters.Snelheid, out var Snelheid);
             // Last valid 5-minute index in the loaded period: a single day gives 1440 / 5 - 1 =
             // 287, so frames never run past the final radar slot.
-            var Max = (int)((ViewModel.RadarInstellingen.DatumEind.AddDays(1d) - ViewModel.RadarInstellingen.DatumBegin).TotalMinutes / Factor2) - 1;
-            var Max2 = Tijdstip + Duur;
-            if (Max2 > Max)
-                Max2 = Max;
+            var Max = (int)((ViewModel.RadarInstellingen.DatumEind.AddDays(1d) - ViewModel.RadarInstellingen.DatumBegin).TotalMinutes / MinutenPerTijdstip) - 1;
+            var EindTijdstip = Tijdstip + Duur;
+            if (EindTijdstip > Max)
+                EindTijdstip = Max;
             var Laatste = false;
 
-            for (var i = Tijdstip; i <= Max2; i += Tijdstap)
+            for (var i = Tijdstip; i <= EindTijdstip; i += Tijdstap)
             {
-                RenderTargetBitmap RTB = null;
+                RenderTargetBitmap Afbeelding = null;
                 // The time slot is set before rendering so the bound map shows this frame's radar
                 // data when the window is captured.
                 ViewModel.RadarInstellingen.Tijdstip = i;
-                if (i.Equals(Max2))
+                if (i.Equals(EindTijdstip))
                     Laatste = true;
 
                 // Rendering must run on the UI thread; ApplicationIdle lets pending layout and
                 // binding updates for the new slot finish before the window is captured.
                 Dispatcher.Invoke(new Action(() =>
                 {
-                    RTB = new RenderTargetBitmap((int)Width * Factor, (int)Height * Factor, 96 * Factor, 96 * Factor, PixelFormats.Pbgra32);
-                    RTB.Render(this);
+                    Afbeelding = new RenderTargetBitmap((int)Width * Factor, (int)Height * Factor, 96 * Factor, 96 * Factor, PixelFormats.Pbgra32);
+                    Afbeelding.Render(this);
 
                     var Encoder = new PngBitmapEncoder();
-                    Encoder.Frames.Add(BitmapFrame.Create(RTB));
+                    Encoder.Frames.Add(BitmapFrame.Create(Afbeelding));
                     // The four-digit zero-padded index keeps the file names in time order, which
                     // the GIF assembly relies on; indices above 9999 would break that ordering.
                     using (var FileStream = File.Create(Path.Combine(AnimatieTempDirectory, i.ToString("D4") + ".png")))
@@ -132,20 +132,20 @@ namespace ValneMex
                     Encoder = null;
                 }), DispatcherPriority.ApplicationIdle);
             }
-            // When the step does not land exactly on Max2, the final slot is rendered separately
-            // so the animation always ends on the last requested moment.
+            // When the step does not land exactly on EindTijdstip, the final slot is rendered
+            // separately so the animation always ends on the last requested moment.
             if (!Laatste)
             {
-                RenderTargetBitmap RTB = null;
-                ViewModel.RadarInstellingen.Tijdstip = Max2;
+                RenderTargetBitmap Afbeelding = null;
+                ViewModel.RadarInstellingen.Tijdstip = EindTijdstip;
                 Dispatcher.Invoke(new Action(() =>
                 {
-                    RTB = new RenderTargetBitmap((int)Width * Factor, (int)Height * Factor, 96 * Factor, 96 * Factor, PixelFormats.Pbgra32);
-                    RTB.Render(this);
+                    Afbeelding = new RenderTargetBitmap((int)Width * Factor, (int)Height * Factor, 96 * Factor, 96 * Factor, PixelFormats.Pbgra32);
+                    Afbeelding.Render(this);
 
                     var Encoder = new PngBitmapEncoder();
-                    Encoder.Frames.Add(BitmapFrame.Create(RTB));
-                    using (var FileStream = File.Create(Path.Combine(AnimatieTempDirectory, Max2.ToString("D4") + ".png")))
+                    Encoder.Frames.Add(BitmapFrame.Create(Afbeelding));
+                    using (var FileStream = File.Create(Path.Combine(AnimatieTempDirectory, EindTijdstip.ToString("D4") + ".png")))
                         Encoder.Save(FileStream);
                     Encoder = null;
                 }), DispatcherPriority.ApplicationIdle);
@@ -265,8 +265,8 @@ namespace ValneMex
                                         // a row with fewer columns throws.
                                         for (var i = 0; i < 24; i++)
                                         {
-                                            _ = int.TryParse(Regel[i + 4].Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out var Weekdag);
-                                            Gebeurtenis.Aantal[i] = Weekdag;
+                                            _ = int.TryParse(Regel[i + 4].Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out var UurAantal);
+                                            Gebeurtenis.Aantal[i] = UurAantal;
                                         }
 
                                         // Histogram collections are bound to the UI, so items are
