@@ -267,17 +267,17 @@ namespace ValneMex
         public void NetatmoBlacklistLaden()
         {
             ViewModel.NetatmoBlacklist.Clear();
-            string Bestand = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo");
-            if (Directory.Exists(Bestand))
+            string Map = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo");
+            if (Directory.Exists(Map))
             {
-                string SubBestand = Path.Combine(Bestand, "blacklist.log");
-                if (File.Exists(SubBestand))
+                string Bestand = Path.Combine(Map, "blacklist.log");
+                if (File.Exists(Bestand))
                 {
-                    using (StreamReader SR = new(SubBestand))
+                    using (StreamReader Lezer = new(Bestand))
                     {
-                        while (!SR.EndOfStream)
+                        while (!Lezer.EndOfStream)
                         {
-                            string[] Data = SR.ReadLine().Split(';');
+                            string[] Data = Lezer.ReadLine().Split(';');
                             ViewModel.NetatmoBlacklist.Add(new NetatmoStationBlacklist() { ID = Data[0], Reden = Data[1] });
                         }
                     }
@@ -286,13 +286,13 @@ namespace ValneMex
         }
         public void NetatmoBlacklistOpslaan()
         {
-            string Bestand = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo");
-            if (!Directory.Exists(Bestand)) Directory.CreateDirectory(Bestand);
-            using (StreamWriter SW = new(Path.Combine(Bestand, "blacklist.log")))
+            string Map = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "netatmo");
+            if (!Directory.Exists(Map)) Directory.CreateDirectory(Map);
+            using (StreamWriter Schrijver = new(Path.Combine(Map, "blacklist.log")))
             {
                 // The file is rewritten in full every time, in the same ID;Reden format that
                 // NetatmoBlacklistLaden reads.
-                foreach (NetatmoStationBlacklist NetatmoStationBlacklist in ViewModel.NetatmoBlacklist) SW.WriteLine(NetatmoStationBlacklist.ID + ";" + NetatmoStationBlacklist.Reden);
+                foreach (NetatmoStationBlacklist NetatmoStationBlacklist in ViewModel.NetatmoBlacklist) Schrijver.WriteLine(NetatmoStationBlacklist.ID + ";" + NetatmoStationBlacklist.Reden);
             }
         }
         private void HistogramFiltersAanpassen(object sender, DataGridCellEditEndingEventArgs e)
@@ -320,9 +320,9 @@ namespace ValneMex
             {
                 string Map = Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "instellingen");
                 if (!Directory.Exists(Map)) Directory.CreateDirectory(Map);
-                using (StreamWriter SW = new(Path.Combine(Map, "radartellingen.txt")))
+                using (StreamWriter Schrijver = new(Path.Combine(Map, "radartellingen.txt")))
                 {
-                    foreach (Histogram Histogram in ViewModel.RadarInstellingen.Histogrammen) SW.WriteLine(Histogram.Code + ";" + Histogram.Filter.ToString() + ";" + Histogram.Drempel.ToString());
+                    foreach (Histogram Histogram in ViewModel.RadarInstellingen.Histogrammen) Schrijver.WriteLine(Histogram.Code + ";" + Histogram.Filter.ToString() + ";" + Histogram.Drempel.ToString());
                 }
             }
             RadarTellingenLegen(false);
@@ -333,12 +333,11 @@ namespace ValneMex
             string Bestand = Path.Combine(Path.Combine(ViewModel.Instellingen.ProjectenDirectory, "instellingen"), "radartellingen.txt");
             if (File.Exists(Bestand))
             {
-                using (StreamReader SR = new(Bestand))
+                using (StreamReader Lezer = new(Bestand))
                 {
-                    while (!SR.EndOfStream)
+                    while (!Lezer.EndOfStream)
                     {
-                        string Data = SR.ReadLine();
-                        string[] FilterData = Data.Split(';');
+                        string[] FilterData = Lezer.ReadLine().Split(';');
                         if (FilterData.Count().Equals(3))
                         {
                             Histogram Histogram = ViewModel.RadarInstellingen.Histogrammen.Where(Parameter => Parameter.Code.Equals(FilterData[0])).FirstOrDefault();
@@ -424,24 +423,23 @@ namespace ValneMex
             string Bestand = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "datasets", "twitter.txt");
             if (File.Exists(Bestand))
             {
-                using (StreamReader SR = new(Bestand))
+                using (StreamReader Lezer = new(Bestand))
                 {
-                    while (!SR.EndOfStream)
+                    while (!Lezer.EndOfStream)
                     {
-                        string Data = SR.ReadLine();
-                        string[] Onderdeel = Data.Split(';');
+                        string[] Onderdeel = Lezer.ReadLine().Split(';');
                         // A field that does not parse becomes 0 and a bad date becomes
                         // DateTime.MinValue. A line with fewer than three fields throws.
                         int.TryParse(Onderdeel[0], out int X);
                         int.TryParse(Onderdeel[1], out int Y);
-                        DateTime.TryParseExact(Onderdeel[2], "yyyyMMddHHmm", null, DateTimeStyles.None, out DateTime Twitter);
+                        DateTime.TryParseExact(Onderdeel[2], "yyyyMMddHHmm", null, DateTimeStyles.None, out DateTime Datum);
                         // A report is kept only when its X/Y cell belongs to some municipality;
                         // the first municipality that has that cell takes it.
-                        Gemeente Element = ViewModel.Gemeenten.Where(Parameter => Parameter.RadarVakken.Where(SubParameter => SubParameter.X.Equals(X) && SubParameter.Y.Equals(Y)).Count() > 0).FirstOrDefault();
-                        if (Element != null)
+                        Gemeente Gemeente = ViewModel.Gemeenten.Where(Parameter => Parameter.RadarVakken.Where(SubParameter => SubParameter.X.Equals(X) && SubParameter.Y.Equals(Y)).Count() > 0).FirstOrDefault();
+                        if (Gemeente != null)
                         {
-                            RadarVak Vak = Element.RadarVakken.Where(Parameter => Parameter.X.Equals(X) && Parameter.Y.Equals(Y)).FirstOrDefault();
-                            ViewModel.Meldingen.Add(new Melding() { Vak = Vak, Datum = Twitter, Platform = "Twitter" });
+                            RadarVak Vak = Gemeente.RadarVakken.Where(Parameter => Parameter.X.Equals(X) && Parameter.Y.Equals(Y)).FirstOrDefault();
+                            ViewModel.Meldingen.Add(new Melding() { Vak = Vak, Datum = Datum, Platform = "Twitter" });
                         }
                     }
                 }
