@@ -30,7 +30,7 @@ namespace ValneMex
             {
                 // The corners are taken NW, SW, SE, NE to trace the cell outline. Index 0 of each
                 // corner array is longitude and index 1 is latitude.
-                var gebieden = new LocationCollection
+                var hoeken = new LocationCollection
                 {
                     new Location
                         {Longitude = Vak.NW[0], Latitude = Vak.NW[1]},
@@ -44,7 +44,7 @@ namespace ValneMex
 
                 MapPolygonExtended vakgebied = new MapPolygonExtended
                 {
-                    Locations = gebieden,
+                    Locations = hoeken,
                     StrokeThickness = 1
                 };
 
