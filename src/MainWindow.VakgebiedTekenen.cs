@@ -1,11 +1,3 @@
-#pragma warning disable CS8602
-#pragma warning disable CS8600
-#pragma warning disable CS8603
-#pragma warning disable CS8625
-#pragma warning disable CS8604
-#pragma warning disable CS0649
-#nullable disable
-
 #region Using Directives
 
 using Microsoft.Maps.MapControl.WPF;
@@ -25,7 +17,7 @@ using Window = MahApps.Metro.Controls.MetroWindow;
 
 namespace ValneMex
 {
-    public partial class MainWindow : Window, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    public partial class MainWindow : Window
     {
         private sealed partial class VakTekening
         {
@@ -38,7 +30,7 @@ namespace ValneMex
             {
                 // The corners are taken NW, SW, SE, NE to trace the cell outline. Index 0 of each
                 // corner array is longitude and index 1 is latitude.
-                var gebieden = new LocationCollection
+                var hoeken = new LocationCollection
                 {
                     new Location
                         {Longitude = Vak.NW[0], Latitude = Vak.NW[1]},
@@ -52,7 +44,7 @@ namespace ValneMex
 
                 MapPolygonExtended vakgebied = new MapPolygonExtended
                 {
-                    Locations = gebieden,
+                    Locations = hoeken,
                     StrokeThickness = 1
                 };
 
