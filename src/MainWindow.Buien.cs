@@ -139,7 +139,7 @@ namespace ValneMex
                 Directory.CreateDirectory(SubMap);
                 Menu.SelectedItem = Radartellingen;
                 TellingenControl.SelectedIndex = 0;
-                ViewModel.RadarInstellingen.Filter = 0;
+                ViewModel.RadarInstellingen.Filter = Filter.Overzicht;
                 // Only rows without a Kern are captured, one PNG per event, named after its start
                 // time.
                 foreach (HistogramGemeenteGebeurtenis HistogramGemeente in HistogramGemeenten.Where(Parameter => string.IsNullOrWhiteSpace(Parameter.Kern)))
@@ -166,7 +166,7 @@ namespace ValneMex
                     // The two panels are drawn below the window image, starting at the window's
                     // rendered height.
                     Y += ActualHeight;
-                    ViewModel.RadarInstellingen.DataFilter = 0;
+                    ViewModel.RadarInstellingen.DataFilter = DataFilter.Neerslag;
                     Dispatcher.Invoke(new Action(() =>
                     {
                         DrawingVisual DrawingVisual = new DrawingVisual();
@@ -184,7 +184,7 @@ namespace ValneMex
                     // The second panel starts where the first one ends, half a window width to the
                     // right.
                     X += ActualWidth / 2;
-                    ViewModel.RadarInstellingen.DataFilter = 2;
+                    ViewModel.RadarInstellingen.DataFilter = DataFilter.Factoren;
                     Dispatcher.Invoke(new Action(() =>
                     {
                         DrawingVisual DrawingVisual = new DrawingVisual();
